@@ -1,0 +1,7 @@
+using UnityEngine;
+using MelleLio.Game.Survivor;
+using Sirenix.OdinInspector;
+
+public class DistanceOptimizer : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ExpandableAttribute : PropertyAttribute
+{
+    public ExpandableAttribute()
+    {
+    }
+}

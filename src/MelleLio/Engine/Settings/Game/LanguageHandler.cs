@@ -1,0 +1,24 @@
+using UnityEngine.UI;
+using TMPro;
+using UnityEngine;
+using MelleLio.Game.Survivor.UI;
+using MelleLio.Engine.Localization;
+
+namespace MelleLio.Engine.Settings.Game
+{
+    public class LanguageHandler : SettingsHandler
+    {
+
+        public override void OnNotify(float settingValue)
+        {
+
+            base.OnNotify(settingValue);
+
+            int index = (int)settingValue;
+
+            var profile = Manager.SettingsList.settings.Find((x) => x.settingId == SettingId).valuesMultiOption[index].profile as LanguageProfile;
+
+            LocalizationManager.Instance.SetLocale(profile.Value);
+        }
+    }
+}

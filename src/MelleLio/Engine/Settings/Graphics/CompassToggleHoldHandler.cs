@@ -1,0 +1,22 @@
+using UnityEngine.UI;
+using TMPro;
+using UnityEngine;
+using MelleLio.Game.Survivor.UI;
+using MelleLio.Game.Mechanics.Equipables;
+
+namespace MelleLio.Engine.Settings.Graphics
+{
+    public class CompassToggleHoldHandler : SettingsHandler
+    {
+
+        public override void OnNotify(float settingValue)
+        {
+
+            base.OnNotify(settingValue);
+
+            int index = (int)settingValue;
+
+            GetComponent<ItemCompass>().ControlIsToggle = index == 1;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine.UI;
+using TMPro;
+using UnityEngine;
+using MelleLio.Game.Survivor.UI;
+using MelleLio.Game.Survivor;
+
+namespace MelleLio.Engine.Settings.Graphics
+{
+    public class CrouchToggleHoldHandler : SettingsHandler
+    {
+        public override void OnNotify(float settingValue)
+        {
+
+            base.OnNotify(settingValue);
+
+            int index = (int)settingValue;
+
+            GetComponent<SurvivorCore>().CrouchIsToggle = index == 1;
+        }
+    }
+}

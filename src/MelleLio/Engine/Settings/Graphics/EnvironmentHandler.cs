@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace MelleLio.Engine.Settings.Graphics
+{
+    public class EnvironmentHandler : SettingsHandler
+    {
+        public override void OnNotify(float settingValue)
+        {
+            base.OnNotify(settingValue);
+
+            int index = (int)settingValue;
+
+            var profile = Manager.SettingsList.settings.Find((x) => x.settingId == SettingId).valuesMultiOption[index].profile as EnvironmentQualityProfile;
+
+            QualitySettings.lodBias = profile.LodBias;
+            QualitySettings.maximumLODLevel = profile.MaxObjectLOD;
+        }
+    }
+}

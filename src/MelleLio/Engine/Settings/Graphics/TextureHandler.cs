@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace MelleLio.Engine.Settings.Graphics
+{
+    public class TextureHandler : SettingsHandler
+    {
+        public override void OnNotify(float settingValue)
+        {
+            base.OnNotify(settingValue);
+
+            int index = (int)settingValue;
+
+            var profile = Manager.SettingsList.settings.Find((x) => x.settingId == SettingId).valuesMultiOption[index].profile as TextureQualityProfile;
+
+            QualitySettings.masterTextureLimit = profile.MaxTextureLod;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine.UI;
+using TMPro;
+using UnityEngine;
+using MelleLio.Game.Survivor.UI;
+using MelleLio.Game.Survivor;
+using MelleLio.Game.Survivor.Equipment;
+using MelleLio.Game.Survivor.Mapping;
+
+namespace MelleLio.Engine.Settings.Graphics
+{
+    public class ToggleLoggingConsumptionHandler : SettingsHandler
+    {
+
+        public override void OnNotify(float settingValue)
+        {
+
+            base.OnNotify(settingValue);
+
+            int index = (int)settingValue;
+
+            GetComponent<SurvivorEquipment>().logConsume = index == 1;
+        }
+    }
+}

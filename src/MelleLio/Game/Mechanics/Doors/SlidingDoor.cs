@@ -1,0 +1,12 @@
+using UnityEngine;
+
+using Sirenix.OdinInspector;
+
+namespace MelleLio.Game.Mechanics.Doors
+{
+    [HideMonoScript]
+    public class SlidingDoor : Door
+    {
+        
+    }
+}

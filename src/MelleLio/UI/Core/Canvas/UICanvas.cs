@@ -1,0 +1,47 @@
+using Doozy.Engine.UI;
+using Sirenix.OdinInspector;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace MelleLio.UI.Core.Canvas
+{
+    /// <summary>
+    /// Script to be attached on a UI document object in a scene.
+    /// </summary>
+    public class UICanvas : MonoBehaviour
+    {
+        [Title("UI Canvas View")]
+        [SerializeField]
+        private List<UiCanvasPanel> childPanels;
+
+        public List<UiCanvasPanel> ChildPanels => childPanels;
+
+        private void OnEnable()
+        {
+            UIView component = GetComponent<UIView>();
+            if (component != null)
+            {
+                component.ShowBehavior.OnStart.Event.RemoveListener(delegate
+                {
+                    OnCanvasShow();
+                });
+                component.ShowBehavior.OnStart.Event.AddListener(delegate
+                {
+                    OnCanvasShow();
+                });
+            }
+            else
+            {
+                UnityEngine.Debug.LogWarning("[UI Canvas] Canvas enabled with no UI VIew - " + base.gameObject.name);
+            }
+        }
+
+        public void OnCanvasShow()
+        {
+            ChildPanels.ForEach(delegate(UiCanvasPanel x)
+            {
+                x.OnSetup(this);
+            });
+        }
+    }
+}

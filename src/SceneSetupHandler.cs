@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class SceneSetupHandler : MonoBehaviour
+{
+    private void OnEnabled()
+    {
+        // Allow the scene to be the active one.
+        SceneManager.SetActiveScene(gameObject.scene);
+    }
+}
