@@ -3,7 +3,6 @@ using MelleLio.Game.Survivor.Audio;
 using Rewired;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using MelleLio.Inputs;
 using MelleLio.Engine.Settings;
 using MelleLio.Engine.Localization;
 

@@ -1,11 +1,9 @@
-using MelleLio.Engine.Exts;
 using MelleLio.Engine.Localization;
 using MelleLio.Engine.Saves;
 using MelleLio.Game.Mechanics;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Building;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.Survivor.Quests.Triggers;
 using Sirenix.OdinInspector;
 using System;
 using System.Collections;

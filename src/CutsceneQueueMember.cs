@@ -1,4 +1,3 @@
-using MelleLio.Game.DialogueSystem.Dialogue;
 using MelleLio.Game.UI;
 using UnityEngine;
 

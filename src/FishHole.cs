@@ -1,6 +1,5 @@
 using UnityEngine;
 using MPUIKIT;
-using MelleLio.Animation;
 using MelleLio.Engine.Environment;
 using MelleLio.Engine.Saves;
 using MelleLio.Game.Mechanics;
@@ -267,7 +266,7 @@ public class FishHole : InteractionLogic, IEnvironmentTimeListener, ISaveable, I
                 TimeSinceLastDialogue = Time.time;
 
                 DialogueClip randClip = frozenDialogueClips[Random.Range(0, frozenDialogueClips.Count)];
-                survivorCoreInstance.SurvivorAudioInstance.DialoguePlay(randClip, announce: false);
+                survivorCoreInstance.SurvivorAudioInstance.DialoguePlay(randClip, false);
             }
         }
 

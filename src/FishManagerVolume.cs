@@ -1,4 +1,3 @@
-using MelleLio.Core;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,9 +1,7 @@
 using MelleLio.Engine.Localization;
 using MelleLio.Game.Mechanics;
 using MelleLio.Game.Survivor;
-using MelleLio.Game.Survivor.Action;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.Survivor.Inventory;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

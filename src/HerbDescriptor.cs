@@ -1,6 +1,5 @@
 using UnityEngine;
 using Sirenix.OdinInspector;
-using MelleLio.Game.Mechanics.Pickups;
 using UnityEngine.Serialization;
 
 [System.Serializable]

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using MelleLio.Engine.Environment;
 using MelleLio.Game.Survivor.Health;
+using Health = MelleLio.Game.Survivor.Health;
 using MelleLio.Game.Survivor;
 using Sirenix.OdinInspector;
 

@@ -317,7 +317,7 @@ public class QuestObjective : ScriptableObject
     /// </summary>
     public enum ObjectiveType
     {
-        Loot, LocationTrigger, ActionTrigger, Craft, WaitTime
+        Loot, LocationTrigger, ActionTrigger, Craft, WaitTime, GetLoot = Loot, CollectResource = Loot, Deliver = Loot
     }
 
     /// <summary>

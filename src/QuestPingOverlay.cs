@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using TMPro;
 using MelleLio.UI.Globals;
-using MelleLio.Game.Haven;
 
 public class QuestPingOverlay : MonoBehaviour
 {

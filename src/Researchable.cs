@@ -1,13 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 using MelleLio.Game.Mechanics;
-using MelleLio.Game.Saves;
 using MelleLio.Game.Survivor;
-using MelleLio.Game.Survivor.Camera;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.UI.World;
 using MelleLio.UI.World.Timelapse;
-using MelleLio.Engine.Controls;
 using MelleLio.Engine.Environment;
 using MelleLio.Engine.Localization;
 using MelleLio.Engine.Saves;

@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using MelleLio.Engine.Utilities;
-using MelleLio.Game.Survivor.Action;
 using MelleLio.Game.Survivor.Health;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using MelleLio.Engine.Localization;
 using MelleLio.Game.Mechanics;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.World.Items;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

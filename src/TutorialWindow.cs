@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using MelleLio.Engine.Localization;
 using MelleLio.Engine.Saves;
 using MelleLio.Game.Survivor;
-using QuestSystem;
 using Sirenix.OdinInspector;
 using TMPro;
 using UnityEngine;

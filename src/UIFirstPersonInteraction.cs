@@ -1,18 +1,14 @@
 using System.Collections.Generic;
-using DDebug;
 using Doozy.Engine.UI;
 using MelleLio.Engine;
 using MelleLio.Engine.Localization;
-using MelleLio.Engine.Localization.Langcollections;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Game.Survivor.Health;
-using MelleLio.Game.Survivor.Input;
 using Rewired;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Control = MelleLio.Game.Survivor.Input.Control;
 
 public class UIFirstPersonInteraction : MonoBehaviour {
 

@@ -1,16 +1,11 @@
 using MelleLio.Game.Survivor;
-using MelleLio.Game.Survivor.Data;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.Survivor.Equipment.Data;
 using MelleLio.Game.Survivor.Health;
-using MelleLio.Game.Survivor.Health.Data;
-using MelleLio.Game.Survivor.Input;
 using Doozy.Engine.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Animations;
 using UnityEngine.UI;
-using Control = MelleLio.Game.Survivor.Input.Control;
 using UnityEngine.TextCore;
 
 public class UIFirstPersonPings : MonoBehaviour {

@@ -1,11 +1,6 @@
-using DDebug;
 using MelleLio.Game.Survivor;
-using MelleLio.Game.Survivor.Data;
-using MelleLio.Game.Survivor.Data.Codex;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Game.Survivor.Health;
-using MelleLio.Game.Survivor.Health.Data;
-using MelleLio.UI.Infusions;
 using Doozy.Engine.UI;
 using UnityEngine;
 

@@ -10,7 +10,6 @@ using TMPro;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Game.Survivor.Health;
-using MelleLio.Game.Survivor.Permadeath;
 
 public class UIHUDAffliction : MonoBehaviour
 {

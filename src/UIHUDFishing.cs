@@ -1,6 +1,5 @@
 using MelleLio.Engine.Localization;
 using MelleLio.UI.Globals;
-using MelleLio.UI.Globals.Util;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

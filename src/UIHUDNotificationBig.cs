@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using MelleLio.UI.Systems.Helper;
 using Sirenix.OdinInspector;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.LiveOps.Services.RealTimeEvents;
-using MelleLio.Game.Haven;
 
 public class UIHUDNotificationBig : MonoBehaviour
 {

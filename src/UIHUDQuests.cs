@@ -3,13 +3,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using TMPro;
 
-using MelleLio.UI.Globals.Util;
 using MelleLio.Engine.Localization;
-using MelleLio.Engine.Services.World;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.UI.Systems.Helper;
-using MelleLio.Game.Characters;
-using MelleLio.Game.Location;
 
 public class UIHUDQuests : MonoBehaviour, ILocalizationChangeListener
 {

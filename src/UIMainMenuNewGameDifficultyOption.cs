@@ -8,7 +8,6 @@ using MelleLio.UI;
 using MelleLio.Engine.Localization;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Game.Survivor.Skills;
-using MelleLio.Game.Haven;
 using Doozy.Engine;
 
 public class UIMainMenuNewGameDifficultyOption : MonoBehaviour

@@ -10,7 +10,6 @@ using Rewired;
 using Rewired.UI;
 using Rewired.Demos;
 using MelleLio.Engine.Localization;
-using MelleLio.Game.Characters;
 
 public class UIMainMenuSettingsControls : MonoBehaviour {
 

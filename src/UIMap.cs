@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Doozy.Engine.UI;
 using MelleLio.Engine.Localization;
-using MelleLio.Game.Quests;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Game.Survivor.Mapping;

@@ -4,7 +4,6 @@ using DraleNo.Engine.Utils;
 using MelleLio.Engine.Environment;
 using MelleLio.Engine.Saves;
 using MelleLio.Game.Difficulty;
-using MelleLio.Game.Quests.Domain;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
 using Sirenix.OdinInspector;

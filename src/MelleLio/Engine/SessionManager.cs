@@ -252,7 +252,7 @@ namespace MelleLio.Engine
             }
         }
 
-        public void StatsAddValue(string statId, int value)
+        public void StatsAddValue(string statId, int value = 1)
         {
             if (TrackingStatsRuntime == null)
             {

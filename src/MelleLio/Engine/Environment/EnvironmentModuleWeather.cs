@@ -6,8 +6,6 @@ using DraleNo.Engine;
 using DraleNo.Engine.Utils;
 using MelleLio.Engine;
 using MelleLio.Engine.Saves;
-using MelleLio.Game.Audio;
-using MelleLio.Game.Quest;
 using MelleLio.Game.Difficulty;
 using MelleLio.Game.Survivor.Health;
 using Sirenix.OdinInspector;
@@ -135,7 +133,7 @@ namespace MelleLio.Engine.Environment {
             EnviroSky.instance.ChangeWeather(CurrentWeatherCondition.EnviroWeatherPreset.Name);
             CurrentConditionDuration = 0;
 
-            IEnvironmentWeatherListener[] weatherListeners = GameObjectUtils.FindObjectsOfType<IEnvironmentWeatherListener>(true);
+            IEnvironmentWeatherListener[] weatherListeners = GameObjectUtils.FindObjectsOfType<IEnvironmentWeatherListener>(true).ToArray();
             for (int i = 0; i < weatherListeners.Length; i++) {
                 try {
                     if (!instant) weatherListeners[i].OnWeatherChanged(this, CurrentWeatherCondition);
@@ -216,7 +214,7 @@ namespace MelleLio.Engine.Environment {
                 EnviroSky.instance.ChangeWeather(CurrentWeatherCondition.EnviroWeatherPreset.Name);
                 CurrentConditionDuration = 0;
 
-                IEnvironmentWeatherListener[] weatherListeners = GameObjectUtils.FindObjectsOfType<IEnvironmentWeatherListener>(true);
+                IEnvironmentWeatherListener[] weatherListeners = GameObjectUtils.FindObjectsOfType<IEnvironmentWeatherListener>(true).ToArray();
                 for (int i = 0; i < weatherListeners.Length; i++) {
                     try {
                         weatherListeners[i].OnWeatherChanged(this, CurrentWeatherCondition);
@@ -227,7 +225,7 @@ namespace MelleLio.Engine.Environment {
             }
 
             if (EnviroSky.instance.auroraSettings.auroraIntensity.Evaluate(EnviroSky.instance.GameTime.solarTime) * EnviroSky.instance.auroraIntensity > 0.25f) {
-                IEnvironmentWeatherAuroraListener[] auroraListeners = GameObjectUtils.FindObjectsOfType<IEnvironmentWeatherAuroraListener>(true);
+                IEnvironmentWeatherAuroraListener[] auroraListeners = GameObjectUtils.FindObjectsOfType<IEnvironmentWeatherAuroraListener>(true).ToArray();
                 for (int i = 0; i < auroraListeners.Length; i++) {
                     try {
                         auroraListeners[i].OnAuroraVisible(this);

@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Serialization;
-using MelleLio.Engine.Debugging;
-using MelleLio.Engine.Input;
 using MelleLio.Engine.Localization;
 using MelleLio.Game.Mechanics.Equipables;
 using MelleLio.Game.Survivor;
@@ -12,9 +10,7 @@ using MelleLio.Game.Survivor.Crafting;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Game.Survivor.Health;
 using MelleLio.Game.Survivor.Mapping;
-using MelleLio.Game.Survivor.UI.Inventory;
 using MelleLio.Game.Survivor.Utils;
-using MelleLio.Game.Workshop;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using System;
@@ -88,7 +84,7 @@ namespace MelleLio.Engine.Settings
         {
             InitHandleDictionary();
 
-            SaveDataPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + @"\" + Application.productName;
+            SaveDataPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + @"\" + Application.productName;
             Directory.CreateDirectory(SaveDataPath);
 
             LoadFromFile();

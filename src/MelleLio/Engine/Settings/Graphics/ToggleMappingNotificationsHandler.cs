@@ -4,7 +4,6 @@ using UnityEngine;
 using MelleLio.Game.Survivor.UI;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.Survivor.UI.Mapping;
 using MelleLio.Game.Survivor.Mapping;
 
 namespace MelleLio.Engine.Settings.Graphics

@@ -193,7 +193,7 @@ namespace MelleLio.Game.Mechanics.Equipables
 			List<SurvivorMappingLocation> output = new List<SurvivorMappingLocation>();
 			foreach (var location in SurvivorMappingInstance.LocationInstances)
 			{
-				if (!location.LocationSurveyAllowed || location.ActualLocationStatus != SurvivorMappingLocation.LocationStatus.UNDISCOVERED)
+				if (!location.LocationSurveyAllowed || location.ActualLocationStatus != SurvivorMappingLocation.LocationState.Undiscovered)
 					continue;
 
 				float applyRangeMultiplier = 1;
@@ -218,7 +218,7 @@ namespace MelleLio.Game.Mechanics.Equipables
 		{
 			var screenPos = SurvivorCoreInstance.CameraInstance.WorldToViewportPoint(location.transform.position);
 
-			return location.ActualLocationStatus == SurvivorMappingLocation.LocationStatus.UNDISCOVERED && (0 < screenPos.x && screenPos.x < 1) && (0 < screenPos.y && screenPos.y < 1) &&
+			return location.ActualLocationStatus == SurvivorMappingLocation.LocationState.Undiscovered && (0 < screenPos.x && screenPos.x < 1) && (0 < screenPos.y && screenPos.y < 1) &&
 					screenPos.z > 0;
 		}
 	}

@@ -3,7 +3,6 @@ using System.Collections;
 using Doozy.Engine;
 using Doozy.Engine.UI;
 using MelleLio.Engine.Environment;
-using MelleLio.Game.Survivor.AccessPoint;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using Random = UnityEngine.Random;

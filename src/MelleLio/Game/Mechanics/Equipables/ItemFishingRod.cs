@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using MelleLio.Engine.Environment;
 using MelleLio.Engine.Localization;
-using MelleLio.Game.Combat;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Animation;
 using MelleLio.Game.Survivor.Skills;

@@ -1,4 +1,3 @@
-using MelleLio.Game.Combat;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Animation;
 using MelleLio.Game.Survivor.Skills;

@@ -12,7 +12,6 @@ using Sirenix.OdinInspector;
 using MelleLio.Engine;
 using MelleLio.Engine.Environment;
 using MelleLio.Game.Survivor;
-using MelleLio.Game.Survivor.HUD;
 using MelleLio.Game.Survivor.Equipment;
 
 namespace MelleLio.Game.Mechanics.Equipables

@@ -7,7 +7,6 @@ using TMPro;
 using Sirenix.OdinInspector;
 
 using MelleLio.Game.Survivor;
-using MelleLio.Game.Survivor.HUD;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Engine.Localization;
 

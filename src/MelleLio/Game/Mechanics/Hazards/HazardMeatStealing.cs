@@ -28,7 +28,7 @@ namespace MelleLio.Game.Mechanics.Hazards
 
             if (SurvivorHealthInstance == null)
             {
-                SurvivorHealthInstance = FindObjectOfType<SurvivorHealth>();
+                SurvivorHealthInstance = Object.FindObjectOfType<SurvivorHealth>();
             }
         }
 

@@ -23,7 +23,7 @@ namespace MelleLio.Game.Mechanics.Hazards
         internal override void Initialize()
         {
             base.Initialize();
-            SurvivorCoreInstance = FindObjectOfType<SurvivorCore>();
+            SurvivorCoreInstance = Object.FindObjectOfType<SurvivorCore>();
             LastPosition = SurvivorCoreInstance.transform.position;
         }
 

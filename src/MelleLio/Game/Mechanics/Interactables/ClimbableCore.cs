@@ -1,4 +1,3 @@
-using DDebug;
 using Sirenix.OdinInspector;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Health;

@@ -4,7 +4,6 @@ using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using DDebug;
 
 namespace MelleLio.Game.Mechanics.Interactables
 {

@@ -4,15 +4,10 @@ using MelleLio.Audio;
 using MelleLio.Engine.Environment;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Audio;
-using MelleLio.Game.Survivor.Cutscenes;
-using MelleLio.Game.Survivor.Dialogues;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.Survivor.Movement;
-using MelleLio.Game.Survivor.Stats;
 using MelleLio.Engine.Saves;
 using MelleLio.Engine.Localization;
-using MelleLio.Engine.UI;
-using MelleLio.UI.Character.UIInventory;
+using static MelleLio.UI.Character.UIInventory;
 using MelleLio.Game.Survivor.Skills;
 
 namespace MelleLio.Game.Mechanics.Interactables

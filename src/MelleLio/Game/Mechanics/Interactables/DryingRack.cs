@@ -1,10 +1,8 @@
-using MelleLio.Engine.Audio;
 using MelleLio.Engine.Saves;
 using MelleLio.Game.Environment;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.UI;
-using MelleLio.UI.Character.UIInventory;
-using PoolingSystem;
+using static MelleLio.UI.Character.UIInventory;
 using Sirenix.OdinInspector;
 using System;
 using System.Collections.Generic;

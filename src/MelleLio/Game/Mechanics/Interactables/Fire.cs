@@ -8,7 +8,7 @@ using MelleLio.Engine;
 using MelleLio.Engine.Localization;
 using MelleLio.Engine.Environment;
 using MelleLio.Engine.Saves;
-using MelleLio.UI.Character.UIInventory;
+using static MelleLio.UI.Character.UIInventory;
 using MelleLio.Game.Difficulty;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;

@@ -1,6 +1,5 @@
 using MelleLio.Engine.Saves;
 using MelleLio.Engine.Environment;
-using MelleLio.Game.Audio;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Game.Survivor.Health;
@@ -132,7 +131,7 @@ namespace MelleLio.Game.Mechanics.Interactables
 
                 }
 
-                float desTemp = EnvironmentModuleTemperature.Evaluate(this.transform.position, true);
+                float desTemp = EnvironmentModuleTemperature.Evaluate(this.transform.position, true, false);
 
                 if (item.ActualTemperature + itemRef.TemperatureDropSpeed < desTemp)
                 {

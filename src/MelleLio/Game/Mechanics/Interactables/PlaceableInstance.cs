@@ -2,7 +2,6 @@ using MelleLio.Engine.Environment;
 using MelleLio.Engine.Saves;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.Survivor.Lighting;
 using MelleLio.Game.Survivor.UI;
 using Sirenix.OdinInspector;
 using UnityEngine;
@@ -80,7 +79,7 @@ namespace MelleLio.Game.Mechanics.Interactables
                 EnvironmentModuleTemperature = enviCoreInstance.GetComponent<EnvironmentModuleTemperature>();
             }
 
-            float enviTemp = EnvironmentModuleTemperature.Evaluate(this.transform.position, true);
+            float enviTemp = EnvironmentModuleTemperature.Evaluate(this.transform.position, true, false);
 
             if (enviTemp > -1f)
             {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using MelleLio.Engine.Environment;
-using MelleLio.Game.Generation;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
 using Sirenix.OdinInspector;

@@ -1,5 +1,4 @@
 using MelleLio.Engine.Environment;
-using MelleLio.Game.Generation;
 using MelleLio.Game.Survivor;
 using Sirenix.OdinInspector;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using MelleLio.Engine.Environment;
-using MelleLio.Game.Generation;
 using MelleLio.Game.Survivor;
 using Sirenix.OdinInspector;
 using UnityEngine;
@@ -36,7 +35,7 @@ namespace MelleLio.Game.Mechanics.Interactables
             {
                 QuestManager.Instance.OnObjectiveCustomTriggerTracked(questTriggerString);
 
-                if (takeItemsFor != null && takeItemsFor.ObjectiveKind == QuestObjective.Kind.Loot)
+                if (takeItemsFor != null && takeItemsFor.ObjectiveKind == QuestObjective.ObjectiveType.Loot)
                 {
 
                     for (int i = 0; i < takeItemsFor.LootRequirement.Count; i++)

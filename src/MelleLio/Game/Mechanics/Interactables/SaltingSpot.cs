@@ -11,7 +11,7 @@ using MelleLio.Engine.Localization;
 using MelleLio.Engine.Saves;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.UI.Character.UIInventory;
+using static MelleLio.UI.Character.UIInventory;
 
 namespace MelleLio.Game.Mechanics.Interactables
 {

@@ -1,3 +1,4 @@
+using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Health;
 using MelleLio.UI.World.Timelapse;
 using MelleLio.UI.Globals;

@@ -1,5 +1,4 @@
 using MelleLio.Engine.Saves;
-using MelleLio.Game.Agents.AI;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Crafting;
 using MelleLio.Game.Survivor.Equipment;
@@ -77,7 +76,8 @@ namespace MelleLio.Game.Mechanics.Interactables
             transform.LookAt(nextLookPos);
 
             // Travel until hitting a wall
-            while (!Physics.Raycast(transform.position, nextLookPos - transform.position, out RaycastHit raycastHit, Time.fixedDeltaTime * speed * 2, CollisionLayerMask, QueryTriggerInteraction.Ignore))
+            RaycastHit raycastHit;
+            while (!Physics.Raycast(transform.position, nextLookPos - transform.position, out raycastHit, Time.fixedDeltaTime * speed * 2, CollisionLayerMask, QueryTriggerInteraction.Ignore))
             {
                 yield return new WaitForFixedUpdate();
 

@@ -1,5 +1,4 @@
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.Survivor.Equipment.UI;
 using Sirenix.OdinInspector;
 using System.Collections.Generic;
 using System.Linq;

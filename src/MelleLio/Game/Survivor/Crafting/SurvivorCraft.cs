@@ -1,6 +1,5 @@
 using Doozy.Engine;
 using Doozy.Engine.UI;
-using MelleLio.Game.Survivor.Crafting.UI;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Game.Survivor.Health;
 using MelleLio.Game.Survivor.Skills;

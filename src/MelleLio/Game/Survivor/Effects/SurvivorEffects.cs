@@ -11,7 +11,7 @@ namespace MelleLio.Game.Survivor.Effects
 {
     public class SurvivorEffects : MonoBehaviour
     {
-        [OnInspectorGUI(nameof(DrawTitle), false)]
+        [OnInspectorGUI("DrawTitle", false)]
         [SerializeField]
         private List<SurvivorEffectDescriptor> effectDescriptors;
 

@@ -1077,7 +1077,10 @@ namespace MelleLio.Game.Survivor.Equipment {
             Food,
             FirstAid,
             Craft,
-            Woods
+            Woods,
+            Liquids,
+            Containers,
+            None = Hidden
         }
 
         public enum CalorieRestoreMode

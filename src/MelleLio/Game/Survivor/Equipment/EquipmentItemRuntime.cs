@@ -248,7 +248,7 @@ namespace MelleLio.Game.Survivor.Equipment
 				hungerRestore = reference.foodDecayedCalorieRestore;
 			}
 
-			return Mathf.Clamp01(reference.caloriesRestoreMode == EquipmentItem.CaloriesRestoreMode.FixedByReference ? hungerRestore : (hungerRestore * actualWeight));
+			return Mathf.Clamp01(reference.caloriesRestoreMode == EquipmentItem.CalorieRestoreMode.Fixed ? hungerRestore : (hungerRestore * actualWeight));
 		}
 
 		public float GetHydrationRestore()

@@ -3,12 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Doozy.Engine;
-using MelleLio.Animation;
 using MelleLio.Engine;
 using MelleLio.Engine.Environment;
 using MelleLio.Engine.Localization;
 using MelleLio.Engine.Saves;
-using MelleLio.Game.Mechanics.Building;
 using MelleLio.Game.Mechanics.Interactables;
 using MelleLio.Game.Survivor.Animation;
 using MelleLio.Game.Survivor.Audio;
@@ -1220,7 +1218,7 @@ namespace MelleLio.Game.Survivor.Equipment
 			}
 		}
 		
-		public void Consume(EquipmentItemRuntime itemInstance, bool useAnimation, bool noHealthActions = false) {
+		public void Consume(EquipmentItemRuntime itemInstance, bool useAnimation = false, bool noHealthActions = false) {
 			if(!CanConsume(itemInstance)) {
 				Debug.LogError("Tried to consume item flagged as non-consumable");
 				return;
@@ -1406,7 +1404,7 @@ namespace MelleLio.Game.Survivor.Equipment
 			}
 		}
 
-		public void DecayAddActive(EquipmentItemRuntime itemInstance, bool inside, float multiplier = 1f) {
+		public void DecayAddActive(EquipmentItemRuntime itemInstance, bool inside = false, float multiplier = 1f) {
 			itemInstance.AddActiveDecay(multiplier);
 			if(itemInstance.ActualDecayBroken) {
 				if (itemInstance.Reference.ItemEquipableClass != EquipmentItem.EquipableType.Clothing && !itemInstance.Reference.FireStartingPossible) {

@@ -1,8 +1,5 @@
-using MelleLio.Game.Character;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.Survivor.Equipment.Items;
 using MelleLio.Game.Survivor.Health;
-using MelleLio.Game.Survivor.Wellbeing;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

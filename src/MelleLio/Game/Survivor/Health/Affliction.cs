@@ -1,10 +1,6 @@
 using System.Collections.Generic;
-using MelleLio.Game.Character;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.Survivor.Equipment.Items;
 using MelleLio.Game.Survivor.Health;
-using MelleLio.Game.Survivor.Stats;
-using MelleLio.Game.Survivor.Wellbeing;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Serialization;
@@ -18,7 +14,7 @@ namespace MelleLio.Game.Survivor.Health
         #region Marshalling
         public enum afflictionType { afflictionPassive, afflictionActive, risk }
         public enum UpdateInterval { minute, hour }
-        public enum RiskEnforceType { hourTreshould, percentTreshold }
+        public enum RiskEnforceType { hourTreshould, percentTreshold, onlyMax = hourTreshould }
         #endregion
 
         #region Values

@@ -58,7 +58,8 @@ namespace MelleLio.Game.Survivor.Health {
 		public enum TreatmentType {
 			simple,
 			timed,
-			toggled
+			toggled,
+			itemSimple = simple
 		}
 
 		public enum TreatmentTimeType {

@@ -30,7 +30,8 @@ namespace MelleLio.Game.Survivor.Health
 		public enum modifierBehaviourType
 		{
 			Active,
-			Passive
+			Passive,
+			ActiveDefault = Active
 		}
 
 		public enum modifierUpdateType

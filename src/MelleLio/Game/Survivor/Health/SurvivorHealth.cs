@@ -740,7 +740,7 @@ namespace MelleLio.Game.Survivor.Health
 
         #region TREATMENT HANDLING
 
-        public void TreatmentLogConsumable(string itemId, int itemCount)
+        public void TreatmentLogConsumable(string itemId, int itemCount = 1)
         {
             EnabledAfflictions().ForEach(delegate(AfflictionRuntime x) { x.TreatmentApplyItem(itemId); });
         }

@@ -1,9 +1,7 @@
 using MelleLio.Engine.Localization;
-using MelleLio.Game.Building;
 using MelleLio.Game.Mechanics;
 using MelleLio.Game.Mechanics.Equipables;
 using MelleLio.Game.Mechanics.Interactables;
-using MelleLio.Game.Option;
 using MelleLio.Game.Survivor.Equipment;
 using Sirenix.OdinInspector;
 using System.Collections;

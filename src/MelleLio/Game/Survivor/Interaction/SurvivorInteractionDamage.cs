@@ -5,7 +5,6 @@ using MelleLio.Game.Survivor.Effects;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Game.Survivor.Health;
 using MelleLio.Game.Survivor.Skills;
-using MelleLio.Game.Survivor.Weapons;
 using Sirenix.OdinInspector;
 using System.Collections.Generic;
 using UnityEngine;

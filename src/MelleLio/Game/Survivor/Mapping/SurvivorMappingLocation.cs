@@ -1,6 +1,5 @@
 using MelleLio.Engine;
 using MelleLio.Engine.Localization;
-using MelleLio.Game.DataPersistenceManagement;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Game.Survivor.UI;
 using Sirenix.OdinInspector;
@@ -24,7 +23,8 @@ namespace MelleLio.Game.Survivor.Mapping
         {
             Hidden,
             Discovered,
-            Revealed
+            Revealed,
+            Undiscovered = Hidden
         }
 
         [Title("Mapping Location")]

@@ -1,17 +1,8 @@
 using MelleLio.Audio;
 using MelleLio.Game.Mechanics;
-using MelleLio.Game.Mechanics.AnimatorReactors;
-using MelleLio.Game.Mechanics.Attachments;
 using MelleLio.Game.Mechanics.Equipables;
 using MelleLio.Game.Mechanics.Surfaces;
-using MelleLio.Game.Mechanics.Tools;
-using MelleLio.Game.Mechanics.Weapons;
-using MelleLio.Game.Survivor.Data;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.Survivor.Input;
-using MelleLio.Game.Survivor.System;
-using MelleLio.Graphics;
-using MelleLio.Library;
 using Sirenix.OdinInspector;
 using System.Collections.Generic;
 using UnityEngine;

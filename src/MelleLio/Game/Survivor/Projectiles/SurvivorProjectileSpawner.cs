@@ -1,11 +1,7 @@
 using MelleLio.Game.Mechanics;
 using MelleLio.Game.Mechanics.Equipables;
 using MelleLio.Game.Mechanics.Surfaces;
-using MelleLio.Game.Mechanics.Tools;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.Survivor.Input;
-using MelleLio.Game.Survivor.System;
-using MelleLio.Library;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;

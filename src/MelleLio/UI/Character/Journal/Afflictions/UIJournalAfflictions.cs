@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using MelleLio.Game;
-using MelleLio.Game.Entity.Status;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Game.Survivor.Health;

@@ -7,12 +7,6 @@ using MelleLio.Game.Survivor;
 using System.Linq;
 using MelleLio.Game.Survivor.Building;
 using MelleLio.Game.Survivor.Crafting;
-using MelleLio._Development;
-using MelleLio.Game.Entity.Status;
-using MelleLio.Game.Entity.Interactables.DataObjects;
-using MelleLio.Game.Entity.Interactables.Behaviours;
-using MelleLio.Game.Entity.Core;
-using MelleLio.Game.Entity.Animation;
 
 namespace MelleLio.UI.Character.Journal.Crafting
 {

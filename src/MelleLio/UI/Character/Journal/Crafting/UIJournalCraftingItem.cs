@@ -9,9 +9,7 @@ using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Building;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Game.Survivor.Crafting;
-using MelleLio.Game.Survivor.Crafting.Effects;
 using Rewired;
-using MelleLio.Game.Input;
 using MelleLio.Game.Survivor.Audio;
 using DG.Tweening;
 

@@ -6,11 +6,8 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using MelleLio.Game;
-using MelleLio.Game.Entity.Status;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.Entity.Interactables;
-using MelleLio.Game.Input;
 using Sirenix.Utilities;
 
 namespace MelleLio.UI.Character.Journal.Flora

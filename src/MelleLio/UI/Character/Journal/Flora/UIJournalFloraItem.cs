@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using MelleLio.Engine.Localization;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.Survivor.Equipment.Effects;
 using MelleLio.Game.Survivor.Health;
 using MelleLio.Game.Difficulty;
 

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using MelleLio.Engine.Localization;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.Survivor.Equipment.Effects;
 using Sirenix.Utilities;
 using System.Collections.Generic;
 using MelleLio;

@@ -1,0 +1,6 @@
+using UnityEngine.Playables;
+
+public interface ICutsceneListener
+{
+    void OnCutsceneOver(PlayableDirector instance);
+}

@@ -1,0 +1,4 @@
+public interface INewgameListener
+{
+    void OnNewgameStarted();
+}

@@ -1,0 +1,5 @@
+public interface ISaveGameDependant
+{
+    void OnSaveLoad();
+    void OnSaveWrite();
+}

@@ -1,0 +1,5 @@
+public interface ISaveable
+{
+    void OnGameLoaded();
+    void OnGameSaving();
+}

@@ -1,0 +1,7 @@
+namespace MelleLio.Engine.Environment
+{
+    public interface IEnvironmentWeatherAuroraListener
+    {
+        void OnAuroraVisible(EnvironmentModuleWeather enviWeatherInstance);
+    }
+}

@@ -1,0 +1,7 @@
+namespace MelleLio.Engine.Environment
+{
+    public interface IEnvironmentWeatherListener
+    {
+        void OnWeatherChanged(EnvironmentModuleWeather enviWeatherInstance, EnvironmentWeatherConditionProfile weatherInstance);
+    }
+}

@@ -1,0 +1,7 @@
+namespace MelleLio.Engine.Localization
+{
+    public interface ILocalizationChangeListener
+    {
+        void OnLocalizationChanged();
+    }
+}

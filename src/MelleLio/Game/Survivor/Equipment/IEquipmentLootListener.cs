@@ -1,0 +1,7 @@
+namespace MelleLio.Game.Survivor.Equipment
+{
+    public interface IEquipmentLootListener
+    {
+        void OnSurvivorEquipmentLootNotify(EquipmentItemRuntime itemInstance);
+    }
+}

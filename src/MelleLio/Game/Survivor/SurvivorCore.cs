@@ -1,0 +1,184 @@
+using MelleLio.Game.Survivor.Animation;
+using MelleLio.Game.Survivor.Audio;
+using MelleLio.Game.Survivor.Building;
+using MelleLio.Game.Survivor.Crafting;
+using MelleLio.Game.Survivor.Equipment;
+using MelleLio.Game.Survivor.Health;
+using MelleLio.Game.Survivor.Mapping;
+using MelleLio.Game.Survivor.Skills;
+using MelleLio.Game.Survivor.Utils;
+using Sirenix.OdinInspector;
+using UnityEngine;
+using Action = MelleLio.Game.Survivor.Health.Action;
+
+namespace MelleLio.Game.Survivor
+{
+    [HideMonoScript]
+    [RequireComponent(typeof(CharacterController))]
+    public class SurvivorCore : MonoBehaviour
+    {
+        #region Inspector
+
+        [Title("Camera Settings", titleAlignment: TitleAlignments.Left)]
+        [SerializeField] private Camera cameraInstance;
+        [SerializeField] private Transform cameraContainerInstance;
+        [SerializeField] private float cameraSensitivity = 1f;
+        [SerializeField] private bool invertCameraX;
+        [SerializeField] private bool invertCameraY;
+        [SerializeField] private CameraBobLerp cameraWalkBob = new CameraBobLerp();
+        [SerializeField] private CameraMouseLook cameraMouseLook = new CameraMouseLook();
+
+        [Title("Movement Settings", titleAlignment: TitleAlignments.Left)]
+        [SerializeField] private bool sprintIsToggle;
+        [SerializeField] private bool crouchIsToggle;
+
+        [Title("Body Settings", titleAlignment: TitleAlignments.Left)]
+        [SerializeField] private Transform rightHand;
+        [SerializeField] private Transform leftHand;
+        [SerializeField] private Action climbingHealthAction;
+
+        #endregion
+
+        #region Properties
+
+        private static SurvivorCore instance;
+        public static SurvivorCore Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = FindObjectOfType<SurvivorCore>();
+                }
+                return instance;
+            }
+        }
+
+        public static SurvivorHealth InstanceHealthModule => Instance.SurvivorHealthInstance;
+        public static SurvivorEquipment InstanceEquipmentModule => Instance.SurvivorEquipmentInstance;
+        public static SurvivorCraft InstanceCraftModule => Instance.Module(ref Instance.survivorCraft);
+        public static SurvivorBuilding InstanceBuildModule => Instance.Module(ref Instance.survivorBuilding);
+        public static SurvivorSkills InstanceSkillModule => Instance.Module(ref Instance.survivorSkills);
+        public static SurvivorMapping InstanceMappingModule => Instance.Module(ref Instance.survivorMapping);
+
+        private SurvivorHealth survivorHealth;
+        private SurvivorEquipment survivorEquipment;
+        private SurvivorAudio survivorAudio;
+        private SurvivorAnimator survivorAnimator;
+        private SurvivorCraft survivorCraft;
+        private SurvivorBuilding survivorBuilding;
+        private SurvivorSkills survivorSkills;
+        private SurvivorMapping survivorMapping;
+        private CharacterController movementCharacterController;
+
+        public SurvivorHealth SurvivorHealthInstance => Module(ref survivorHealth);
+        public SurvivorEquipment SurvivorEquipmentInstance => Module(ref survivorEquipment);
+        public SurvivorAudio SurvivorAudioInstance => Module(ref survivorAudio);
+        public SurvivorAnimator CharacterAnimationModule => Module(ref survivorAnimator);
+        public CharacterController MovementCharacterController => Module(ref movementCharacterController);
+
+        public Camera CameraInstance => cameraInstance;
+        public Transform CameraContainerInstance => cameraContainerInstance;
+        public CameraBobLerp CameraWalkBob => cameraWalkBob;
+        public CameraMouseLook CameraMouseLook => cameraMouseLook;
+        public float CameraSensitivity { get => cameraSensitivity; set => cameraSensitivity = value; }
+        public bool InvertCameraX { get => invertCameraX; set => invertCameraX = value; }
+        public bool InvertCameraY { get => invertCameraY; set => invertCameraY = value; }
+        public bool SprintIsToggle { get => sprintIsToggle; set => sprintIsToggle = value; }
+        public bool CrouchIsToggle { get => crouchIsToggle; set => crouchIsToggle = value; }
+        public Action ClimbingHealthAction => climbingHealthAction;
+
+        // Camera offsets for this frame (degrees; metres): callers add to them every frame,
+        // LateUpdate applies them to the camera and clears them.
+        public Vector2 CameraOffset { get; set; }
+        public float ActualCameraHeightOffset { get; set; }
+
+        public bool Paused { get; private set; }
+        public bool SprintingPaused { get; set; }
+        public bool StateIsCrouch { get; set; }
+
+        public bool DbgDisableFallDamage { get; set; }
+        public bool DbgSuperSpeed { get; set; }
+        public float DbgSuperSpeedValue { get; set; }
+
+        private Vector3 CameraBaseLocalPosition { get; set; }
+
+        #endregion
+
+        #region MonoBehaviour
+
+        private void Start()
+        {
+            if (cameraInstance != null)
+            {
+                CameraBaseLocalPosition = cameraInstance.transform.localPosition;
+            }
+        }
+
+        private void LateUpdate()
+        {
+            if (cameraInstance == null)
+            {
+                return;
+            }
+
+            cameraInstance.transform.localRotation = Quaternion.Euler(-CameraOffset.y, CameraOffset.x, 0f);
+            cameraInstance.transform.localPosition = CameraBaseLocalPosition + Vector3.up * ActualCameraHeightOffset;
+            CameraOffset = Vector2.zero;
+            ActualCameraHeightOffset = 0f;
+        }
+
+        #endregion
+
+        #region Public Methods
+
+        public void Pause(bool useCursor = false)
+        {
+            Paused = true;
+            if (useCursor)
+            {
+                Control.ShowCursor();
+            }
+            else
+            {
+                Control.HideCursor();
+            }
+        }
+
+        public void UnPause()
+        {
+            Paused = false;
+            Control.HideCursor();
+        }
+
+        public void ResetCameraPosition()
+        {
+            CameraOffset = Vector2.zero;
+            ActualCameraHeightOffset = 0f;
+            cameraContainerInstance.localRotation = Quaternion.identity;
+            cameraInstance.transform.localRotation = Quaternion.identity;
+            cameraInstance.transform.localPosition = CameraBaseLocalPosition;
+        }
+
+        public Transform GetRightHand()
+        {
+            return rightHand;
+        }
+
+        public Transform GetLeftHand()
+        {
+            return leftHand;
+        }
+
+        #endregion
+
+        private T Module<T>(ref T module) where T : Component
+        {
+            if (module == null)
+            {
+                module = GetComponent<T>();
+            }
+            return module;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelleLio.UI.Globals.Modal
+{
+    public enum ModalResponse
+    {
+        Ok,
+        Cancel,
+        POSITIVE = Ok
+    }
+}

@@ -1,0 +1,8 @@
+namespace MelleLio.UI.Globals.Modal
+{
+    public enum ModalType
+    {
+        Question,
+        Info
+    }
+}

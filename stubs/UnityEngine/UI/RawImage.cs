@@ -1,0 +1,8 @@
+// Stand-in for Unity's RawImage: stores its texture.
+namespace UnityEngine.UI
+{
+    public class RawImage : Graphic
+    {
+        public Texture texture { get; set; }
+    }
+}
