@@ -16,6 +16,8 @@ namespace Doozy.Engine.UI
         public string ViewName;
         public UIViewBehavior ShowBehavior = new UIViewBehavior();
         public UIViewBehavior HideBehavior = new UIViewBehavior();
+        // Stand-in for the view's "at start" setting in its scene: hidden until shown.
+        public bool StartHidden;
 
         [NonSerialized] private Doozy.Engine.UI.VisibilityState visibility = Doozy.Engine.UI.VisibilityState.NotVisible;
         [NonSerialized] private Tweener transition;
@@ -52,8 +54,12 @@ namespace Doozy.Engine.UI
 
         private void Awake()
         {
-            visibility = Doozy.Engine.UI.VisibilityState.Visible;
-            progress = 1f;
+            visibility = StartHidden ? Doozy.Engine.UI.VisibilityState.NotVisible : Doozy.Engine.UI.VisibilityState.Visible;
+            progress = StartHidden ? 0f : 1f;
+            if (StartHidden)
+            {
+                Canvas.enabled = false;
+            }
         }
 
         private void OnDestroy()

@@ -1,0 +1,7 @@
+// The main-menu scene.
+public static class MainMenu
+{
+    public static void Build()
+    {
+    }
+}
