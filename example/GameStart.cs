@@ -23,8 +23,12 @@ public static class GameStart
             Environment.SetEnvironmentVariable("HOME", dataRoot);
             Application.persistentDataPath = Path.Combine(dataRoot, ProductName);
         }
+        // The user's Documents folder, where the game keeps its settings and key bindings, exists on a player's machine.
+        Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
         ReInput.Configure(Actions(), Bindings());
         GameData.Create();
+        BootData.Create();
+        GameData.AddStrings(BootData.Localization);
         EngineHost.RegisterScene(MainMenuScene, MainMenu.Build);
         EngineHost.RegisterScene(GameplayScene, Gameplay.Build);
         EngineHost.Build(BootScene.Build);

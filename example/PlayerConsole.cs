@@ -118,7 +118,8 @@ public class PlayerConsole
         EngineHost.Step(FrameTime);
     }
 
-    public static GameObject Find(string path)
+    // The active object at that hierarchy path; onScreen: not inside a hidden view or disabled canvas, as the player would see it.
+    public static GameObject Find(string path, bool onScreen = true)
     {
         string[] names = path.Split('/');
         for (int i = 0; i < SceneManager.sceneCount; i++)
@@ -130,7 +131,7 @@ public class PlayerConsole
             }
             foreach (GameObject root in scene.GetRootGameObjects())
             {
-                GameObject found = Find(root.transform, names, 0);
+                GameObject found = Find(root.transform, names, 0, onScreen);
                 if (found != null)
                 {
                     return found;
@@ -140,9 +141,9 @@ public class PlayerConsole
         return null;
     }
 
-    private static GameObject Find(Transform node, string[] names, int index)
+    private static GameObject Find(Transform node, string[] names, int index, bool onScreen)
     {
-        if (!node.gameObject.activeInHierarchy || node.name != names[index])
+        if (!node.gameObject.activeInHierarchy || node.name != names[index] || (onScreen && Hidden(node)))
         {
             return null;
         }
@@ -152,13 +153,21 @@ public class PlayerConsole
         }
         for (int i = 0; i < node.childCount; i++)
         {
-            GameObject found = Find(node.GetChild(i), names, index + 1);
+            GameObject found = Find(node.GetChild(i), names, index + 1, onScreen);
             if (found != null)
             {
                 return found;
             }
         }
         return null;
+    }
+
+    // A hidden view or a disabled canvas keeps its objects active but off the screen.
+    private static bool Hidden(Transform node)
+    {
+        var view = node.GetComponent<UIView>();
+        var canvas = node.GetComponent<Canvas>();
+        return (view != null && view.Visibility == Doozy.Engine.UI.VisibilityState.NotVisible) || (canvas != null && !canvas.enabled);
     }
 
     // What is on screen: each active text and button under enabled canvases and shown views.
@@ -193,17 +202,11 @@ public class PlayerConsole
         {
             return;
         }
-        var view = node.GetComponent<UIView>();
-        if (view != null && (view.Visibility == Doozy.Engine.UI.VisibilityState.NotVisible || !view.Canvas.enabled))
+        if (Hidden(node))
         {
             return;
         }
-        var canvas = node.GetComponent<Canvas>();
-        if (canvas != null && !canvas.enabled)
-        {
-            return;
-        }
-        underCanvas |= canvas != null;
+        underCanvas |= node.GetComponent<Canvas>() != null;
         if (underCanvas)
         {
             var text = node.GetComponent<TMP_Text>();

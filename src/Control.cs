@@ -101,7 +101,7 @@ public class Control : MonoBehaviour
 
     private void Start()
     {
-        SaveDataPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + "\\" + Application.productName;
+        SaveDataPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + Path.DirectorySeparatorChar + Application.productName;
         Directory.CreateDirectory(SaveDataPath);
 
         LoadConfig();
@@ -271,7 +271,7 @@ public class Control : MonoBehaviour
             {
                 string playerId = PInstance.id == 9999999 ? string.Empty : PInstance.id.ToString() + "_";
                 string path = playerId + controllerMapSaveData.controller.id + "_" + controllerMapSaveData.controllerType.ToString().ToLower();
-                File.WriteAllText(SaveDataPath + "\\bindings_" + path + ".json", controllerMapSaveData.map.ToJsonString());
+                File.WriteAllText(SaveDataPath + Path.DirectorySeparatorChar + "bindings_" + path + ".json", controllerMapSaveData.map.ToJsonString());
             }
             catch (System.Exception exception)
             {
@@ -292,7 +292,7 @@ public class Control : MonoBehaviour
             {
                 string playerId = PInstance.id == 9999999 ? string.Empty : PInstance.id.ToString() + "_";
                 string path = playerId + controllerMapSaveData.controller.id + "_" + controllerMapSaveData.controllerType.ToString().ToLower();
-                string file = SaveDataPath + "\\bindings_" + path + ".json";
+                string file = SaveDataPath + Path.DirectorySeparatorChar + "bindings_" + path + ".json";
                 if (!File.Exists(file))
                 {
                     continue;

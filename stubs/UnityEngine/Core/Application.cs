@@ -20,7 +20,7 @@ namespace UnityEngine
 
         public static string persistentDataPath
         {
-            get { return dataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), productName); }
+            get { return dataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), productName); }
             set { dataPath = value; }
         }
 

@@ -116,6 +116,14 @@ namespace UnityEngine
 
         public static void Reset(string bootSceneName = "Boot")
         {
+            // The run before ends as Unity ends one: every object is disabled and destroyed (OnDisable, OnDestroy).
+            for (int i = gameObjects.Count - 1; i >= 0; i--)
+            {
+                if (!gameObjects[i].isDestroyed && gameObjects[i].transform.m_Parent is null)
+                {
+                    DestroyNow(gameObjects[i]);
+                }
+            }
             foreach (GameObject go in gameObjects)
             {
                 go.isDestroyed = true;

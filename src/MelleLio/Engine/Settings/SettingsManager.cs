@@ -84,7 +84,7 @@ namespace MelleLio.Engine.Settings
         {
             InitHandleDictionary();
 
-            SaveDataPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + @"\" + Application.productName;
+            SaveDataPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + Path.DirectorySeparatorChar + Application.productName;
             Directory.CreateDirectory(SaveDataPath);
 
             LoadFromFile();
@@ -137,9 +137,9 @@ namespace MelleLio.Engine.Settings
 
         public void LoadFromFile()
         {
-            if (!File.Exists(SaveDataPath + @"\settings_" + SettingsManagerId.ToLower() + ".json")) return;
+            if (!File.Exists(SaveDataPath + Path.DirectorySeparatorChar + "settings_" + SettingsManagerId.ToLower() + ".json")) return;
 
-            var settings = JsonConvert.DeserializeObject<Dictionary<string, float>>(File.ReadAllText(SaveDataPath + @"\settings_" + SettingsManagerId.ToLower() + ".json"));
+            var settings = JsonConvert.DeserializeObject<Dictionary<string, float>>(File.ReadAllText(SaveDataPath + Path.DirectorySeparatorChar + "settings_" + SettingsManagerId.ToLower() + ".json"));
 
             foreach (var setting in settings)
             {
@@ -151,7 +151,7 @@ namespace MelleLio.Engine.Settings
         {
             var saveData = JsonConvert.SerializeObject(CurrentSettings, Formatting.Indented);
 
-            File.WriteAllText(SaveDataPath + @"\settings_" + SettingsManagerId.ToLower() + ".json", saveData);
+            File.WriteAllText(SaveDataPath + Path.DirectorySeparatorChar + "settings_" + SettingsManagerId.ToLower() + ".json", saveData);
         }
 
         public void ResetDefaults()
