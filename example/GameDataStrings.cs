@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MelleLio.Engine.Localization;
 
 // The strings the gameplay scene shows, added to the localization schema as a "gameplay" table of each locale.
@@ -43,21 +44,36 @@ public static partial class GameData
         { "item_matches", "Matches", "Streichhölzer" },
     };
 
+    // The string tables of the gameplay parts (id, English, German): each part adds its own in its Create<Area>Part.
+    private static readonly List<(string name, string[,] strings)> stringTables = new List<(string, string[,])>();
+
+    public static void AddStringTable(string name, string[,] strings) => stringTables.Add((name, strings));
+
     public static void AddStrings(LocalizationSchema schema)
     {
-        var definition = new LocalizationTableDefinition("gameplay");
-        for (int i = 0; i < Strings.GetLength(0); i++)
+        AddTable(schema, "gameplay", Strings);
+        foreach (var (name, strings) in stringTables)
         {
-            definition.StringIdentifiers.Add(Strings[i, 0]);
+            AddTable(schema, name, strings);
+        }
+        stringTables.Clear();
+    }
+
+    private static void AddTable(LocalizationSchema schema, string name, string[,] strings)
+    {
+        var definition = new LocalizationTableDefinition(name);
+        for (int i = 0; i < strings.GetLength(0); i++)
+        {
+            definition.StringIdentifiers.Add(strings[i, 0]);
         }
         schema.LocalizationStringsIdentifiers.Add(definition);
         foreach (LocalizationLocale locale in schema.LocalizationLocales)
         {
             int column = locale.LocaleIdentifier.StartsWith("de") ? 2 : 1;
-            var table = new LocalizationTable("gameplay");
-            for (int i = 0; i < Strings.GetLength(0); i++)
+            var table = new LocalizationTable(name);
+            for (int i = 0; i < strings.GetLength(0); i++)
             {
-                table.StringIdentifiers.Add(new LocalizationTableValue(Strings[i, 0], Strings[i, column]));
+                table.StringIdentifiers.Add(new LocalizationTableValue(strings[i, 0], strings[i, column]));
             }
             locale.LocaleTables.Add(table);
         }
