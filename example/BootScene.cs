@@ -29,6 +29,9 @@ public static partial class BootScene
         GameObject graphics = Kit.Obj("Graphics", settings);
         Kit.Add<SettingsManager>(graphics, "settingsList", BootData.GraphicsSettings, "settingsManagerId", "graphics", "handleResolution", true);
         Kit.Add<FramelimitHandler>(graphics, "settingManagerId", "graphics", "settingId", "graphics_vsync");
+        Kit.Add<TextureHandler>(graphics, "settingManagerId", "graphics", "settingId", "graphics_textures");
+        Kit.Add<EnvironmentHandler>(graphics, "settingManagerId", "graphics", "settingId", "graphics_environment");
+        Kit.Add<TessellationHandler>(graphics, "settingManagerId", "graphics", "settingId", "graphics_tessellation", "globalTessellationFactorId", "_TessellationFactor");
 
         GameObject localization = Kit.Obj("Localization");
         Kit.Add<LocalizationManager>(localization, "localizationSchema", BootData.Localization, "defaultLocale", BootData.English);

@@ -10,7 +10,7 @@ public static class GameStart
 {
     public const string ProductName = "Survival";
     public const string MainMenuScene = "MainMenu";
-    public const string GameplayScene = "GameplayIsland";
+    public const string GameplayScene = "_Base_Island_Overhauled";
 
     // dataRoot: where the game's files go (the user's home and the player's data folder); null keeps this machine's.
     public static void Boot(string dataRoot = null)
@@ -25,6 +25,8 @@ public static class GameStart
         }
         // The user's Documents folder, where the game keeps its settings and key bindings, exists on a player's machine.
         Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
+        // Unity seeds its random generator at start; a fixed seed makes each run of the start repeatable.
+        UnityEngine.Random.InitState(1);
         ReInput.Configure(Actions(), Bindings());
         GameData.Create();
         BootData.Create();

@@ -77,8 +77,15 @@ public class PlayerConsole
         EngineHost.Step(FrameTime);
     }
 
+    // An action name (they have underscores), or a key by its name (W, UpArrow, Escape): the raw key a rebinding listens for.
     public void Press(string action, float seconds)
     {
+        if (!action.Contains("_") && System.Enum.TryParse(action, true, out KeyCode key))
+        {
+            StandInDevice.PressKey(key);
+            EngineHost.Step(FrameTime);
+            return;
+        }
         if (seconds <= 0f)
         {
             StandInDevice.Tap(action);

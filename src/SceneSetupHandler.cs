@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 
 public class SceneSetupHandler : MonoBehaviour
 {
-    private void OnEnabled()
+    private void OnEnable()
     {
         // Allow the scene to be the active one.
         SceneManager.SetActiveScene(gameObject.scene);

@@ -11,8 +11,8 @@ public class SimpleClock : MonoBehaviour, IEnvironmentTimeListener
 
     void IEnvironmentTimeListener.OnEnvironmentMinutePassed(EnvironmentCore enviCoreInstance)
     {
-        float ticksHour = (enviCoreInstance.CurrentHour + enviCoreInstance.CurrentMinute) / 1440f;
-        float ticksMinute = enviCoreInstance.CurrentMinute / 60f;
+        float ticksHour = (enviCoreInstance.CurrentHour * 60 + enviCoreInstance.CurrentMinute) / 1440f * 720f;
+        float ticksMinute = enviCoreInstance.CurrentMinute / 60f * 360f;
         hour.localRotation = Quaternion.Euler(0, 0, hourBaseOffset + ticksHour);
         minute.localRotation = Quaternion.Euler(0, 0, minuteBaseOffset + ticksMinute);
     }

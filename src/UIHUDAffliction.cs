@@ -44,7 +44,7 @@ public class UIHUDAffliction : MonoBehaviour
             child_go.SetActive(false);
 
             
-            var valueView = child.treatmentBar.ValueTarget.GetComponentInChildren<UIView>();
+            var valueView = child.treatmentBar.ValueTarget.GetComponentInChildren<UIView>(true);
             valueView.ViewName = "blinker_" + this.GetInstanceID();
             AfflictionPool.Add(child);
         }

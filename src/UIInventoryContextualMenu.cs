@@ -128,13 +128,13 @@ public class UIInventoryContextualMenu : MonoBehaviour
 			foodStatNoEffect.SetActive(!isSpice && !isMedicine && checkState && (!foodStatHunger.activeSelf && !foodStatThirst.activeSelf && !foodStatEnergy.activeSelf && !foodStatWellbeing.activeSelf &&
 				!foodStatPoisonous.activeSelf));
 
-			foodStatHunger.GetComponentInChildren<TextMeshProUGUI>().text = foodHunger.ToString() + " " + SurvivorEquipment.Instance.SurvivorHealthInstance.StatGetName("hunger");
-			foodStatThirst.GetComponentInChildren<TextMeshProUGUI>().text = foodThirst.ToString() + " " + SurvivorEquipment.Instance.SurvivorHealthInstance.StatGetName("thirst");
-			foodStatEnergy.GetComponentInChildren<TextMeshProUGUI>().text = foodEnergy.ToString() + " " + SurvivorEquipment.Instance.SurvivorHealthInstance.StatGetName("energy");
+			foodStatHunger.GetComponentInChildren<TextMeshProUGUI>(true).text = foodHunger.ToString() + " " + SurvivorEquipment.Instance.SurvivorHealthInstance.StatGetName("hunger");
+			foodStatThirst.GetComponentInChildren<TextMeshProUGUI>(true).text = foodThirst.ToString() + " " + SurvivorEquipment.Instance.SurvivorHealthInstance.StatGetName("thirst");
+			foodStatEnergy.GetComponentInChildren<TextMeshProUGUI>(true).text = foodEnergy.ToString() + " " + SurvivorEquipment.Instance.SurvivorHealthInstance.StatGetName("energy");
 
 			string wellbeingModString = SurvivorEquipment.Instance.SurvivorHealthInstance.StringFormatWellbeingModifiedLocaleId;
 			wellbeingModString = LocalizationManager.GetString(wellbeingModString);
-			foodStatWellbeing.GetComponentInChildren<TextMeshProUGUI>().text = foodWellness + " " + wellbeingModString.Split(' ')[0];
+			foodStatWellbeing.GetComponentInChildren<TextMeshProUGUI>(true).text = foodWellness + " " + wellbeingModString.Split(' ')[0];
 		}
 
 		compactContainer.SetActive(!expand);

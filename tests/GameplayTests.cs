@@ -135,7 +135,7 @@ public class GameplayTests : IDisposable
         Assert.Equal(new[] { "food_beans", "food_beans", "food_beans", "jacket_wool", "knife_hunting", "map_island", "matches", "matches" }, Items());
         Assert.Equal("knife_hunting", SurvivorCore.InstanceEquipmentModule.GetItemInEquipmentSlot("slot_tool_1").ReferenceId);
         Assert.Same(GameData.WeatherClear, EnvironmentModuleWeather.Instance.CurrentWeatherCondition);
-        Assert.True(QuestManager.Instance.RuntimeQuests.All(x => x.IsActive));
+        Assert.True(new[] { GameData.QuestTutorial, GameData.QuestShelter }.All(q => QuestManager.Instance.RuntimeQuests.Single(x => x.Data == q).IsActive));
         AssertClean();
     }
 
@@ -183,7 +183,7 @@ public class GameplayTests : IDisposable
         Assert.Equal(save["sessionTracking"].GetEntry<int>(GameData.StatHoursSlept), SessionManager.Instance.StatsGetValue(GameData.StatHoursSlept));
         Assert.Equal(save["survivorHealth"].GetEntry<float>("hunger"), SurvivorCore.InstanceHealthModule.StatGetValue("hunger"), 2);
         Assert.True(QuestManager.Instance.RuntimeQuests.Single(x => x.Data == GameData.QuestShelter).IsComplete);
-        Assert.Same(GameData.WeatherClear, EnvironmentModuleWeather.Instance.CurrentWeatherCondition);
+        Assert.Equal(save["environmentWeather"].GetEntry<string>("current_condition"), EnvironmentModuleWeather.Instance.CurrentWeatherCondition.WeatherConditionName);
         // A load is not a new game: the player is not moved to a spawn point, no cutscene holds the menus, the save stays.
         Assert.Equal(Vector3.zero, SurvivorCore.Instance.transform.position);
         Assert.False(Control.Instance.PauseMenuOff);

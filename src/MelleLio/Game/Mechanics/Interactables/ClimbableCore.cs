@@ -300,6 +300,7 @@ namespace MelleLio.Game.Mechanics.Interactables
 			while(enabled)
 			{
 				yield return new WaitForSeconds(statUpdateInterval);
+				if (!enabled) yield break;
 
 				if(ClimbProgress > statUpdateMinimumProgress)
 				{

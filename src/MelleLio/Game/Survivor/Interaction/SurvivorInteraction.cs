@@ -254,7 +254,7 @@ namespace MelleLio.Game.Survivor.Interaction
 					displayName = LocalizationManager.GetString(component.InteractableTarget.HoverTitleLocaleId);
 				}
 				bool canExpand = InteractionUI.CanExpand(equipmentItem);
-				UIFirstPersonInteraction.ExpandedMode expandedMode = canExpand ? UIFirstPersonInteraction.ExpandedMode.True : UIFirstPersonInteraction.ExpandedMode.False;
+				UIFirstPersonInteraction.ExpandedMode expandedMode = canExpand ? UIFirstPersonInteraction.ExpandedMode.False : UIFirstPersonInteraction.ExpandedMode.Disabled;
 				if (canExpand && Control.ListenActionStart("ui_more") && !Expanded)
 				{
 					Expanded = true;
@@ -267,7 +267,7 @@ namespace MelleLio.Game.Survivor.Interaction
 			{
 				EquipmentItem reference = throwableResult.ItemInstance.Reference;
 				bool canExpand = InteractionUI.CanExpand(reference);
-				UIFirstPersonInteraction.ExpandedMode expandedMode = canExpand ? UIFirstPersonInteraction.ExpandedMode.True : UIFirstPersonInteraction.ExpandedMode.False;
+				UIFirstPersonInteraction.ExpandedMode expandedMode = canExpand ? UIFirstPersonInteraction.ExpandedMode.False : UIFirstPersonInteraction.ExpandedMode.Disabled;
 				if (canExpand && Control.ListenActionStart("ui_more") && !Expanded)
 				{
 					Expanded = true;
@@ -280,7 +280,7 @@ namespace MelleLio.Game.Survivor.Interaction
 			{
 				EquipmentItemRuntime currentItem = clothing.CurrentItem;
 				bool canExpand = InteractionUI.CanExpand(currentItem.Reference);
-				UIFirstPersonInteraction.ExpandedMode expandedMode = canExpand ? UIFirstPersonInteraction.ExpandedMode.True : UIFirstPersonInteraction.ExpandedMode.False;
+				UIFirstPersonInteraction.ExpandedMode expandedMode = canExpand ? UIFirstPersonInteraction.ExpandedMode.False : UIFirstPersonInteraction.ExpandedMode.Disabled;
 				if (canExpand && Control.ListenActionStart("ui_more") && !Expanded)
 				{
 					Expanded = true;

@@ -78,7 +78,7 @@ namespace MelleLio.Game.Survivor.Skills
 			if (reader == null){return;}
 			for(int i = 0; i < ActualSkillCollection.Count; i++ ){
 				SkillRuntime x = ActualSkillCollection[i];
-				x.AddLevel(reader.GetEntry<int>(x.SkillData.SkillId));
+				x.AddLevel(Mathf.Max(0, reader.GetEntry<int>(x.SkillData.SkillId) - x.ActualSkillLevel));
 			}
 		}
 

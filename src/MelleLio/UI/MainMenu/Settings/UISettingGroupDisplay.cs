@@ -62,7 +62,7 @@ namespace MelleLio.UI.MainMenu.Settings
                 CurrentResolutionValue = AvailableResolutions.Count - 1;
             }
             LabelValueResolution.text = GetFormattedResolutionString(AvailableResolutions[CurrentResolutionValue]);
-            LabelValueFullscreen.text = fullscreenModes[CurrentFullscreenValue].nameLocaleId;
+            LabelValueFullscreen.text = MelleLio.Engine.Localization.LocalizationManager.GetString(fullscreenModes[CurrentFullscreenValue].nameLocaleId);
         }
 
         public override void OnApply()
@@ -95,7 +95,7 @@ namespace MelleLio.UI.MainMenu.Settings
             int currentFullscreenValue = CurrentFullscreenValue;
             int num = ((currentFullscreenValue < fullscreenModes.Count - 1) ? (currentFullscreenValue + 1) : currentFullscreenValue);
             CurrentFullscreenValue = num;
-            LabelValueFullscreen.text = fullscreenModes[CurrentFullscreenValue].nameLocaleId;
+            LabelValueFullscreen.text = MelleLio.Engine.Localization.LocalizationManager.GetString(fullscreenModes[CurrentFullscreenValue].nameLocaleId);
             ParentSettingContainer.OnValueChanged();
         }
 
@@ -104,7 +104,7 @@ namespace MelleLio.UI.MainMenu.Settings
             int currentFullscreenValue = CurrentFullscreenValue;
             int num = ((currentFullscreenValue > 0) ? (currentFullscreenValue - 1) : currentFullscreenValue);
             CurrentFullscreenValue = num;
-            LabelValueFullscreen.text = fullscreenModes[CurrentFullscreenValue].nameLocaleId;
+            LabelValueFullscreen.text = MelleLio.Engine.Localization.LocalizationManager.GetString(fullscreenModes[CurrentFullscreenValue].nameLocaleId);
             ParentSettingContainer.OnValueChanged();
         }
 

@@ -85,7 +85,7 @@ namespace MelleLio.UI.Character.Journal.Crafting
             TransformUtil.DestroyAllChildren(requirementContainer.transform);
             buttonCraft.interactable = outCanCraft;
             string labelCraftingStr = LocalizationManager.GetString(outCanCraft ? labelCraftLocaleId : labelMissingLocaleId);
-            buttonCraft.GetComponentInChildren<TextMeshProUGUI>().text = labelCraftingStr;
+            buttonCraft.GetComponentInChildren<TextMeshProUGUI>(true).text = labelCraftingStr;
             buttonCraft.navigation = new Navigation() { mode = Navigation.Mode.None };
             buttonCraft.onClick.RemoveAllListeners();
             buttonCraft.onClick.AddListener(OnCraftClick);

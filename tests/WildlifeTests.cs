@@ -1,0 +1,321 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MelleLio.Audio;
+using MelleLio.Engine;
+using MelleLio.Engine.Environment;
+using MelleLio.Game.Mechanics.Hazards;
+using MelleLio.Game.Mechanics.Interactables;
+using MelleLio.Game.Survivor;
+using MelleLio.Game.Survivor.Equipment;
+using MelleLio.UI.Character;
+using UnityEngine;
+using Xunit;
+
+// The wildlife's jobs, driven as the player would: animals, carcasses, loot, hazards, the debug tools.
+[Collection("Engine")]
+public class WildlifeTests : IDisposable
+{
+    private readonly string dataRoot = Path.Combine(Path.GetTempPath(), "wildlife-tests-" + Guid.NewGuid().ToString("N"));
+    private readonly PlayerConsole console = new PlayerConsole(new StringWriter());
+    private readonly StringWriter log = new StringWriter();
+    private readonly TextWriter stdout = Console.Out;
+
+    public WildlifeTests()
+    {
+        Console.SetOut(log);
+        GameStart.Boot(dataRoot);
+    }
+
+    public void Dispose()
+    {
+        Console.SetOut(stdout);
+        Directory.Delete(dataRoot, true);
+    }
+
+    private void Do(params string[] lines)
+    {
+        foreach (string line in lines)
+        {
+            console.Execute(line);
+        }
+    }
+
+    // A new game on hard (0 easy, 1 hard) without the tutorial; the intro cutscene runs out.
+    private void NewGame(int difficulty = 1)
+    {
+        Do("click Canvas/MainMenu/Buttons/New");
+        for (int i = 0; i < difficulty; i++)
+        {
+            Do("click Canvas/NewGame/Difficulty/Next");
+        }
+        Do("click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start", "wait 3");
+    }
+
+    private static List<AIAgent> Agents(string volume)
+    {
+        return AIManager.ManagerInstance.RegisteredVolumes.Single(x => x.name == volume).VolumeAiAgents[0].RuntimeInstanceAgent;
+    }
+
+    private void AssertClean()
+    {
+        Assert.Empty(EngineHost.Exceptions);
+        Assert.DoesNotContain("Exception:", log.ToString());
+    }
+
+    [Fact]
+    public void AnimalsSpawnNearThePlayerWanderHerdAttackDieIntoACarcassAndDespawnWhenThePlayerLeaves()
+    {
+        NewGame();
+        Assert.All(Agents("Den").Concat(Agents("Meadow")), x => Assert.False(x.IsSpawned));
+
+        Do("look Wildlife/Den", "wait 20");
+        AIAgent wolf = Agents("Den")[0];
+        Assert.True(wolf.IsSpawned);
+        Assert.Same(SurvivorCore.Instance.transform, wolf.EmeraldInstance.CurrentTarget);
+        Assert.True(SurvivorCore.InstanceHealthModule.StatGetValue("health") < 1f);
+
+        Do("look Wildlife/Meadow", "wait 10");
+        List<AIAgent> deer = Agents("Meadow");
+        Assert.All(deer, x => Assert.True(x.IsSpawned));
+        Assert.Contains(deer, x => x.IsHerdAlpha || x.IsHerdFollower);
+        Vector3 grazing = deer[0].transform.position;
+        Do("wait 5");
+        Assert.NotEqual(grazing, deer[0].transform.position);
+
+        // A knife's hit, as the melee swing's hit check deals it: the deer dies, and after its dying time it lies as a carcass.
+        deer[0].GetComponent<AIAgentHitbox>().DealDamage(1f, 0f, SurvivorCore.Instance.transform, deer[0].transform.position, GameData.Knife);
+        Assert.True(deer[0].EmeraldInstance.IsDead);
+        Assert.Equal(1, SessionManager.Instance.StatsGetValue(GameData.StatAnimalsKilled));
+        Do("wait 4");
+        Assert.False(deer[0].gameObject.activeSelf);
+        HarvestableCarcass carcass = UnityEngine.Object.FindObjectOfType<HarvestableCarcass>();
+        Assert.Equal("Deer(Clone) carcass", carcass.transform.parent.name);
+        Assert.Same(AIManager.ManagerInstance.RegisteredVolumes.Single(x => x.name == "Meadow"), carcass.ParentVolume);
+
+        Do("look Island/SpawnPoints/Beach", "wait 3");
+        Assert.All(Agents("Den").Concat(deer), x => Assert.False(x.IsSpawned));
+        Assert.All(Agents("Den").Concat(deer), x => Assert.False(x.gameObject.activeSelf));
+        AssertClean();
+    }
+
+    private static Dictionary<string, string> HutLoot()
+    {
+        return UnityEngine.Object.FindObjectsOfType<Pickable>().Where(x => x.transform.parent != null && x.transform.parent.name == "HunterHut")
+            .ToDictionary(x => x.name, x => x.ItemRuntimeOverride?.ReferenceId);
+    }
+
+    [Fact]
+    public void LootIsPutOutOnANewGameTakenAndNotPutOutAgainAfterALoad()
+    {
+        NewGame(0);
+        Dictionary<string, string> loot = HutLoot();
+        Assert.Contains(loot["Shelf"], new[] { "arrow_wood", "meat_deer" });
+        var volume = new[] { loot["Pickable 0"], loot["Pickable 1"], loot["Pickable 2"] };
+        Assert.Equal(1, volume.Count(x => x == "hide_deer"));
+        Assert.Equal(2, volume.Count(x => x == "meat_deer"));
+        // The shelf has no slot to show its item in: the game says so, and the item is there all the same.
+        Assert.Contains("Trying to instantiate object on storage with invalid spawn point", log.ToString());
+
+        string hideSpot = loot.First(x => x.Value == "hide_deer").Key;
+        Do("look HunterHut/" + hideSpot, "press interaction_use", "wait 1");
+        Assert.Contains(SurvivorCore.InstanceEquipmentModule.ItemContainer, x => x.ReferenceId == "hide_deer");
+        loot.Remove(hideSpot);
+        Do("look HunterHut/Shelf", "press interaction_use", "wait 1");
+        Assert.Contains(SurvivorCore.InstanceEquipmentModule.ItemContainer, x => x.ReferenceId == loot["Shelf"]);
+        loot.Remove("Shelf");
+
+        Do("look Island/Shelter/Bedroll", "press interaction_use", "wait 6");
+        Do("press ui_escape", "wait 1", "click Pause/Buttons/QuitToMenu", "click Globals/Modal/Buttons/Ok", "wait 1");
+        Do("click Canvas/MainMenu/Buttons/Load", "wait 1", "click Canvas/LoadGame/List/Save(Clone)", "click Canvas/LoadGame/Load", "wait 1");
+
+        Dictionary<string, string> loaded = HutLoot();
+        Assert.Null(loaded[hideSpot]);
+        Assert.Null(loaded["Shelf"]);
+        loaded.Remove(hideSpot);
+        loaded.Remove("Shelf");
+        Assert.Equal(loot, loaded);
+        AssertClean();
+    }
+
+    [Fact]
+    public void ACarcassIsButcheredWithAKnifeInHandForMeatAndAHideNotWithBareHands()
+    {
+        NewGame(1);
+        Do("look Wildlife/Meadow", "wait 5");
+        AIAgent deer = Agents("Meadow").First(x => x.IsSpawned);
+        deer.GetComponent<AIAgentHitbox>().DealDamage(1f, 0f, SurvivorCore.Instance.transform, deer.transform.position, GameData.Knife);
+        Do("wait 4");
+        string carcass = "Deer(Clone) carcass/Carcass(Clone)";
+
+        // Hard's kit has no knife: bare hands are refused.
+        Assert.Null(SurvivorCore.InstanceEquipmentModule.EquipmentHandheldInstance.ItemInstance);
+        Do("look " + carcass, "press interaction_use", "wait 8");
+        Assert.DoesNotContain(SurvivorCore.InstanceEquipmentModule.ItemContainer, x => x.ReferenceId == "meat_deer");
+
+        Do("click DebugTools/Panel/AddKnife", "wait 1");
+        Assert.Equal("knife_hunting", SurvivorCore.InstanceEquipmentModule.EquipmentHandheldInstance.ItemInstance.ReferenceId);
+        Do("look " + carcass, "press interaction_use", "wait 8");
+        Assert.InRange(SurvivorCore.InstanceEquipmentModule.ItemContainer.Count(x => x.ReferenceId == "meat_deer"), 2, 3);
+        Assert.Contains(SurvivorCore.InstanceEquipmentModule.ItemContainer, x => x.ReferenceId == "hide_deer");
+        Assert.Null(PlayerConsole.Find("Deer(Clone) carcass"));
+        AssertClean();
+    }
+
+    [Fact]
+    public void TheDebugToolsActOnTheRunningGame()
+    {
+        NewGame(1);
+        Assert.NotNull(PlayerConsole.Find("Wildlife/HelicopterWreck"));
+        int minutes = EnvironmentCore.Instance.GameplayMinutes;
+        Do("click DebugTools/Panel/PassTime");
+        Assert.InRange(EnvironmentCore.Instance.GameplayMinutes - minutes, 180, 181);
+        Assert.True(PlayerConsole.Find("DebugTools").GetComponent<AudioSource>().isPlaying);
+
+        Do("click DebugTools/Panel/AddMeat", "click DebugTools/Panel/Maps");
+        Assert.Equal(2, SurvivorCore.InstanceEquipmentModule.ItemContainer.Count(x => x.ReferenceId == "meat_deer"));
+        Assert.Equal(2, SurvivorCore.InstanceEquipmentModule.ItemContainer.Count(x => x.ReferenceId == "map_island"));
+        Assert.Equal(1f, SurvivorCore.InstanceEquipmentModule.ItemsGetScent());
+
+        Do("click DebugTools/Panel/SkillHarvesting");
+        Assert.Equal(2, SurvivorCore.InstanceSkillModule.GetLevel(GameData.SkillHarvesting));
+
+        Do("click DebugTools/Panel/HalfHealth");
+        Assert.Equal(0.5f, SurvivorCore.InstanceHealthModule.StatGetValue("health"), 3);
+
+        Do("click DebugTools/Panel/GodOn");
+        Assert.True(SurvivorCore.InstanceHealthModule.IsPaused);
+        Do("click DebugTools/Panel/GodOff");
+        Assert.False(SurvivorCore.InstanceHealthModule.IsPaused);
+
+        Do("click DebugTools/Panel/TimeOff");
+        minutes = EnvironmentCore.Instance.GameplayMinutes;
+        Do("wait 10");
+        Assert.Equal(minutes, EnvironmentCore.Instance.GameplayMinutes);
+        Do("click DebugTools/Panel/TimeOn", "wait 10");
+        Assert.True(EnvironmentCore.Instance.GameplayMinutes > minutes);
+        AssertClean();
+    }
+
+    [Fact]
+    public void EachHazardsChanceFollowsTheClockTheWeatherAndTheSurvivor()
+    {
+        NewGame(1);
+        HazardsSystem hazards = HazardsSystem.Instance;
+        Assert.Same(GameData.WeatherSnow, EnvironmentModuleWeather.Instance.CurrentWeatherCondition);
+        Do("wait 5");
+        Assert.Equal(0.05f, hazards.HazardSlipping.ActualChance);
+        Assert.Equal(0.05f, hazards.HazardAvalanche.ActualChance);
+
+        // A long walk (the den is 50 m off), then half an hour of snow, fed above half all along.
+        Do("look Wildlife/Den", "wait 35");
+        Assert.Same(GameData.WeatherSnow, EnvironmentModuleWeather.Instance.CurrentWeatherCondition);
+        Assert.Equal(0.4f, hazards.HazardSlipping.ActualChance);
+        Assert.Equal(0.4f, hazards.HazardAvalanche.ActualChance);
+        Assert.Equal(0.05f, hazards.HazardBrokenWindow.ActualChance);
+        Assert.Equal(0.4f, hazards.HazardMeatStealing.ActualChance);
+        Assert.Equal(0.05f, hazards.HazardBlizzard.ActualChance);
+        Assert.Equal(0.05f, hazards.HazardUnluckyHunter.ActualChance);
+        AssertClean();
+    }
+
+    [Fact]
+    public void ABaitedSnareCatchesAnAnimalOnlyWhileTheSurvivorIsAway()
+    {
+        NewGame(1);
+        Do("click DebugTools/Panel/AddMeat", "look Wildlife/Snare", "press interaction_use", "wait 1");
+        Trap snare = PlayerConsole.Find("Wildlife/Snare").GetComponent<Trap>();
+        UIInventory.InventoryOutputDescriptor lure = UIInventory.instance.LastOutputDescriptors.Single(x => x.identifier == "base");
+        EquipmentItemRuntime meat = SurvivorCore.InstanceEquipmentModule.ItemContainer.First(x => x.ReferenceId == "meat_deer");
+        // What the backpack screen does when the meat is dragged onto the snare's lure slot.
+        Assert.True(lure.handler.AllowSlotInput("base", meat));
+        lure.handler.OnSlotInput("base", meat);
+        Do("press ui_escape", "wait 1");
+        Assert.Equal(Trap.TrapState.Armed, snare.CurrentTrapState);
+        Assert.Equal(1, SurvivorCore.InstanceEquipmentModule.ItemContainer.Count(x => x.ReferenceId == "meat_deer"));
+
+        Do("click DebugTools/Panel/PassTime");
+        Assert.Equal(Trap.TrapState.Armed, snare.CurrentTrapState);
+
+        Do("look Island/SpawnPoints/Beach", "click DebugTools/Panel/PassTime");
+        Assert.Equal(Trap.TrapState.Triggered, snare.CurrentTrapState);
+        Assert.Equal(0.8f, snare.TrapCondition, 3);
+        Assert.NotNull(snare.TrapCarcassSpawnPoint.GetComponentInChildren<HarvestableCarcass>());
+        Assert.True(PlayerConsole.Find("Wildlife/Snare/Open").activeSelf);
+        AssertClean();
+    }
+
+    private static float Mixer(string property)
+    {
+        ((UnityEngine.Audio.AudioMixer)Kit.Get(AudioManager.Instance, "masterAudioMixer")).GetFloat(property, out float value);
+        return value;
+    }
+
+    [Fact]
+    public void TheSoundtrackFollowsPriorityAmbienceFollowsDistanceAndInteriorsMuffleThroughTheMixer()
+    {
+        NewGame(1);
+        AudioSource music = PlayerConsole.Find("Survivor/Soundtrack").GetComponent<AudioSource>();
+        AudioSource brook = PlayerConsole.Find("Sound/Brook").GetComponent<AudioSource>();
+        Assert.Equal("music_island", music.clip.name);
+        Assert.InRange(music.volume, 0.34f, 0.36f);
+        Assert.False(brook.isPlaying);
+
+        Do("click DebugTools/Panel/GodOn", "look Wildlife/Den", "wait 3");
+        Assert.Equal("music_danger", music.clip.name);
+        Assert.True(music.isPlaying);
+
+        Do("look Wildlife/Meadow", "wait 3");
+        Assert.Equal("music_island", music.clip.name);
+        Assert.True(brook.isPlaying);
+
+        Do("look HunterHut/Shelf", "wait 3");
+        Assert.Equal(-15f, Mixer("environment_interior_db"), 1);
+        Assert.InRange(Mixer("environment_interior_cutoff"), 6900f, 7100f);
+        Do("wait 2");
+        Assert.False(brook.isPlaying);
+
+        Do("look Island/Shelter/Bedroll", "wait 3");
+        Assert.Equal(0f, Mixer("environment_interior_db"), 1);
+        AssertClean();
+    }
+
+    [Fact]
+    public void ACarcassFreezesAfterTwoHoursAndIsNotRavagedWhileTheSurvivorStaysBy()
+    {
+        NewGame(1);
+        Do("look Wildlife/Meadow", "wait 5");
+        AIAgent deer = Agents("Meadow").First(x => x.IsSpawned);
+        deer.GetComponent<AIAgentHitbox>().DealDamage(1f, 0f, SurvivorCore.Instance.transform, deer.transform.position, GameData.Knife);
+        Do("wait 4", "look Deer(Clone) carcass/Carcass(Clone)");
+        HarvestableCarcass carcass = UnityEngine.Object.FindObjectOfType<HarvestableCarcass>();
+        Assert.False(carcass.CarcasIsFrozen);
+        Assert.Equal(EnvironmentCore.Instance.gameObject.scene.name, carcass.gameObject.scene.name);
+
+        Do("click DebugTools/Panel/PassTime", "click DebugTools/Panel/PassTime");
+        Assert.True(carcass.ActualHoursPassed >= 6);
+        Assert.True(carcass.CarcasIsFrozen);
+        Assert.False(carcass.CarcasIsRavaged);
+        Assert.True(PlayerConsole.Find("Deer(Clone) carcass/Carcass(Clone)/Base").GetComponent<MeshRenderer>().enabled);
+        AssertClean();
+    }
+
+    [Fact]
+    public void BearSprayInTheHandScaresAnAttackingWolfOff()
+    {
+        NewGame(1);
+        Do("click DebugTools/Panel/AddSpray", "wait 1");
+        Assert.Equal("spray_bear", SurvivorCore.InstanceEquipmentModule.EquipmentHandheldInstance.ItemInstance.ReferenceId);
+        Do("click DebugTools/Panel/GodOn", "look Wildlife/Den", "wait 10");
+        AIAgent wolf = Agents("Den")[0];
+        Assert.Same(SurvivorCore.Instance.transform, wolf.EmeraldInstance.CurrentTarget);
+        Assert.Null(wolf.FleeingCoroutine);
+
+        Do("look Wolf(Clone)", "press interaction_item_action_1", "wait 2");
+        Assert.NotNull(wolf.FleeingCoroutine);
+        float away = Vector3.Distance(wolf.transform.position, SurvivorCore.Instance.transform.position);
+        Assert.True(away > 3f, "the wolf ran " + away);
+        AssertClean();
+    }
+}
