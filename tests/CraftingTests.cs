@@ -14,34 +14,14 @@ using UnitySceneManager = UnityEngine.SceneManagement.SceneManager;
 
 // Crafting, skills, the journal, the map and the quests, driven as the player would from a new game on easy without the tutorial.
 [Collection("Engine")]
-public class CraftingTests : IDisposable
+public class CraftingTests : GameTest
 {
     private const string Rope = "Character/Journal/Crafting/Slot0/recipe_rope";
-    private readonly string dataRoot = Path.Combine(Path.GetTempPath(), "crafting-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly PlayerConsole console = new PlayerConsole(new StringWriter());
-    private readonly StringWriter log = new StringWriter();
-    private readonly TextWriter stdout = Console.Out;
 
-    public CraftingTests()
+    public CraftingTests() : base("crafting")
     {
-        Console.SetOut(log);
-        GameStart.Boot(dataRoot);
         Do("click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start",
             "click Globals/Modal/Buttons/Ok", "wait 12");
-    }
-
-    public void Dispose()
-    {
-        Console.SetOut(stdout);
-        Directory.Delete(dataRoot, true);
-    }
-
-    private void Do(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            console.Execute(line);
-        }
     }
 
     private static List<string> Screen => PlayerConsole.ScreenLines();

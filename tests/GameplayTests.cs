@@ -15,31 +15,10 @@ using UnitySceneManager = UnityEngine.SceneManagement.SceneManager;
 
 // The gameplay scene's jobs, driven as the player would from the main menu: a new game, saves and loads, the pause menu, the screens.
 [Collection("Engine")]
-public class GameplayTests : IDisposable
+public class GameplayTests : GameTest
 {
-    private readonly string dataRoot = Path.Combine(Path.GetTempPath(), "gameplay-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly PlayerConsole console = new PlayerConsole(new StringWriter());
-    private readonly StringWriter log = new StringWriter();
-    private readonly TextWriter stdout = Console.Out;
-
-    public GameplayTests()
+    public GameplayTests() : base("gameplay")
     {
-        Console.SetOut(log);
-        GameStart.Boot(dataRoot);
-    }
-
-    public void Dispose()
-    {
-        Console.SetOut(stdout);
-        Directory.Delete(dataRoot, true);
-    }
-
-    private void Do(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            console.Execute(line);
-        }
     }
 
     // The menu's new game: difficulty chosen with the arrows (0 easy, 1 hard), tutorial on or off, then the intro cutscene runs out.

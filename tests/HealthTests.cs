@@ -17,31 +17,10 @@ using UnitySceneManager = UnityEngine.SceneManagement.SceneManager;
 // The survivor's health, driven as the player would: stats over time and in the island's volumes, afflictions caught in the cold
 // and treated at the hot spring, fainting, death and the death menu, and the health a save brings back.
 [Collection("Engine")]
-public class HealthTests : IDisposable
+public class HealthTests : GameTest
 {
-    private readonly string dataRoot = Path.Combine(Path.GetTempPath(), "health-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly PlayerConsole console = new PlayerConsole(new StringWriter());
-    private readonly StringWriter log = new StringWriter();
-    private readonly TextWriter stdout = Console.Out;
-
-    public HealthTests()
+    public HealthTests() : base("health")
     {
-        Console.SetOut(log);
-        GameStart.Boot(dataRoot);
-    }
-
-    public void Dispose()
-    {
-        Console.SetOut(stdout);
-        Directory.Delete(dataRoot, true);
-    }
-
-    private void Do(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            console.Execute(line);
-        }
     }
 
     // A new game (0 easy, 1 hard) without the tutorial, played on until the intro cutscene is over.

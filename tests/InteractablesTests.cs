@@ -19,34 +19,14 @@ using Xunit;
 // The world's interactables around the shelter, used as the player would from a new game on easy without the tutorial:
 // look at one, press interaction_use, put items into its slots, wait.
 [Collection("Engine")]
-public class InteractablesTests : IDisposable
+public class InteractablesTests : GameTest
 {
     private const string Camp = "Island/Camp/";
-    private readonly string dataRoot = Path.Combine(Path.GetTempPath(), "interactables-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly PlayerConsole console = new PlayerConsole(new StringWriter());
-    private readonly StringWriter log = new StringWriter();
-    private readonly TextWriter stdout = Console.Out;
 
-    public InteractablesTests()
+    public InteractablesTests() : base("interactables")
     {
-        Console.SetOut(log);
-        GameStart.Boot(dataRoot);
         Do("click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start",
             "click Globals/Modal/Buttons/Ok", "wait 12");
-    }
-
-    public void Dispose()
-    {
-        Console.SetOut(stdout);
-        Directory.Delete(dataRoot, true);
-    }
-
-    private void Do(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            console.Execute(line);
-        }
     }
 
     private static List<string> Screen => PlayerConsole.ScreenLines();

@@ -11,31 +11,10 @@ using Xunit;
 
 // The inventory's jobs, driven as the player would: picking things up, eating and drinking, the inventory screen, equipment, saves.
 [Collection("Engine")]
-public class InventoryTests : IDisposable
+public class InventoryTests : GameTest
 {
-    private readonly string dataRoot = Path.Combine(Path.GetTempPath(), "inventory-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly PlayerConsole console = new PlayerConsole(new StringWriter());
-    private readonly StringWriter log = new StringWriter();
-    private readonly TextWriter stdout = Console.Out;
-
-    public InventoryTests()
+    public InventoryTests() : base("inventory")
     {
-        Console.SetOut(log);
-        GameStart.Boot(dataRoot);
-    }
-
-    public void Dispose()
-    {
-        Console.SetOut(stdout);
-        Directory.Delete(dataRoot, true);
-    }
-
-    private void Do(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            console.Execute(line);
-        }
     }
 
     // A new game on easy without the tutorial, the intro cutscene run out: the survivor has the jacket on, the knife in hand,

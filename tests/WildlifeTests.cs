@@ -15,31 +15,10 @@ using Xunit;
 
 // The wildlife's jobs, driven as the player would: animals, carcasses, loot, hazards, the debug tools.
 [Collection("Engine")]
-public class WildlifeTests : IDisposable
+public class WildlifeTests : GameTest
 {
-    private readonly string dataRoot = Path.Combine(Path.GetTempPath(), "wildlife-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly PlayerConsole console = new PlayerConsole(new StringWriter());
-    private readonly StringWriter log = new StringWriter();
-    private readonly TextWriter stdout = Console.Out;
-
-    public WildlifeTests()
+    public WildlifeTests() : base("wildlife")
     {
-        Console.SetOut(log);
-        GameStart.Boot(dataRoot);
-    }
-
-    public void Dispose()
-    {
-        Console.SetOut(stdout);
-        Directory.Delete(dataRoot, true);
-    }
-
-    private void Do(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            console.Execute(line);
-        }
     }
 
     // A new game on hard (0 easy, 1 hard) without the tutorial; the intro cutscene runs out.

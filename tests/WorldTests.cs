@@ -17,31 +17,10 @@ using Xunit;
 // The world's jobs: the clock, the weather with its wind, snow and aurora, the temperature and the shelter's volume,
 // the difficulty, the session stats and achievements, and what the environment's modules save and load.
 [Collection("Engine")]
-public class WorldTests : IDisposable
+public class WorldTests : GameTest
 {
-    private readonly string dataRoot = Path.Combine(Path.GetTempPath(), "world-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly PlayerConsole console = new PlayerConsole(new StringWriter());
-    private readonly StringWriter log = new StringWriter();
-    private readonly TextWriter stdout = Console.Out;
-
-    public WorldTests()
+    public WorldTests() : base("world")
     {
-        Console.SetOut(log);
-        GameStart.Boot(dataRoot);
-    }
-
-    public void Dispose()
-    {
-        Console.SetOut(stdout);
-        Directory.Delete(dataRoot, true);
-    }
-
-    private void Do(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            console.Execute(line);
-        }
     }
 
     // The menu's new game (0 easy, 1 hard, 2 custom; harsh: the custom hunger and thirst option), no tutorial, and the intro played out.
