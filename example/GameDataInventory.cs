@@ -118,5 +118,6 @@ public static partial class GameData
             { "entity_take", "Take", "Nehmen" },
             { "entity_wear", "Wear", "Anziehen" },
         });
+        CreateToolsPart();
     }
 }

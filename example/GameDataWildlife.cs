@@ -34,6 +34,7 @@ public static partial class GameData
             "skillEffectsList", new List<SkillEffect> { Kit.Set(new SkillEffect(), "effectId", "meat") },
             "skillLevelsList", new List<SkillLevelRange> { HarvestLevel(1, 3, 0f), HarvestLevel(2, 5, 1f) });
         ButcherLine = Kit.Data<DialogueClip>("dialogue_butcher");
+        CreateFishingPart();
         AddStringTable("wildlife", new string[,]
         {
             { "entity_carcass", "Carcass", "Kadaver" }, { "entity_carcass_no_tool", "Needs a knife", "Braucht ein Messer" },

@@ -69,6 +69,7 @@ public static partial class Gameplay
             ProgressBar(hud.Find("Interaction/" + bar).gameObject);
         }
         BuildInventoryPage(characterView.transform.Find("Inventory"));
+        BuildToolsPart(player);
     }
 
     // What each equipment slot shows and runs: the knife and hatchet in the right hand with their melee logic, the clothes on the body,

@@ -61,6 +61,8 @@ public static partial class Gameplay
         BuildAudio(player, hut);
         Volume(wildlife, "Meadow", new Vector3(0f, 0f, 45f), Descriptor(Animal("Deer", false, carcass), false, 3, 0f, 1f, 5));
         Volume(wildlife, "Den", new Vector3(-45f, 0f, 45f), Descriptor(Animal("Wolf", true, carcass), true, 1, 0f, 1f, 30));
+        BuildFishing(player);
+        BuildSnow(player);
     }
 
     // The hazards: each module's chance rises from its default to its fulfilled value as the clock, the weather and the survivor's

@@ -159,6 +159,11 @@ namespace UnityEngine
             }
             if (value is Array array)
             {
+                // Unity serializes no multidimensional arrays: the copy keeps its own.
+                if (array.Rank > 1)
+                {
+                    return false;
+                }
                 Array newArray = Array.CreateInstance(type.GetElementType(), array.Length);
                 map[value] = newArray;
                 for (int i = 0; i < array.Length; i++)

@@ -404,6 +404,10 @@ namespace MelleLio.Game.Mechanics.Equipables
 			SurvivorAnimatorInstance.SetFloatProperty(animationTackleTensionProp, IsFishHooked ? LineTension : -1f, false);
 
 			HandleHookPosition(Control.ListenAction(buttonTakeBack));
+			if (TargetTransform == null)
+			{
+				return;
+			}
 			UIHUDFishing.Update(Vector3.Distance(transform.position, TargetTransform.position) / CastingMaxDistance, LineTension, IsFishHooked);
 
 			if (Control.ListenActionEnd(buttonCast))
