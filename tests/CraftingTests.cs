@@ -24,8 +24,6 @@ public class CraftingTests : GameTest
             "click Globals/Modal/Buttons/Ok", "wait 12");
     }
 
-    private static List<string> Screen => PlayerConsole.ScreenLines();
-
     private static int Count(string id) => SurvivorCore.InstanceEquipmentModule.ItemContainer.Count(x => x.ReferenceId == id);
 
     private static QuestRuntime Runtime(Quest quest) => QuestManager.Instance.RuntimeQuests.Single(x => x.Data == quest);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 // A test of the game as the player runs it: the start booted on a fresh data folder, the game's log captured, commands typed.
@@ -21,6 +22,8 @@ public abstract class GameTest : IDisposable
         Console.SetOut(stdout);
         Directory.Delete(dataRoot, true);
     }
+
+    protected static List<string> Screen => PlayerConsole.ScreenLines();
 
     protected void Do(params string[] lines)
     {

@@ -38,8 +38,6 @@ public class GameplayTests : GameTest
 
     private string SaveFolder => Path.Combine(dataRoot, GameStart.ProductName, "Saves");
 
-    private static List<string> Screen => PlayerConsole.ScreenLines();
-
     // Whether the gameplay scene's view at that path is shown.
     private static bool Up(string path)
     {

@@ -40,8 +40,6 @@ public class HealthTests : GameTest
 
     private static AfflictionRuntime Active(string id) => Health.EnabledAfflictions().SingleOrDefault(x => x.Data.Id == id);
 
-    private static List<string> Screen => PlayerConsole.ScreenLines();
-
     private string SaveFolder => Path.Combine(dataRoot, GameStart.ProductName, "Saves");
 
     private void AssertClean()

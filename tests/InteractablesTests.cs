@@ -29,8 +29,6 @@ public class InteractablesTests : GameTest
             "click Globals/Modal/Buttons/Ok", "wait 12");
     }
 
-    private static List<string> Screen => PlayerConsole.ScreenLines();
-
     private static SurvivorEquipment Equipment => SurvivorCore.InstanceEquipmentModule;
 
     private static float Stat(string id) => SurvivorCore.InstanceHealthModule.StatGetValue(id);

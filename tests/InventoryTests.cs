@@ -24,8 +24,6 @@ public class InventoryTests : GameTest
         Do("click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start", "wait 4");
     }
 
-    private static List<string> Screen => PlayerConsole.ScreenLines();
-
     private static SurvivorEquipment Equipment => SurvivorCore.InstanceEquipmentModule;
 
     private static float Stat(string id) => SurvivorCore.InstanceHealthModule.StatGetValue(id);

@@ -17,8 +17,6 @@ public class ToolsTests : GameTest
             "click Globals/Modal/Buttons/Ok", "wait 12");
     }
 
-    private static List<string> Screen => PlayerConsole.ScreenLines();
-
     private static SurvivorEquipment Equipment => SurvivorCore.InstanceEquipmentModule;
 
     private void AssertClean()
