@@ -51,6 +51,7 @@ public static partial class GameData
         CreateCraftingPart();
         CreateInteractablesPart();
         CreateWildlifePart();
+        CreateWeaponsPart();
     }
 
     // The data each area of the game adds, one partial method a part, each in its own file.
@@ -60,6 +61,7 @@ public static partial class GameData
     static partial void CreateCraftingPart();
     static partial void CreateInteractablesPart();
     static partial void CreateWildlifePart();
+    static partial void CreateWeaponsPart();
 
     // Profiles: easy, hard, and custom last (UIMainMenuNewGame's custom option; its overrides come from the menu's options).
     private static void CreateDifficulties()

@@ -20,6 +20,7 @@ public static partial class Gameplay
     static partial void BuildCraftingPart(GameObject player);
     static partial void BuildInteractablesPart(GameObject player);
     static partial void BuildWildlifePart(GameObject player);
+    static partial void BuildWeaponsPart(GameObject player);
     static partial void BuildSettingsPart(GameObject player);
 
     public static void Build()
@@ -39,6 +40,7 @@ public static partial class Gameplay
         BuildCraftingPart(player);
         BuildInteractablesPart(player);
         BuildWildlifePart(player);
+        BuildWeaponsPart(player);
         BuildSettingsPart(player);
         Kit.Add<SaveLoadHandler>(Kit.Obj("SaveLoad", player), "savingStringLocaleId", "ui_menu_savegame_notice");
     }

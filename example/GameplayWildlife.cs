@@ -63,6 +63,7 @@ public static partial class Gameplay
         Volume(wildlife, "Den", new Vector3(-45f, 0f, 45f), Descriptor(Animal("Wolf", true, carcass), true, 1, 0f, 1f, 30));
         BuildFishing(player);
         BuildSnow(player);
+        BuildHerbs();
     }
 
     // The hazards: each module's chance rises from its default to its fulfilled value as the clock, the weather and the survivor's
@@ -100,7 +101,7 @@ public static partial class Gameplay
     {
         Canvas canvas = Kit.Canvas("DebugTools");
         DebugTools tools = Kit.Add<DebugTools>(canvas.gameObject, "masterCanvas", new List<Canvas>(), "maps", new List<EquipmentItem> { GameData.IslandMap },
-            "blueprints", new List<EquipmentItem>());
+            "blueprints", new List<EquipmentItem> { GameData.BlueprintBandage, GameData.BlueprintTorch, GameData.BlueprintSnare });
         Transform panel = Kit.Obj("Panel", canvas.transform).transform;
         Kit.Button("AddKnife", panel, () => tools.AddItem(GameData.Knife.Id), "+ knife");
         Kit.Button("AddSpray", panel, () => tools.AddItem(GameData.BearSpray.Id), "+ bear spray");
@@ -115,6 +116,10 @@ public static partial class Gameplay
         Kit.Button("TimeOn", panel, () => tools.ToggleTime(true), "run time");
         Kit.Button("WeatherOff", panel, () => tools.ToggleWeather(false), "stop weather");
         Kit.Button("Maps", panel, () => tools.MappingUnlockMaps(true), "all maps");
+        Kit.Button("Blueprints", panel, () => tools.BlueprintsUnlockAll(true), "all blueprints");
+        Kit.Button("Reveal", panel, () => tools.MappingReveal(true), "reveal map");
+        Kit.Button("Unreveal", panel, () => tools.MappingReveal(false), "hide map");
+        Kit.Button("Teleport", panel, () => tools.MappingTeleport(GameData.LocationLighthouse), "to lighthouse");
         // Each button clicks as it is pressed.
         AudioSource clicks = canvas.gameObject.AddComponent<AudioSource>();
         AudioClip click = AudioClip.Create("ui_click", 4410, 1, 44100, false);
@@ -240,6 +245,17 @@ public static partial class Gameplay
         water.maxDistance = 10f;
         Kit.Add<AudioInstance>(brook, "isNature", true, "loop", true, "loopTryInterval", 1f, "fadeDuration", 1f, "targetAudioVolume", 0.8f);
         brook.SetActive(true);
+        // A creek west of the camp: its sound follows the water's course to the point nearest the listener (the points cached from the
+        // river spline by the follower's editor button).
+        GameObject creek = Kit.Obj("Creek", sound);
+        creek.transform.localPosition = new Vector3(-30f, 0f, -40f);
+        Kit.Add<RamSpline>(creek, "points", new List<Vector3> { Vector3.zero, new Vector3(0f, 0f, 60f), new Vector3(20f, 0f, 80f) });
+        GameObject murmur = Kit.Obj("Murmur", creek);
+        AudioSource flow = murmur.AddComponent<AudioSource>();
+        flow.clip = AudioClip.Create("ambient_creek", 44100 * 20, 1, 44100, false);
+        flow.maxDistance = 15f;
+        Kit.Add<AudioInstance>(murmur, "isNature", true, "loop", true, "loopTryInterval", 1f, "fadeDuration", 1f, "targetAudioVolume", 0.6f);
+        murmur.AddComponent<AudioSplineFollower>().CachePoints(10);
         hut.layer = IgnoreRaycast;
         Kit.Add<BoxCollider>(hut, "size", new Vector3(6f, 4f, 6f), "center", new Vector3(0f, 2f, 0f), "isTrigger", true);
         hut.AddComponent<AudioInteriorTrigger>();

@@ -266,6 +266,8 @@ public class HealthTests : GameTest
         Do("look Island/Camp/WindChime", "press interaction_use", "wait 1");
         Assert.Equal(sanity + GameData.ToyJoy.Value, Health.SanityLevel, 2);
         Assert.Contains(Screen, x => x.StartsWith("HUD/NoticeArea/") && x.EndsWith("Label: 5 wellbeing"));
+        // The weather held, so that no change of it moves wellbeing in the hour.
+        Do("click DebugTools/Panel/WeatherOff");
         sanity = Health.SanityLevel;
         Do("wait 60");
         Assert.Equal(sanity + 0.01f, Health.SanityLevel, 3);

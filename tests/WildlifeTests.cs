@@ -5,6 +5,7 @@ using System.Linq;
 using MelleLio.Audio;
 using MelleLio.Engine;
 using MelleLio.Engine.Environment;
+using MelleLio.Game.Mechanics;
 using MelleLio.Game.Mechanics.Hazards;
 using MelleLio.Game.Mechanics.Interactables;
 using MelleLio.Game.Survivor;
@@ -174,6 +175,45 @@ public class WildlifeTests : GameTest
         Assert.Equal(minutes, EnvironmentCore.Instance.GameplayMinutes);
         Do("click DebugTools/Panel/TimeOn", "wait 10");
         Assert.True(EnvironmentCore.Instance.GameplayMinutes > minutes);
+
+        Do("click DebugTools/Panel/Blueprints");
+        Assert.Equal(new[] { "blueprint_bandage", "blueprint_snare", "blueprint_torch" },
+            SurvivorCore.InstanceEquipmentModule.ItemContainer.Where(x => x.ReferenceId.StartsWith("blueprint_")).Select(x => x.ReferenceId).OrderBy(x => x));
+        var lighthouse = PlayerConsole.Find("Lighthouse").GetComponent<MelleLio.Game.Survivor.Mapping.SurvivorMappingLocation>();
+        Assert.Equal(MelleLio.Game.Survivor.Mapping.SurvivorMappingLocation.LocationState.Hidden, lighthouse.ActualLocationStatus);
+        Do("click DebugTools/Panel/Reveal");
+        Assert.Equal(MelleLio.Game.Survivor.Mapping.SurvivorMappingLocation.LocationState.Revealed, lighthouse.ActualLocationStatus);
+        Do("click DebugTools/Panel/Unreveal");
+        Assert.Equal(MelleLio.Game.Survivor.Mapping.SurvivorMappingLocation.LocationState.Hidden, lighthouse.ActualLocationStatus);
+        Do("click DebugTools/Panel/Teleport", "wait 1");
+        Assert.True(SurvivorCore.Instance.Paused);
+        Do("wait 3");
+        Assert.False(SurvivorCore.Instance.Paused);
+        Assert.Equal(lighthouse.transform.position, SurvivorCore.Instance.transform.position);
+        AssertClean();
+    }
+
+    [Fact]
+    public void HerbsLieSpreadOnTheClearingAndOneHarvestedByHandStaysHarvestedAfterALoad()
+    {
+        NewGame(1);
+        List<HarvestableSimple> herbs = PlayerConsole.Find("Herbs/Clearing").GetComponentsInChildren<HarvestableSimple>().ToList();
+        Assert.InRange(herbs.Count, 4, 8);
+        Vector3 clearing = PlayerConsole.Find("Herbs/Clearing").transform.position;
+        Assert.All(herbs, x => Assert.InRange(Vector3.Distance(clearing, x.transform.position), 0f, 7.5f));
+        Assert.All(herbs, x => Assert.Equal(0f, x.transform.position.y, 3));
+        List<Vector3> spread = herbs.Select(x => x.transform.position).ToList();
+
+        Do("look Herbs/Clearing/Rosehip(Clone)", "press interaction_use", "wait 4");
+        Assert.Equal(2, SurvivorCore.InstanceEquipmentModule.ItemContainer.Count(x => x.ReferenceId == "rosehip"));
+        Assert.False(herbs[0].GetComponent<InteractionEntity>().IsInteractable);
+
+        Do("look Island/Shelter/Bedroll", "press interaction_use", "wait 6");
+        Do("press ui_escape", "wait 1", "click Pause/Buttons/QuitToMenu", "click Globals/Modal/Buttons/Ok", "wait 1", "click Canvas/MainMenu/Buttons/Continue", "wait 2");
+        // The harvested one is gone, the others stand where they stood.
+        herbs = PlayerConsole.Find("Herbs/Clearing").GetComponentsInChildren<HarvestableSimple>().ToList();
+        Assert.Equal(spread.Skip(1), herbs.Select(x => x.transform.position));
+        Assert.All(herbs, x => Assert.True(x.GetComponent<InteractionEntity>().IsInteractable));
         AssertClean();
     }
 
@@ -252,11 +292,21 @@ public class WildlifeTests : GameTest
         Do("look HunterHut/Shelf", "wait 3");
         Assert.Equal(-15f, Mixer("environment_interior_db"), 1);
         Assert.InRange(Mixer("environment_interior_cutoff"), 6900f, 7100f);
-        Do("wait 2");
+        Do("wait 4");
         Assert.False(brook.isPlaying);
 
         Do("look Island/Shelter/Bedroll", "wait 3");
         Assert.Equal(0f, Mixer("environment_interior_db"), 1);
+
+        // The creek's murmur runs along its course to the point nearest the ears.
+        AudioSplineFollower creek = PlayerConsole.Find("Sound/Creek/Murmur").GetComponent<AudioSplineFollower>();
+        foreach (string place in new[] { "Wildlife/Den", "Herbs/Clearing" })
+        {
+            Do("look " + place, "wait 8");
+            Vector3 ears = SurvivorCore.Instance.CameraInstance.transform.position;
+            Vector3 nearest = creek.actualPoints.OrderBy(x => (x - ears).sqrMagnitude).First();
+            Assert.InRange(Vector3.Distance(nearest, creek.transform.position), 0f, 0.5f);
+        }
         AssertClean();
     }
 
