@@ -15,7 +15,7 @@ using TMPro;
 using UnityEngine;
 using Category = MelleLio.Game.Survivor.Equipment.EquipmentItem.BackpackCategory;
 
-// The player: SurvivorCore with its modules, body, head with the main camera and hands, and the quest log.
+// The player: SurvivorCore with its modules and animator, head with the main camera and hands, and the quest log.
 public static partial class Gameplay
 {
     public const string AnimItemClass = "ItemClass";
@@ -42,7 +42,8 @@ public static partial class Gameplay
         right.transform.localPosition = new Vector3(0.3f, -0.3f, 0.5f);
         GameObject left = Kit.Obj("LeftHand", eyes);
         left.transform.localPosition = new Vector3(-0.3f, -0.3f, 0.5f);
-        Animator animator = Kit.Obj("Body", player).AddComponent<Animator>();
+        // The animator is on the root with SurvivorInteraction, which its clips' events (the attack's hit) reach.
+        Animator animator = player.AddComponent<Animator>();
         GameObject voice = Kit.Obj("Audio", player);
         GameObject scent = Kit.Obj("Scent", player);
 

@@ -42,8 +42,7 @@ public class FishingTests : GameTest
         Assert.Null(hole.SurvivorCoreInstance);
 
         // The knife's swing: its animation's hit event checks what the blade reaches.
-        Do("click DebugTools/Panel/AddKnife", "wait 1", "look Lake/IceHole", "press interaction_item_action_1");
-        SurvivorCore.Instance.GetComponent<SurvivorInteraction>().OnAttackHit();
+        Do("click DebugTools/Panel/AddKnife", "wait 1", "look Lake/IceHole", "press interaction_item_action_1", "wait 0.5");
         Assert.Equal(0f, hole.IsFrozen);
         Assert.False(PlayerConsole.Find("Lake/IceHole/Ice").GetComponent<MeshRenderer>().enabled);
 

@@ -64,6 +64,7 @@ namespace UnityEngine
             RunPendingStarts();
             CallAll(Message.Update);
             Coroutine.RunFramePhase();
+            Animator.SendDueEvents();
             CallAll(Message.LateUpdate);
             Raise(AfterUpdate);
             Coroutine.RunPhase(Coroutine.Wait.EndOfFrame);

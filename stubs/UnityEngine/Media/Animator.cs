@@ -1,5 +1,7 @@
-// Stand-in for Unity's Animator and its controller types: store the parameters, IK goals and states that are set and give them back; nothing is animated.
+// Stand-in for Unity's Animator, its controller types and animation events: store the parameters, IK goals and states that are set and give them back; nothing is animated, but a played clip's events reach the behaviours on the animator's object at their times.
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -31,10 +33,25 @@ namespace UnityEngine
         RightElbow = 3
     }
 
+    public class AnimationEvent
+    {
+        public string functionName { get; set; }
+        public float time { get; set; }
+    }
+
     public class AnimationClip : Object
     {
         // Settable in the stand-in: the start gives its clips their lengths.
         public float length { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+
+        public void AddEvent(AnimationEvent evt)
+        {
+            AnimationEvent[] list = events;
+            Array.Resize(ref list, list.Length + 1);
+            list[list.Length - 1] = evt;
+            events = list;
+        }
     }
 
     public class RuntimeAnimatorController : Object
@@ -51,6 +68,8 @@ namespace UnityEngine
         private readonly Dictionary<int, string> playedStates = new Dictionary<int, string>();
         private readonly Dictionary<AvatarIKGoal, IKTarget> goals = new Dictionary<AvatarIKGoal, IKTarget>();
         private readonly Dictionary<AvatarIKHint, IKTarget> hints = new Dictionary<AvatarIKHint, IKTarget>();
+        private static readonly List<Animator> scheduled = new List<Animator>();
+        private readonly List<(int layer, float at, string function)> pending = new List<(int, float, string)>();
         private Vector3 lookAtPosition;
         private float lookAtWeight;
 
@@ -99,9 +118,77 @@ namespace UnityEngine
             bools[name] = false;
         }
 
+        // The state is the clip of that name; its events are due at their times (scaled by speed), replacing those pending on the layer.
         public void Play(string stateName, int layer = -1)
         {
             playedStates[layer] = stateName;
+            pending.RemoveAll(e => e.layer == layer);
+            AnimationClip clip = runtimeAnimatorController == null ? null : Array.Find(runtimeAnimatorController.animationClips, c => c.name == stateName);
+            if (clip == null || speed <= 0f)
+            {
+                return;
+            }
+            foreach (AnimationEvent e in clip.events)
+            {
+                pending.Add((layer, Time.time + e.time / speed, e.functionName));
+            }
+            if (pending.Count > 0 && !scheduled.Contains(this))
+            {
+                scheduled.Add(this);
+            }
+        }
+
+        // Stand-in only, called by the frame loop after Update: each due event calls the method of that name (no parameter) on the
+        // behaviours of the animator's object; an animator that is off or gone drops its events.
+        internal static void SendDueEvents()
+        {
+            foreach (Animator animator in scheduled.ToArray())
+            {
+                foreach (var e in animator.pending.ToArray())
+                {
+                    if (animator.isDestroyed || !animator.isActiveAndEnabled)
+                    {
+                        animator.pending.Clear();
+                    }
+                    else if (e.at <= Time.time && animator.pending.Remove(e))
+                    {
+                        animator.Send(e.function);
+                    }
+                }
+                if (animator.pending.Count == 0)
+                {
+                    scheduled.Remove(animator);
+                }
+            }
+        }
+
+        private void Send(string function)
+        {
+            bool received = false;
+            foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
+            {
+                for (Type t = mb.GetType(); t != typeof(MonoBehaviour) && !mb.isDestroyed; t = t.BaseType)
+                {
+                    MethodInfo method = t.GetMethod(function, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                    if (method != null)
+                    {
+                        received = true;
+                        try
+                        {
+                            method.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, null, null);
+                        }
+                        catch (Exception ex)
+                        {
+                            EngineHost.ReportException(ex);
+                        }
+                        break;
+                    }
+                }
+            }
+            if (!received)
+            {
+                Debug.LogError("AnimationEvent '" + function + "' on " + name + " has no receiver");
+            }
         }
 
         public void SetLookAtPosition(Vector3 lookAtPosition)
