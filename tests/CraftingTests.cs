@@ -38,12 +38,6 @@ public class CraftingTests : GameTest
         Do("look Camp/Radio", "press interaction_use", "look Camp/Supplies", "press interaction_use", "wait 1");
     }
 
-    private void AssertClean()
-    {
-        Assert.Empty(EngineHost.Exceptions);
-        Assert.DoesNotContain("Exception:", log.ToString());
-    }
-
     [Fact]
     public void CraftingFromTheJournalTakesTheMaterialsAddsTheItemAndAPointAndWithoutMaterialsDoesNothing()
     {

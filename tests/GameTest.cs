@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using UnityEngine;
+using Xunit;
 
 // A test of the game as the player runs it: the start booted on a fresh data folder, the game's log captured, commands typed.
 public abstract class GameTest : IDisposable
@@ -24,6 +26,24 @@ public abstract class GameTest : IDisposable
     }
 
     protected static List<string> Screen => PlayerConsole.ScreenLines();
+
+    // A new game (0 easy, 1 hard) without the tutorial, played on until the intro cutscene is over.
+    protected void NewGame(int difficulty = 1)
+    {
+        Do("click Canvas/MainMenu/Buttons/New");
+        for (int i = 0; i < difficulty; i++)
+        {
+            Do("click Canvas/NewGame/Difficulty/Next");
+        }
+        Do("click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start", "wait 3");
+    }
+
+    // Nothing the game ran threw, and it logged no exception.
+    protected void AssertClean()
+    {
+        Assert.Empty(EngineHost.Exceptions);
+        Assert.DoesNotContain("Exception:", log.ToString());
+    }
 
     protected void Do(params string[] lines)
     {

@@ -62,12 +62,6 @@ public class GameplayTests : GameTest
     }
 
     // Nothing thrown, and nothing the game caught and logged as an exception either.
-    private void AssertClean()
-    {
-        Assert.Empty(EngineHost.Exceptions);
-        Assert.DoesNotContain("Exception:", log.ToString());
-    }
-
     [Fact]
     public void NewGameOnHardPlacesThePlayerGivesTheKitSetsTheClockThenTheWeatherAfterTheCutscene()
     {

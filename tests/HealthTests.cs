@@ -23,17 +23,6 @@ public class HealthTests : GameTest
     {
     }
 
-    // A new game (0 easy, 1 hard) without the tutorial, played on until the intro cutscene is over.
-    private void NewGame(int difficulty)
-    {
-        Do("click Canvas/MainMenu/Buttons/New");
-        for (int i = 0; i < difficulty; i++)
-        {
-            Do("click Canvas/NewGame/Difficulty/Next");
-        }
-        Do("click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start", "wait 3");
-    }
-
     private static SurvivorHealth Health => SurvivorCore.InstanceHealthModule;
 
     private static float Stat(string id) => Health.StatGetValue(id);
@@ -41,12 +30,6 @@ public class HealthTests : GameTest
     private static AfflictionRuntime Active(string id) => Health.EnabledAfflictions().SingleOrDefault(x => x.Data.Id == id);
 
     private string SaveFolder => Path.Combine(dataRoot, GameStart.ProductName, "Saves");
-
-    private void AssertClean()
-    {
-        Assert.Empty(EngineHost.Exceptions);
-        Assert.DoesNotContain("Exception:", log.ToString());
-    }
 
     [Fact]
     public void StatsDrainWithTimeAndTheVentsFumesTireTheSurvivorWhoseTiredStateCapsStaminaOnTheHud()

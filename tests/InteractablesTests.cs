@@ -71,12 +71,6 @@ public class InteractablesTests : GameTest
 
     private void LoadLatest() => Do("press ui_escape", "wait 1", "click Pause/Buttons/LoadLatest", "wait 1");
 
-    private void AssertClean()
-    {
-        Assert.Empty(EngineHost.Exceptions);
-        Assert.DoesNotContain("Exception:", log.ToString());
-    }
-
     [Fact]
     public void SleepingOnTheCotPassesTimeRestoresEnergyWearsTheCotSavesAndTheLoadBringsItsWearBack()
     {

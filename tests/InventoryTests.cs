@@ -37,12 +37,6 @@ public class InventoryTests : GameTest
         return !pickable.ItemAvailable && pickable.ItemRuntimeOverride == null && !pickable.InteractionEntity.IsInteractable;
     }
 
-    private void AssertClean()
-    {
-        Assert.Empty(EngineHost.Exceptions);
-        Assert.DoesNotContain("Exception:", log.ToString());
-    }
-
     [Fact]
     public void LookingAtAnItemShowsItsPromptAndUseTakesItIntoTheBackpackWhileMoreEatsOrDestroysIt()
     {

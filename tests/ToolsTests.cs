@@ -19,12 +19,6 @@ public class ToolsTests : GameTest
 
     private static SurvivorEquipment Equipment => SurvivorCore.InstanceEquipmentModule;
 
-    private void AssertClean()
-    {
-        Assert.Empty(EngineHost.Exceptions);
-        Assert.DoesNotContain("Exception:", log.ToString());
-    }
-
     [Fact]
     public void TheRiverOpensTheContainersTabFillsTheBottleDraggedOntoItsSlotAndTheWaterIsDrunkGivingTheBottleBack()
     {

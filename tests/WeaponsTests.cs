@@ -23,12 +23,6 @@ public class WeaponsTests : GameTest
 
     private static EquipmentItemRuntime InHand => Equipment.EquipmentHandheldInstance.ItemInstance;
 
-    private void AssertClean()
-    {
-        Assert.Empty(EngineHost.Exceptions);
-        Assert.DoesNotContain("Exception:", log.ToString());
-    }
-
     private static void AssertOnRock(GameObject hit)
     {
         Vector3 point = hit.transform.position;

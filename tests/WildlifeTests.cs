@@ -22,26 +22,9 @@ public class WildlifeTests : GameTest
     {
     }
 
-    // A new game on hard (0 easy, 1 hard) without the tutorial; the intro cutscene runs out.
-    private void NewGame(int difficulty = 1)
-    {
-        Do("click Canvas/MainMenu/Buttons/New");
-        for (int i = 0; i < difficulty; i++)
-        {
-            Do("click Canvas/NewGame/Difficulty/Next");
-        }
-        Do("click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start", "wait 3");
-    }
-
     private static List<AIAgent> Agents(string volume)
     {
         return AIManager.ManagerInstance.RegisteredVolumes.Single(x => x.name == volume).VolumeAiAgents[0].RuntimeInstanceAgent;
-    }
-
-    private void AssertClean()
-    {
-        Assert.Empty(EngineHost.Exceptions);
-        Assert.DoesNotContain("Exception:", log.ToString());
     }
 
     [Fact]

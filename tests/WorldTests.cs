@@ -46,12 +46,6 @@ public class WorldTests : GameTest
 
     private static Transform Shelter(string name) => PlayerConsole.Find("Island/Shelter/" + name, false).transform;
 
-    private void AssertClean()
-    {
-        Assert.Empty(EngineHost.Exceptions);
-        Assert.DoesNotContain("Exception:", log.ToString());
-    }
-
     [Fact]
     public void TheClockTicksForItsListenersTheDebugPanelShowsItAndPassesADay()
     {
