@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using MelleLio.Game.Mechanics;
-using MelleLio.Game.Mechanics.Equipables;
 using MelleLio.Game.Mechanics.Interactables;
-using MelleLio.Game.Mechanics.Surfaces;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Game.Survivor.Interaction;
@@ -62,17 +60,6 @@ public static partial class Gameplay
             go.AddComponent<MeshRenderer>().enabled = false;
             Kit.Add<HandheldOverride>(go, "referenceAsItem", item);
         }
-        // A blade's swing that hits no animal lands on a plain surface.
-        HardSurfaceDescriptor surface = Kit.Data<HardSurfaceDescriptor>("Surface Fallback", "meleeHitAudioclip", AudioClip.Create("hit_surface", 4410, 1, 44100, false),
-            "projectileHitAudioclip", AudioClip.Create("hit_projectile", 4410, 1, 44100, false));
-        foreach (ItemMelee melee in player.GetComponentsInChildren<ItemMelee>(true))
-        {
-            if (Kit.Get(melee, "surfaceDescriptorFallback") == null)
-            {
-                Kit.Set(melee, "surfaceDescriptorFallback", surface);
-            }
-        }
-
         // The reel: how far the fish is on the line, coloured by the line's tension, with a hook or a fish on it.
         Transform hud = subtitle.transform.parent;
         UIHUDFishing ui = Kit.View("Fishing", hud).gameObject.AddComponent<UIHUDFishing>();

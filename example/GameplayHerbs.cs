@@ -30,7 +30,7 @@ public static partial class Gameplay
         {
             Kit.Set(new HerbDescriptor(), "prefabReference", shrub, "groupingCount", 2, "groupingRadius", 1.5f),
         });
-        // The same spread at every load, as a saved scene holds it; the game's own draws go on from where they were.
+        // The same spread at every load, as a saved scene holds it; the game's own draws then go on from a seed drawn from its own sequence.
         int resume = Random.Range(0, int.MaxValue);
         Random.InitState(7);
         manager.SpawnAll();

@@ -70,13 +70,10 @@ public static partial class Gameplay
             Gun(HandObject(slot, GameData.Bow), true, 0.8f, 0.6f);
             Gun(HandObject(slot, GameData.Rifle), false, 0.5f, 1.5f);
         }
+        // Every blade's swing that hits no animal and no surface of its own lands on the plain ground.
         foreach (ItemMelee melee in player.GetComponentsInChildren<ItemMelee>(true))
         {
-            Kit.Set(melee, "fleshSurfaceFallback", GameData.FleshSurface);
-            if (Kit.Get(melee, "surfaceDescriptorFallback") == null)
-            {
-                Kit.Set(melee, "surfaceDescriptorFallback", GameData.GroundSurface);
-            }
+            Kit.Set(melee, "fleshSurfaceFallback", GameData.FleshSurface, "surfaceDescriptorFallback", GameData.GroundSurface);
         }
 
         // The range by the beach: the weapons and their ammunition lying on the sand around a clear spot to shoot at, and a rock to hit.

@@ -2,7 +2,6 @@ using System.Linq;
 using Doozy.Engine.UI;
 using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
-using MelleLio.Game.Survivor.Interaction;
 using MelleLio.UI.Character;
 using UnityEngine;
 using Xunit;
