@@ -130,6 +130,8 @@ public class GameplayTests : GameTest
         NewGame(0, false);
         Do("wait 12");
         SleepAtTheShelter();
+        Transform slept = SurvivorCore.Instance.transform;
+        (Vector3 place, Quaternion facing) = (slept.position, slept.rotation);
 
         string path = Assert.Single(Directory.GetFiles(SaveFolder, "*.sav"));
         Dictionary<string, SaveContainer> save = ReadSave(path);
@@ -155,8 +157,9 @@ public class GameplayTests : GameTest
         Assert.Equal(save["survivorHealth"].GetEntry<float>("hunger"), SurvivorCore.InstanceHealthModule.StatGetValue("hunger"), 2);
         Assert.True(QuestManager.Instance.RuntimeQuests.Single(x => x.Data == GameData.QuestShelter).IsComplete);
         Assert.Equal(save["environmentWeather"].GetEntry<string>("current_condition"), EnvironmentModuleWeather.Instance.CurrentWeatherCondition.WeatherConditionName);
-        // A load is not a new game: the player is not moved to a spawn point, no cutscene holds the menus, the save stays.
-        Assert.Equal(Vector3.zero, SurvivorCore.Instance.transform.position);
+        // A load is not a new game: the player stands where it slept, not at a spawn point; no cutscene holds the menus, the save stays.
+        Assert.Equal(place, SurvivorCore.Instance.transform.position);
+        Assert.True(Quaternion.Angle(facing, SurvivorCore.Instance.transform.rotation) < 0.1f);
         Assert.False(Control.Instance.PauseMenuOff);
         Assert.True(File.Exists(path));
         AssertClean();

@@ -321,13 +321,16 @@ public class WorldTests : GameTest
         Do("look Island/Shelter/Bedroll", "press interaction_use", "wait 6");
         List<SaveContainer> save = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SaveContainer>>(File.ReadAllText(SavePath));
         Assert.Equal(1, save.Single(x => x.Id == "SaveUpgrader").GetEntry<int>("id"));
+        Vector3 slept = SurvivorCore.Instance.transform.position;
         Do("press ui_escape", "wait 1", "click Pause/Buttons/LoadLatest", "wait 1");
-        Assert.NotEqual(new Vector3(-15f, 0f, 6f), SurvivorCore.Instance.transform.position);
+        Assert.Equal(slept, SurvivorCore.Instance.transform.position);
 
+        // The older save's place is nearer the beach (12, 0, -20) than the cliff (-15, 0, 6), which is nearer the bedroll and the island's origin.
         save.Single(x => x.Id == "SaveUpgrader").SetEntry("id", 0);
+        save.Single(x => x.Id == "survivorCore").SetEntry("position", new SaveableVector3(new Vector3(4f, 0f, -8f)));
         File.WriteAllText(SavePath, Newtonsoft.Json.JsonConvert.SerializeObject(save, Newtonsoft.Json.Formatting.Indented));
         Do("press ui_escape", "wait 1", "click Pause/Buttons/LoadLatest", "wait 1");
-        Assert.Equal(new Vector3(-15f, 0f, 6f), SurvivorCore.Instance.transform.position);
+        Assert.Equal(new Vector3(12f, 0f, -20f), SurvivorCore.Instance.transform.position);
         Assert.False(SurvivorCore.Instance.Paused);
         AssertClean();
     }

@@ -15,7 +15,7 @@ namespace MelleLio.Game.Survivor
 {
     [HideMonoScript]
     [RequireComponent(typeof(CharacterController))]
-    public class SurvivorCore : MonoBehaviour
+    public class SurvivorCore : MonoBehaviour, ISaveable
     {
         #region Inspector
 
@@ -180,5 +180,29 @@ namespace MelleLio.Game.Survivor
             }
             return module;
         }
+
+        #region ISaveable
+
+        // The survivor's place and facing, kept in its own container as each module keeps its own
+        void ISaveable.OnGameLoaded()
+        {
+            var saveContainer = MelleLio.Engine.Saves.SaveManager.Instance.ReadContainer("survivorCore");
+            if (saveContainer == null)
+            {
+                return;
+            }
+            transform.position = saveContainer.GetEntry<MelleLio.Engine.Saves.SaveableVector3>("position").ToVector3();
+            transform.rotation = Quaternion.Euler(saveContainer.GetEntry<MelleLio.Engine.Saves.SaveableVector3>("rotation").ToVector3());
+        }
+
+        void ISaveable.OnGameSaving()
+        {
+            var saveContainer = new MelleLio.Engine.Saves.SaveContainer("survivorCore");
+            saveContainer.SetEntry("position", new MelleLio.Engine.Saves.SaveableVector3(transform.position));
+            saveContainer.SetEntry("rotation", new MelleLio.Engine.Saves.SaveableVector3(transform.rotation.eulerAngles));
+            MelleLio.Engine.Saves.SaveManager.Instance.UpdateSave(saveContainer);
+        }
+
+        #endregion
     }
 }
