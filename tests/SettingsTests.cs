@@ -69,7 +69,8 @@ public class SettingsTests : IDisposable
         Do("click Canvas/MainMenu/Buttons/Settings", "click Canvas/Settings/Game/Sensitivity/More", "click Canvas/Settings/Game/InvertY/Next",
             "click Canvas/Settings/Game/Subtitles/Previous", "click Canvas/Settings/Game/Crouch/Next", "click Canvas/Settings/Game/ControlHints/Toggle",
             "click Canvas/Settings/Game/LogLoot/Toggle", "click Canvas/Settings/Game/Buttons/Apply",
-            "click Canvas/Settings/Tabs/Graphics", "click Canvas/Settings/Graphics/Fov/More", "click Canvas/Settings/Graphics/Buttons/Apply");
+            "click Canvas/Settings/Tabs/Graphics", "click Canvas/Settings/Graphics/Fov/More", "click Canvas/Settings/Graphics/Quality/Previous",
+            "click Canvas/Settings/Graphics/Quality/Previous", "click Canvas/Settings/Graphics/Buttons/Apply");
         Assert.Equal(1.1f, Current("game", "controls_sensitivity"));
         Assert.Contains("\"controls_invert_y\": 1.0", File.ReadAllText(Path.Combine(Folder, "settings_game.json")));
 
@@ -84,11 +85,17 @@ public class SettingsTests : IDisposable
         Assert.Equal(70, core.CameraInstance.GetComponent<FOVController>().BaseWorldFov);
         Assert.DoesNotContain(PlayerConsole.ScreenLines(), l => l.StartsWith("HUD/ControlHints"));
 
+        // The next start on this folder: PlayerPrefs know this machine's graphics device, so the graphics are not detected anew, and the
+        // first-start notice was seen.
         GameStart.Boot(dataRoot);
         Assert.Equal(1.1f, Current("game", "controls_sensitivity"));
-        Do("click Globals/Modal/Buttons/Ok", "click Canvas/MainMenu/Buttons/Settings");
+        Assert.False(Shows("Globals/Modal/Title: Early access"));
+        Do("click Canvas/MainMenu/Buttons/Settings");
         Assert.True(Shows("Canvas/Settings/Game/Sensitivity/Value: 110"));
         Assert.True(Shows("Canvas/Settings/Game/ControlHints/Toggle [toggle off]"));
+        Do("click Canvas/Settings/Tabs/Graphics");
+        Assert.True(Shows("Canvas/Settings/Graphics/Fov/Value: 70"));
+        Assert.True(Shows("Canvas/Settings/Graphics/Quality/Value: Low"));
         Assert.Empty(EngineHost.Exceptions);
     }
 

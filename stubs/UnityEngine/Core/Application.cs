@@ -1,7 +1,8 @@
-// Stand-in for Unity's Application, Debug and PlayerPrefs: product name and data path set by the start, Quit flags EngineHost, logs go to standard output, prefs live in memory.
+// Stand-in for Unity's Application, Debug and PlayerPrefs: product name and data path set by the start, Quit flags EngineHost, logs go to standard output, prefs kept in a file in the data folder between runs, as Unity keeps them.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -58,38 +59,71 @@ namespace UnityEngine
         }
     }
 
+    // Read from the data folder's file at their first use after a start, and written there at each change.
     public static class PlayerPrefs
     {
-        private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        private static Dictionary<string, object> values;
+
+        private static string FilePath
+        {
+            get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); }
+        }
+
+        private static Dictionary<string, object> Values
+        {
+            get
+            {
+                if (values == null)
+                {
+                    values = new Dictionary<string, object>();
+                    if (File.Exists(FilePath))
+                    {
+                        foreach (KeyValuePair<string, JsonElement> entry in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(FilePath)))
+                        {
+                            values[entry.Key] = entry.Value.ValueKind == JsonValueKind.Number ? (object)entry.Value.GetInt32() : entry.Value.GetString();
+                        }
+                    }
+                }
+                return values;
+            }
+        }
 
         public static bool HasKey(string key)
         {
-            return values.ContainsKey(key);
+            return Values.ContainsKey(key);
         }
 
         public static int GetInt(string key)
         {
-            return values.TryGetValue(key, out object value) && value is int i ? i : 0;
+            return Values.TryGetValue(key, out object value) && value is int i ? i : 0;
         }
 
         public static string GetString(string key)
         {
-            return values.TryGetValue(key, out object value) && value is string s ? s : "";
+            return Values.TryGetValue(key, out object value) && value is string s ? s : "";
         }
 
         public static void SetInt(string key, int value)
         {
-            values[key] = value;
+            Set(key, value);
         }
 
         public static void SetString(string key, string value)
         {
-            values[key] = value;
+            Set(key, value);
         }
 
-        internal static void Clear()
+        private static void Set(string key, object value)
         {
-            values.Clear();
+            Values[key] = value;
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(values));
+        }
+
+        // A new start reads the file again.
+        internal static void ResetState()
+        {
+            values = null;
         }
     }
 }

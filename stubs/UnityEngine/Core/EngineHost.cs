@@ -149,7 +149,7 @@ namespace UnityEngine
             Physics.ResetState();
             SceneManager.ResetState(bootSceneName);
             Time.ResetState();
-            PlayerPrefs.Clear();
+            PlayerPrefs.ResetState();
             LayerMask.ResetLayers();
             Exceptions.Clear();
             QuitRequested = false;
