@@ -89,7 +89,8 @@ public static partial class BootScene
         Label("Text", loading.transform, "ui_loading");
         Camera loadingCamera = Kit.Obj("Camera", loading.transform).AddComponent<Camera>();
         loadingCamera.enabled = false;
-        Kit.Add<UILoadingScreen>(loading.gameObject, "uiView", loading, "loadingVFX", loading.gameObject.AddComponent<ParticleSystem>(), "loadingCamera", loadingCamera);
+        Kit.Set(GameSceneManager.Instance, "loadingScreen",
+            Kit.Add<UILoadingScreen>(loading.gameObject, "uiView", loading, "loadingVFX", loading.gameObject.AddComponent<ParticleSystem>(), "loadingCamera", loadingCamera));
     }
 
     // A text showing a string of the localization schema, kept up to date by the game's listener when the language changes.

@@ -19,6 +19,7 @@ public class UILoadingScreen : MonoBehaviour
     public void OnLoadingStarted()
     {
         uiView.Show(false);
+        StopAllCoroutines();
         StartCoroutine(FadeOutVolume());
 
         Time.timeScale = 0;
@@ -34,6 +35,7 @@ public class UILoadingScreen : MonoBehaviour
         Application.targetFrameRate = -1;
 
         uiView.Hide(false);
+        StopAllCoroutines();
         StartCoroutine(FadeInVolume());
 
         loadingCamera.enabled = false;

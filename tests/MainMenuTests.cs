@@ -114,10 +114,16 @@ public class MainMenuTests : IDisposable
         Assert.Equal(2, core.GetEntry<int>("core_difficulty"));
         Assert.Equal(1.5f, core.GetEntry<Dictionary<string, float>>("core_difficulty_overrides")[GameData.PropHungerLoss]);
         Assert.Equal(0, PlayerPrefs.GetInt("tutorial_enabled"));
+        // The loading screen shows while the island loads, and goes once it is loaded.
+        Assert.True(Shows("Globals/Loading/Text: Loading..."));
+        Assert.Equal(0f, Time.timeScale);
 
         Do("wait 0.5");
         Assert.True(Loaded(GameStart.GameplayScene));
         Assert.False(Loaded(GameStart.MainMenuScene));
+        Do("wait 0.5");
+        Assert.False(Shows("Globals/Loading/Text: Loading..."));
+        Assert.Equal(1f, Time.timeScale);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -170,10 +176,17 @@ public class MainMenuTests : IDisposable
         WriteSave("older", "Easy", 2, DateTime.Now.AddDays(-1));
         string newer = WriteSave("newer", "Hard", 5, DateTime.Now);
         GameStart.Boot(dataRoot);
-        Do("click Globals/Modal/Buttons/Ok", "click Canvas/MainMenu/Buttons/Continue", "wait 0.5");
+        Do("click Globals/Modal/Buttons/Ok");
+        // The press alone, before the frame in which the island loads: the loading screen shows, and goes once it is loaded.
+        PlayerConsole.Find("Canvas/MainMenu/Buttons/Continue").GetComponent<Button>().OnPointerClick(new PointerEventData());
+        Assert.True(Shows("Globals/Loading/Text: Loading..."));
+        Assert.False(Loaded(GameStart.GameplayScene));
+        Do("wait 0.5");
         Assert.Equal(newer, SaveManager.Instance.ReadContainer("meta").GetEntry<string>("path"));
         Assert.True(Loaded(GameStart.GameplayScene));
         Assert.False(Loaded(GameStart.MainMenuScene));
+        Do("wait 0.5");
+        Assert.False(Shows("Globals/Loading/Text: Loading..."));
         Assert.Empty(EngineHost.Exceptions);
     }
 

@@ -25,11 +25,20 @@ namespace MelleLio.Engine.Scenes
         [SerializeField, Title("Scenes")]
         private string sceneMainMenuHandle;
 
+        [SerializeField]
+        private UILoadingScreen loadingScreen;
+
         public string SceneMainMenuHandle => sceneMainMenuHandle;
 
+        // The loading screen shows while the scene loads and goes when it is loaded
         public void LoadScene(string handle)
         {
-            UnitySceneManager.LoadSceneAsync(handle, LoadSceneMode.Additive);
+            AsyncOperation operation = UnitySceneManager.LoadSceneAsync(handle, LoadSceneMode.Additive);
+            if (operation != null && loadingScreen != null)
+            {
+                loadingScreen.OnLoadingStarted();
+                operation.completed += x => loadingScreen.OnLoadingCompleted();
+            }
         }
 
         public void UnloadScene(string handle)
