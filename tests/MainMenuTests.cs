@@ -5,7 +5,6 @@ using System.Linq;
 using Doozy.Engine.UI;
 using MelleLio.Engine.Saves;
 using Newtonsoft.Json;
-using Steamworks;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -206,8 +205,18 @@ public class MainMenuTests : IDisposable
     public void ReportBugOpensTheSteamOverlay()
     {
         GameStart.Boot(dataRoot);
-        Do("click Globals/Modal/Buttons/Ok", "click Canvas/MainMenu/Buttons/ReportBug");
-        Assert.StartsWith("https://steamcommunity.com/app/", SteamFriends.LastWebOverlayUrl);
+        TextWriter stdout = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            Do("click Globals/Modal/Buttons/Ok", "click Canvas/MainMenu/Buttons/ReportBug");
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+        }
+        Assert.Contains("Steam overlay: https://steamcommunity.com/app/STEAM_APP_ID/discussions/1/" + Environment.NewLine, log.ToString());
         Assert.Empty(EngineHost.Exceptions);
     }
 

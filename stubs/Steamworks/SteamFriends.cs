@@ -1,13 +1,11 @@
-// Stand-in for Steamworks' friends API: does nothing; the last web overlay URL asked for is kept so it can be observed.
+// Stand-in for Steamworks' friends API: there is no Steam overlay here, so the web overlay prints the URL it was asked to open, in one line.
 namespace Steamworks
 {
     public static class SteamFriends
     {
-        public static string LastWebOverlayUrl { get; private set; }
-
         public static void OpenWebOverlay(string url, bool modal)
         {
-            LastWebOverlayUrl = url;
+            System.Console.WriteLine("Steam overlay: " + url);
         }
     }
 }
