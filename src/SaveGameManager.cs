@@ -91,7 +91,9 @@ public class SaveGameManager : MonoBehaviour
             typeof(KeyValuePair<string, byte[]>[]),
             typeof(string),
             typeof(byte[]),
-            EqualityComparer<string>.Default.GetType()
+            EqualityComparer<string>.Default.GetType(),
+            // The type .NET writes a string dictionary's default comparer as (on Mono it is the default's own type).
+            Type.GetType("System.Collections.Generic.GenericEqualityComparer`1[System.String]")
         };
 
         public override Type BindToType(string assemblyName, string typeName)
