@@ -52,6 +52,7 @@ public static partial class GameData
         CreateInteractablesPart();
         CreateWildlifePart();
         CreateWeaponsPart();
+        CreatePlacedPart();
     }
 
     // The data each area of the game adds, one partial method a part, each in its own file.
@@ -62,6 +63,7 @@ public static partial class GameData
     static partial void CreateInteractablesPart();
     static partial void CreateWildlifePart();
     static partial void CreateWeaponsPart();
+    static partial void CreatePlacedPart();
 
     // Profiles: easy, hard, and custom last (UIMainMenuNewGame's custom option; its overrides come from the menu's options).
     private static void CreateDifficulties()

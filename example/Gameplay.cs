@@ -22,6 +22,7 @@ public static partial class Gameplay
     static partial void BuildWildlifePart(GameObject player);
     static partial void BuildWeaponsPart(GameObject player);
     static partial void BuildSettingsPart(GameObject player);
+    static partial void BuildPlacedPart(GameObject systems, GameObject player);
 
     public static void Build()
     {
@@ -42,6 +43,7 @@ public static partial class Gameplay
         BuildWildlifePart(player);
         BuildWeaponsPart(player);
         BuildSettingsPart(player);
+        BuildPlacedPart(systems, player);
         Kit.Add<SaveLoadHandler>(Kit.Obj("SaveLoad", player), "savingStringLocaleId", "ui_menu_savegame_notice");
     }
 

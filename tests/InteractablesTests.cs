@@ -409,7 +409,7 @@ public class InteractablesTests : GameTest
         Assert.Equal(1, fireSave.GetEntry<int>("burningLeft"));
         EquipmentItemRuntime.Saveable meatSave = save.Values.Single(x => x.Id.StartsWith("cook_")).GetEntry<EquipmentItemRuntime.Saveable>("base");
         Assert.Equal("meat_rabbit", meatSave.referenceId);
-        Assert.False(save.Values.Single(x => x.Id.StartsWith("door_")).GetEntry<bool>("locked"));
+        Assert.False(save.Values.Single(x => x.Id == "door_" + Logic<SimpleDoor>("ShedDoor").transform.GetIdOfTransform()).GetEntry<bool>("locked"));
 
         LoadLatest();
         var fire = Logic<Fire>("LeanTo/Campfire");

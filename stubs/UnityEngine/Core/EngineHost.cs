@@ -65,6 +65,7 @@ namespace UnityEngine
             CallAll(Message.Update);
             Coroutine.RunFramePhase();
             Animator.SendDueEvents();
+            Animator.RunIKPass();
             CallAll(Message.LateUpdate);
             Raise(AfterUpdate);
             Coroutine.RunPhase(Coroutine.Wait.EndOfFrame);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator, its controller types and animation events: store the parameters, IK goals and states that are set and give them back; nothing is animated, but a played clip's events reach the behaviours on the animator's object at their times.
+// Stand-in for Unity's Animator, its controller types and animation events: store the parameters, IK goals and states that are set and give them back; nothing is animated, but a played clip's events reach the behaviours on the animator's object at their times, and each frame's IK pass calls their OnAnimatorIK.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -69,6 +69,7 @@ namespace UnityEngine
         private readonly Dictionary<AvatarIKGoal, IKTarget> goals = new Dictionary<AvatarIKGoal, IKTarget>();
         private readonly Dictionary<AvatarIKHint, IKTarget> hints = new Dictionary<AvatarIKHint, IKTarget>();
         private static readonly List<Animator> scheduled = new List<Animator>();
+        private static readonly Dictionary<Type, MethodInfo> ikReceivers = new Dictionary<Type, MethodInfo>();
         private readonly List<(int layer, float at, string function)> pending = new List<(int, float, string)>();
         private Vector3 lookAtPosition;
         private float lookAtWeight;
@@ -158,6 +159,33 @@ namespace UnityEngine
                 if (animator.pending.Count == 0)
                 {
                     scheduled.Remove(animator);
+                }
+            }
+        }
+
+        // Stand-in only, called by the frame loop after the animation events: the IK pass of the base layer (as Unity runs it for a layer
+        // with IK on) calls OnAnimatorIK(0) on the behaviours of each active animator's object.
+        internal static void RunIKPass()
+        {
+            foreach (MonoBehaviour mb in EngineHost.behaviours.ToArray())
+            {
+                Type type = mb.GetType();
+                if (!ikReceivers.TryGetValue(type, out MethodInfo method))
+                {
+                    method = type.GetMethod("OnAnimatorIK", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(int) }, null);
+                    ikReceivers[type] = method;
+                }
+                Animator animator = method == null || mb.isDestroyed || !mb.live || !mb.started ? null : mb.GetComponent<Animator>();
+                if (animator != null && animator.isActiveAndEnabled)
+                {
+                    try
+                    {
+                        method.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, new object[] { 0 }, null);
+                    }
+                    catch (Exception ex)
+                    {
+                        EngineHost.ReportException(ex);
+                    }
                 }
             }
         }
