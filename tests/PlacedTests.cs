@@ -7,6 +7,7 @@ using MelleLio.Game.Mechanics.Doors;
 using MelleLio.Game.Mechanics.Interactables;
 using MelleLio.Game.Mechanics.Loot;
 using MelleLio.Game.Survivor;
+using MelleLio.Game.Survivor.Animation;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Game.Survivor.Journal;
 using MelleLio.Game.UI;
@@ -182,6 +183,24 @@ public class PlacedTests : GameTest
         Assert.Equal(loot, spots.Select(x => x.ItemRuntimeOverride?.ReferenceId));
         LootManager.Instance.DeregisterVolume(hut);
         Assert.Empty(LootManager.Instance.LootVolumes);
+        AssertClean();
+    }
+
+    // An override of the right hand holds for the next IK pass only; a second one before it is ignored.
+    [Fact]
+    public void TheBodysHandIkTakesAnOverrideForOnePass()
+    {
+        SurvivorCore core = SurvivorCore.Instance;
+        Animator body = core.GetComponent<Animator>();
+        AnimatorIk ik = core.GetComponent<AnimatorIk>();
+        Vector3 grip = core.transform.position + new Vector3(0f, 1f, 0.5f);
+        ik.OverrideRightHand(grip, grip, Quaternion.identity, 1f, 1f, 1f);
+        ik.OverrideRightHand(Vector3.zero, Vector3.zero, Quaternion.identity, 1f, 1f, 1f);
+        Do("wait 0.02");
+        Assert.Equal(grip, body.GetIKPosition(AvatarIKGoal.RightHand));
+        Assert.Equal(1f, body.GetIKPositionWeight(AvatarIKGoal.RightHand));
+        Do("wait 0.02");
+        Assert.Equal(0f, body.GetIKPositionWeight(AvatarIKGoal.RightHand));
         AssertClean();
     }
 
