@@ -32,6 +32,15 @@ public static partial class Gameplay
         Trigger(cot);
 
         BuildCampfire(camp);
+        // Birch bark for tinder lies by the lean-to; the shed's key on the path to the shed.
+        WorldPickable("BirchBark", camp.transform, new Vector3(4f, 0f, 14f), GameData.Tinder, 3);
+        WorldPickable("ShedKey", camp.transform, new Vector3(-5f, 0f, 11f), GameData.ShedKey, 1);
+        // What the camp's other jobs take, left about the camp: sticks, a whetstone, a tin pot, a pine torch and rabbit meat.
+        WorldPickable("Sticks", camp.transform, new Vector3(0f, 0f, 14f), GameData.Sticks, 3);
+        WorldPickable("Whetstone", camp.transform, new Vector3(-4f, 0f, 5f), GameData.Whetstone, 1);
+        WorldPickable("Pot", camp.transform, new Vector3(4f, 0f, 11f), GameData.Pot, 1);
+        WorldPickable("Torch", camp.transform, new Vector3(0f, 0f, 11f), GameData.Torch, 1);
+        WorldPickable("RabbitMeat", camp.transform, new Vector3(12f, 0f, 5f), GameData.MeatRaw, 2);
 
         // The shed door: locked until the survivor carries its key; then it opens and closes.
         GameObject door = Interactable("ShedDoor", camp, new Vector3(-8f, 0f, 14f), new Vector3(1f, 2f, 0.2f), "entity_shed_door", "entity_open");

@@ -27,6 +27,11 @@ public static partial class Gameplay
     {
         (Category.Tool, "tool", 4, 1), (Category.Food, "food", 4, 3), (Category.FirstAid, "firstaid", 4, 2), (Category.Craft, "craft", 4, 3),
     };
+    // What the backpack panel says of each category's tab while the pointer is over it.
+    private static readonly string[] InventoryHints =
+    {
+        "Knives, hatchets and what else is held in hand", "What is eaten and drunk", "Bandages and medicine", "What fires, crafts and mending take",
+    };
 
     static partial void BuildInventoryPart(GameObject player)
     {
@@ -243,9 +248,19 @@ public static partial class Gameplay
         GameObject grids = Panel("Backpack", page);
         var tabButtons = new List<Button>();
         var categories = new List<UIInventory.InventoryCategoryDescriptor>();
+        TMPro.TextMeshProUGUI hover = Kit.Text("Hover", tabs.transform);
+        hover.gameObject.SetActive(false);
+        BackpackPanel hints = Kit.Add<BackpackPanel>(tabs, "hoverLabel", hover);
         foreach (var grid in InventoryGrids)
         {
             Button tab = LabelButton(grid.category.ToString(), tabs.transform, "ui_inventory_" + grid.name);
+            // The tab's hint shows on the backpack panel while the pointer is over it, wired through an event trigger as a scene wires it.
+            BackpackButton hint = Kit.Add<BackpackButton>(tab.gameObject, "backpackPanel", hints, "description", InventoryHints[tabButtons.Count]);
+            var enter = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
+            enter.callback.AddListener(x => hint.OnPointerEnter());
+            var exit = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
+            exit.callback.AddListener(x => hint.OnPointerExit());
+            Kit.Add<EventTrigger>(tab.gameObject, "triggers", new List<EventTrigger.Entry> { enter, exit });
             tab.gameObject.SetActive(false);
             Ping(tab.transform, "Ping");
             tab.gameObject.SetActive(true);
@@ -257,8 +272,10 @@ public static partial class Gameplay
             {
                 for (int x = 0; x < grid.x; x++)
                 {
-                    Image cell = Kit.Obj("Cell_" + x + "_" + y, root.gameObject).AddComponent<Image>();
-                    images.Add(cell);
+                    // The grid's cell under each slot, where a dragged item is let go.
+                    GameObject cell = Panel("Cell_" + x + "_" + y, root.transform);
+                    Kit.Set(cell.GetComponent<RectTransform>(), "pivot", new Vector2(0f, 1f), "anchoredPosition", new Vector2(x * 100f, -y * 100f));
+                    images.Add(cell.AddComponent<Image>());
                     slots.Add(Slot("Slot_" + x + "_" + y, root.transform, new Vector2(x * 100f, -y * 100f)));
                 }
             }
@@ -268,21 +285,16 @@ public static partial class Gameplay
         Kit.Add<UIInventoryTabs>(tabs, "tabButtons", tabButtons);
         UIInventoryContextualMenu menu = ContextMenu(page);
         GameObject drop = Panel("Drop", page);
-        drop.GetComponent<RectTransform>().sizeDelta = new Vector2(300f, 600f);
+        Kit.Set(drop.GetComponent<RectTransform>(), "sizeDelta", new Vector2(300f, 600f), "pivot", Vector2.zero);
         Label("Label", drop.transform, "ui_inventory_drop");
         UIInventory inventory = Kit.Add<UIInventory>(page.gameObject, "categories", categories, "contextualMenu", menu, "tabsMenu", tabs,
-            "doozyView", page.GetComponent<UIView>(), "labelWeight", Kit.Text("Weight", page), "outputSlotTemplate", EngineHost.Prefab("OutputSlot", x => SlotParts(x)),
+            "doozyView", page.GetComponent<UIView>(), "labelWeight", Kit.Text("Weight", page), "outputSlotTemplate", EngineHost.Prefab("OutputSlot", OutputSlot),
             "outputSlotContainer", Panel("Outputs", page).GetComponent<RectTransform>(), "dropSlotContainer", drop.GetComponent<RectTransform>(),
             "notificationPingGlobal", Ping(page, "Ping"));
         for (int i = 0; i < categories.Count; i++)
         {
             int category = (int)categories[i].category;
-            // The category's tab and the slots (a right click opens the slot's context menu; the click of a slot stands for it).
             categories[i].categoryButton.onClick.AddListener(() => inventory.OnRefresh(category));
-            foreach (UIInventorySlot slot in categories[i].backpackCategorySlots)
-            {
-                slot.GetComponent<Button>().onClick.AddListener(() => inventory.SetupContextualOverlay(slot, true));
-            }
         }
         UIInventoryClothing clothing = BuildClothingPanel(page);
         // The page refreshes as it shows, and as the character screen shows with the page already up.
@@ -312,7 +324,14 @@ public static partial class Gameplay
         return SlotParts(go);
     }
 
-    private static UIInventorySlot SlotParts(GameObject go)
+    // An interactable's slot on the inventory page: its name stays shown while the slot within is empty and hidden.
+    private static void OutputSlot(GameObject go)
+    {
+        go.AddComponent<RectTransform>();
+        SlotParts(Panel("Slot", go.transform), Kit.Text("Label", go.transform));
+    }
+
+    private static UIInventorySlot SlotParts(GameObject go, TMPro.TextMeshProUGUI label = null)
     {
         if (go.GetComponent<RectTransform>() == null)
         {
@@ -320,7 +339,7 @@ public static partial class Gameplay
         }
         go.AddComponent<Canvas>();
         UIInventorySlot slot = Kit.Add<UIInventorySlot>(go, "imageSprite", new[] { Panel("Icon", go.transform).AddComponent<Image>(), Panel("Icon2", go.transform).AddComponent<Image>() },
-            "progressor", Panel("Condition", go.transform).AddComponent<Image>(), "label", Kit.Text("Count", go.transform));
+            "progressor", Panel("Condition", go.transform).AddComponent<Image>(), "label", label ?? Kit.Text("Count", go.transform));
         slot.rectTransform = go.GetComponent<RectTransform>();
         return slot;
     }

@@ -20,8 +20,8 @@ public class CraftingTests : GameTest
 
     public CraftingTests() : base("crafting")
     {
-        Do("click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start",
-            "click Globals/Modal/Buttons/Ok", "wait 12");
+        Do("click Globals/Modal/Buttons/Ok", "click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start",
+            "wait 12");
     }
 
     private static int Count(string id) => SurvivorCore.InstanceEquipmentModule.ItemContainer.Count(x => x.ReferenceId == id);
@@ -148,15 +148,13 @@ public class CraftingTests : GameTest
         Assert.Equal(player, ((RectTransform)PlayerConsole.Find("Character/Map/Scroll/Maps/Player").transform).anchoredPosition);
 
         // Scrolling zooms out, down to the map's smallest scale.
-        var scroll = (UnityEngine.EventSystems.IScrollHandler)PlayerConsole.Find("Character/Map/Scroll").GetComponent<UIMap>();
-        scroll.OnScroll(new UnityEngine.EventSystems.PointerEventData { scrollDelta = new Vector2(0f, -5f) });
+        Do("scroll Character/Map/Scroll -5");
         Assert.Equal(1.5f, maps.localScale.x, 3);
-        scroll.OnScroll(new UnityEngine.EventSystems.PointerEventData { scrollDelta = new Vector2(0f, -50f) });
+        Do("scroll Character/Map/Scroll -50");
         Assert.Equal(0.8f, maps.localScale.x, 3);
 
         // A pin where the pointer is; the survivor carries two.
-        Rewired.StandInDevice.MoveMouse(new Vector2(120f, 80f));
-        Do("press ui_map_pushpin");
+        Do("point 120 80", "press ui_map_pushpin");
         Assert.Contains("Character/Map/Pins: Pins used 1/2", Screen);
         Assert.Single(SurvivorCore.InstanceMappingModule.Pins, x => x != Vector2.zero);
         AssertClean();
@@ -169,8 +167,7 @@ public class CraftingTests : GameTest
         Do("press ui_journal", "click " + Rope + "/Craft", "wait 1");
         SurvivorCore.InstanceCraftModule.Salvage(SurvivorCore.InstanceEquipmentModule.FindItem(GameData.Rope));
         Do("press ui_journal", "press ui_journal", "click " + Rope + "/Craft", "press ui_journal", "look Lighthouse", "wait 4", "press ui_map");
-        Rewired.StandInDevice.MoveMouse(new Vector2(120f, 80f));
-        Do("press ui_map_pushpin", "press ui_map");
+        Do("point 120 80", "press ui_map_pushpin", "press ui_map");
         Vector2 pin = SurvivorCore.InstanceMappingModule.Pins[0];
         Assert.Equal(2, CraftingLevel);
         Do("look Camp/Manual", "press interaction_use", "wait 4");

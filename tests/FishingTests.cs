@@ -26,11 +26,6 @@ public class FishingTests : GameTest
         return SurvivorCore.InstanceEquipmentModule.ItemContainer.FirstOrDefault(x => x.ReferenceId == id);
     }
 
-    private static UIInventory.InventoryOutputDescriptor Slot(string id)
-    {
-        return UIInventory.instance.LastOutputDescriptors.Single(x => x.identifier == id);
-    }
-
     [Fact]
     public void AnIceHoleIsBrokenOpenWithABladeAndAFishBitesTheBaitAndIsReeledIn()
     {
@@ -49,10 +44,11 @@ public class FishingTests : GameTest
         EquipmentItemRuntime tackle = Carried("tackle_fishing");
         EquipmentItemRuntime meat = Carried("meat_deer");
         Do("look Lake/IceHole", "press interaction_use", "wait 1");
-        Assert.False(Slot("tool").handler.AllowSlotInput("tool", meat));
-        Slot("tool").handler.OnSlotInput("tool", tackle);
+        // The meat is no tackle; the tackle, then the meat as its lure, dragged onto the hole's slots.
+        Assert.False(Put("tool", meat));
+        Assert.True(Put("tool", tackle));
         Do("wait 0.5");
-        Slot("lure").handler.OnSlotInput("lure", meat);
+        Assert.True(Put("lure", meat));
         Do("wait 1");
         Assert.True(hole.IsCasted);
         Assert.Null(Carried("tackle_fishing"));
@@ -123,7 +119,7 @@ public class FishingTests : GameTest
 
         Do("look Lake/Water", "press interaction_item_action_1", "wait 1");
         Assert.True(rod.IsAiming);
-        Slot("lure").handler.OnSlotInput("lure", Carried("meat_deer"));
+        Assert.True(Put("lure", Carried("meat_deer")));
         Do("wait 0.5", "press ui_skip", "wait 0.5", "press interaction_item_action_1", "wait 0.5");
         Assert.True(rod.IsCasted);
         Assert.Equal(1, SurvivorCore.InstanceEquipmentModule.ItemContainer.Count(x => x.ReferenceId == "meat_deer"));

@@ -24,7 +24,7 @@ public class GameplayTests : GameTest
     // The menu's new game: difficulty chosen with the arrows (0 easy, 1 hard), tutorial on or off, then the intro cutscene runs out.
     private void NewGame(int difficulty, bool tutorial)
     {
-        Do("click Canvas/MainMenu/Buttons/New");
+        Do("click Globals/Modal/Buttons/Ok", "click Canvas/MainMenu/Buttons/New");
         for (int i = 0; i < difficulty; i++)
         {
             Do("click Canvas/NewGame/Difficulty/Next");

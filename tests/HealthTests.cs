@@ -86,7 +86,7 @@ public class HealthTests : GameTest
         Assert.Equal(-0.3f, Health.StatGetGainValue("health"), 3);
 
         // A meal of beans from the backpack treats half of it, the hot spring's warmth the rest.
-        Do("press ui_inventory", "click Character/Inventory/Categories/Food", "wait 1", "click Character/Inventory/Backpack/Food/Slot_0_0",
+        Do("press ui_inventory", "click Character/Inventory/Categories/Food", "wait 1", "click Character/Inventory/Backpack/Food/Slot_0_0 right",
             "click Character/Inventory/Context/Expanded/Consume", "press ui_inventory", "wait 1");
         Assert.Equal(0.5f, Active("hypothermia").TreatmentProgress, 3);
         Assert.Contains("hypothermia_food", Health.ContactedAfflictionsTreatmets);

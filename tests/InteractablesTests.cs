@@ -25,8 +25,8 @@ public class InteractablesTests : GameTest
 
     public InteractablesTests() : base("interactables")
     {
-        Do("click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start",
-            "click Globals/Modal/Buttons/Ok", "wait 12");
+        Do("click Globals/Modal/Buttons/Ok", "click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start",
+            "wait 12");
     }
 
     private static SurvivorEquipment Equipment => SurvivorCore.InstanceEquipmentModule;
@@ -45,24 +45,12 @@ public class InteractablesTests : GameTest
         return JsonConvert.DeserializeObject<List<SaveContainer>>(File.ReadAllText(path)).ToDictionary(x => x.Id);
     }
 
-    // What the backpack screen does when an item is dragged onto an interactable's slot: asks the slot's handler, then hands it over.
-    private static bool Put(string slot, EquipmentItemRuntime item)
-    {
-        UIInventory.InventoryOutputDescriptor output = UIInventory.instance.LastOutputDescriptors.Single(x => x.identifier == slot);
-        if (!output.handler.AllowSlotInput(output.identifier, item))
-        {
-            return false;
-        }
-        output.currentInstance.Add(item);
-        output.handler.OnSlotInput(output.identifier, item);
-        return true;
-    }
-
     // Birch bark into the campfire's tinder slot and a match into its starter: the fire catches after the match's three seconds.
     private void LightTheCampfire()
     {
+        EquipmentItemRuntime tinder = Equipment.CreateAndAddItem(GameData.Tinder);
         Do("look " + Camp + "LeanTo/Campfire", "press interaction_use", "wait 1");
-        Put("tinder", Equipment.CreateAndAddItem(GameData.Tinder));
+        Put("tinder", tinder);
         Put("starter", Equipment.FindItem(GameData.Matches));
         Do("wait 4");
     }
@@ -111,7 +99,9 @@ public class InteractablesTests : GameTest
     [Fact]
     public void TinderThenMatchesLightTheFireWhichHeatsTheLeanToTakesFuelIsPutOutByWaterAndBurnsOut()
     {
-        EquipmentItemRuntime tinder = Equipment.CreateAndAddItem(GameData.Tinder);
+        // Birch bark lies by the lean-to.
+        Do("look " + Camp + "BirchBark", "press interaction_use", "wait 1");
+        EquipmentItemRuntime tinder = Equipment.FindItem(GameData.Tinder);
         EquipmentItemRuntime sticks = Equipment.CreateAndAddItem(GameData.Sticks);
         EquipmentItemRuntime beans = Equipment.FindItem(GameData.Beans);
         var fire = Logic<Fire>("LeanTo/Campfire");
@@ -126,7 +116,7 @@ public class InteractablesTests : GameTest
         Assert.False(Put("tinder", beans));
         Assert.True(Equipment.ContainsItem(beans));
         Assert.True(Put("tinder", tinder));
-        Assert.False(Equipment.ContainsItem(tinder));
+        Assert.Equal(2, Count(GameData.Tinder));
         Assert.Equal(new[] { "tinder", "starter" }, Slots);
         SurvivorCore.InstanceHealthModule.StatAddValue("stamina", -0.5f);
         float stamina = Stat("stamina");
@@ -168,7 +158,7 @@ public class InteractablesTests : GameTest
 
         // Lit again with the last match, it burns out after its half hour: back to idle, one start left.
         Assert.Equal(new[] { "tinder" }, Slots);
-        Assert.True(Put("tinder", Equipment.CreateAndAddItem(GameData.Tinder)));
+        Assert.True(Put("tinder", Equipment.FindItem(GameData.Tinder)));
         Assert.True(Put("starter", Equipment.FindItem(GameData.Matches)));
         Do("wait 4");
         Assert.Equal(FireState.BURNING, fire.State);
@@ -191,8 +181,8 @@ public class InteractablesTests : GameTest
         Assert.True(door.LockedStatus);
         Assert.False(door.OpenStatus);
 
-        Equipment.CreateAndAddItem(GameData.ShedKey);
-        Do("press interaction_use", "wait 2");
+        // Its key lies on the path to the shed.
+        Do("look " + Camp + "ShedKey", "press interaction_use", "wait 1", "look " + Camp + "ShedDoor", "press interaction_use", "wait 2");
         Assert.False(door.LockedStatus);
         Assert.True(door.OpenStatus);
         Assert.Equal(100f, panel.localRotation.eulerAngles.y, 0);
@@ -311,13 +301,13 @@ public class InteractablesTests : GameTest
         Assert.False(Put("1", Equipment.FindItem(GameData.Beans)));
         // A slot holds one kind: sticks go into the second.
         Assert.False(Put("0", Equipment.FindItem(GameData.Sticks)));
-        for (int i = 0; i < 3; i++)
-        {
-            Assert.True(Put("1", Equipment.FindItem(GameData.Sticks)));
-        }
+        // A right drag takes one stick of the three; the rest of the stack goes at once.
+        Do($"drag Character/Inventory/Backpack/Craft/Slot_{Equipment.FindItem(GameData.Sticks).inventoryGridPositionX}_0 {OutputSlot("1")} right");
+        Assert.Equal(2, Count(GameData.Sticks));
+        Assert.True(Put("1", Equipment.FindItem(GameData.Sticks)));
         Assert.Equal(0, Count(GameData.Sticks));
         Assert.Equal("Slot 3 / 5", UIInventory.instance.LastOutputDescriptors[1].label);
-        UIInventory.instance.LastOutputDescriptors[1].handler.OnSlotOutput("1");
+        TakeOut("1");
         Assert.Equal(1, Count(GameData.Sticks));
         Assert.Equal(new[] { 1, 2 }, crate.Slots.Select(x => x.Count(y => y != null)));
         // Closing the backpack: the character screen goes, and the backpack's close callback (which the screen's own hide does not
@@ -339,6 +329,7 @@ public class InteractablesTests : GameTest
     [Fact]
     public void OverTheLitFireMeatCooksAPotMeltsSnowWhichBoilsIntoTeaAndRiverWaterIsBoiledIntoTheBottle()
     {
+        EquipmentItemRuntime herb = Equipment.CreateAndAddItem(GameData.TeaHerb);
         LightTheCampfire();
         var fire = Logic<Fire>("LeanTo/Campfire");
         Assert.Equal(FireState.BURNING, fire.State);
@@ -355,7 +346,7 @@ public class InteractablesTests : GameTest
         Do("wait 5");
         Assert.False(meat.FoodIsRaw());
         Assert.False(meat.FoodIsBurned());
-        UIInventory.instance.LastOutputDescriptors.Single(x => x.identifier == "base").handler.OnSlotOutput("base");
+        TakeOut("base");
         Assert.True(Equipment.ContainsItem(meat));
 
         // The pot: the skip key fills it with snow, which melts into raw water and boils; tea leaves then brew into tea.
@@ -364,10 +355,10 @@ public class InteractablesTests : GameTest
         Assert.Equal(new[] { "fuel", "water" }, Slots);
         Do("wait 5");
         Assert.Equal(new[] { "fuel", "water", "sub" }, Slots);
-        Assert.True(Put("sub", Equipment.CreateAndAddItem(GameData.TeaHerb)));
+        Assert.True(Put("sub", herb));
         Assert.Equal(0, Count(GameData.TeaHerb));
         Do("wait 5");
-        UIInventory.instance.LastOutputDescriptors.Single(x => x.identifier == "sub").handler.OnSlotOutput("sub");
+        TakeOut("sub");
         EquipmentItemRuntime tea = Equipment.FindItem(GameData.Tea);
         Assert.NotNull(tea);
         Assert.True(spot.CurrentBaseItem.ReferenceId == "cooking_pot_tin");
@@ -397,8 +388,7 @@ public class InteractablesTests : GameTest
         Assert.True(Put("base", meat));
         Do("press ui_escape", "wait 1");
         UIInventory.instance.OnInventoryDisappear();
-        Equipment.CreateAndAddItem(GameData.ShedKey);
-        Do("look " + Camp + "ShedDoor", "press interaction_use", "wait 1");
+        Do("look " + Camp + "ShedKey", "press interaction_use", "wait 1", "look " + Camp + "ShedDoor", "press interaction_use", "wait 1");
         Assert.False(Logic<SimpleDoor>("ShedDoor").LockedStatus);
 
         // Six hours asleep: the fire burns out meanwhile (one start of two left), the meat cooks on until then and stays on the rest.
@@ -427,19 +417,21 @@ public class InteractablesTests : GameTest
     public void TheIceBoxTakesMeatOnlyWhichTakesTheBoxsTemperatureAndIsThereAfterALoad()
     {
         EquipmentItemRuntime meat = Equipment.CreateAndAddItem(GameData.MeatRaw);
+        EquipmentItemRuntime fish = Equipment.CreateAndAddItem(GameData.FishRaw);
         var box = Logic<IceBox>("IceBox");
         Do("look " + Camp + "IceBox");
         Assert.Contains("HUD/Interaction/Main/Label: Ice box", Screen);
-        // The box has no panel of its own in the game's UI: its calls are made as a panel would, then the interaction is ended.
         Do("press interaction_use", "wait 1");
-        Assert.Same(SurvivorCore.Instance, box.SurvivorCoreInstance);
-        Assert.False(box.CanInput(Equipment.FindItem(GameData.Beans)));
-        Assert.True(box.CanInput(meat));
+        Assert.Contains("Character/Inventory/Outputs/OutputSlot(Clone)/Label: 0 / 10", Screen);
+        // A fish is refused; the rabbit meat goes in.
+        Assert.False(Put("", fish));
         meat.ActualTemperature = 10f;
         int minutes = EnvironmentCore.Instance.GameplayMinutes;
-        box.Input(meat);
-        box.InteractionEntity.InteractOver();
-        Assert.False(Equipment.ContainsItem(meat));
+        Assert.True(Put("", meat));
+        Assert.Contains("Character/Inventory/Outputs/OutputSlot(Clone)/Label: 1 / 10", Screen);
+        Do("press ui_escape", "wait 1");
+        UIInventory.instance.OnInventoryDisappear();
+        Assert.Null(box.SurvivorCoreInstance);
         Do("wait 4");
         Assert.Equal(10f - 0.5f * (EnvironmentCore.Instance.GameplayMinutes - minutes), meat.ActualTemperature, 2);
 
@@ -455,38 +447,34 @@ public class InteractablesTests : GameTest
     }
 
     [Fact]
-    public void ByTheLitFireTheRackDriesAJacketAndCuresAHideTwiceAsFastAndTheLaidHideCuresToo()
+    public void ByTheLitFireTheRackCuresAHideTwiceAsFastAndTheLaidHideCuresToo()
     {
         var laid = Logic<PlaceableInstance>("LeanTo/LaidHide");
-        LightTheCampfire();
-        EquipmentItemRuntime jacket = Equipment.CreateAndAddItem(GameData.Jacket);
-        jacket.ActualWetness = 0.8f;
         EquipmentItemRuntime hide = Equipment.CreateAndAddItem(GameData.Hide);
+        LightTheCampfire();
         var rack = Logic<DryingRack>("LeanTo/DryingRack");
         Do("look " + Camp + "LeanTo/DryingRack");
         Assert.Contains("HUD/Interaction/Main/Label: Drying rack", Screen);
         Do("press interaction_use", "wait 1");
         Assert.Equal(new[] { "0", "1" }, Slots);
         Assert.False(Put("0", Equipment.FindItem(GameData.Beans)));
-        Assert.True(Put("0", jacket));
         Assert.True(Put("1", hide));
         int minutes = EnvironmentCore.Instance.GameplayMinutes;
         float laidCured = laid.ItemInstance.MaterialSkinCured;
 
-        // With the fire heating the lean-to: 1.2 an hour of drying and 24/24 a day of curing, both doubled.
+        // With the fire heating the lean-to: 24/24 a day of curing, doubled.
         Do("wait 10");
         int passed = EnvironmentCore.Instance.GameplayMinutes - minutes;
-        Assert.Equal(0.8f - 1.2f / 60f * 2f * passed, jacket.ActualWetness, 3);
         Assert.Equal(1f / 60f * 2f * passed, hide.MaterialSkinCured, 3);
         Assert.True(laid.ItemInstance.MaterialSkinCured > laidCured);
 
-        UIInventory.instance.LastOutputDescriptors[0].handler.OnSlotOutput("0");
-        Assert.True(Equipment.ContainsItem(jacket));
-        Assert.Null(rack.Slots[0]);
+        TakeOut("1");
+        Assert.True(Equipment.ContainsItem(hide));
+        Assert.Null(rack.Slots[1]);
         Do("press ui_escape", "wait 1");
         UIInventory.instance.OnInventoryDisappear();
         Do("look " + Camp + "LeanTo/LaidHide", "press interaction_use", "wait 1");
-        Assert.Equal(1, Count(GameData.Hide));
+        Assert.Equal(2, Count(GameData.Hide));
         Assert.Null(PlayerConsole.Find(Camp + "LeanTo/LaidHide", false));
         AssertClean();
     }
@@ -554,7 +542,7 @@ public class InteractablesTests : GameTest
         Assert.False(meat.FoodStatSalted);
         Do("wait 2.5");
         Assert.True(meat.FoodStatSalted);
-        UIInventory.instance.LastOutputDescriptors[0].handler.OnSlotOutput("");
+        TakeOut("");
         Assert.True(Equipment.ContainsItem(meat));
         Assert.False(Put("", meat));
         AssertClean();

@@ -21,7 +21,7 @@ public class InventoryTests : GameTest
     // three cans of beans and two boxes of matches.
     private void NewGame()
     {
-        Do("click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start", "wait 4");
+        Do("click Globals/Modal/Buttons/Ok", "click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start", "wait 4");
     }
 
     private static SurvivorEquipment Equipment => SurvivorCore.InstanceEquipmentModule;
@@ -98,22 +98,22 @@ public class InventoryTests : GameTest
         float thirst = Stat("thirst");
         float hunger = Stat("hunger");
 
-        Do("click Character/Inventory/Backpack/Food/Slot_1_0");
+        Do("click Character/Inventory/Backpack/Food/Slot_1_0 right");
         Assert.Contains("Character/Inventory/Context/Title: Soda", Screen);
         Do("click Character/Inventory/Context/Expanded/Consume", "wait 0.5");
         Assert.Equal(Math.Min(1f, thirst + 0.25f), Stat("thirst"), 2);
         Assert.Equal(hunger + 0.05f, Stat("hunger"), 2);
         Assert.Null(Find(GameData.Soda));
         Assert.NotNull(Find(GameData.CanEmpty));
-        Assert.Contains("HUD/NoticeArea/Notices/Notice(Clone)/Label: Soda consumed", Screen);
-        Assert.Contains("HUD/NoticeArea/Notices/Notice(Clone)/Label: Empty can", Screen);
+        Assert.Contains(Screen, x => x.EndsWith("/Label: Soda consumed"));
+        Assert.Contains(Screen, x => x.EndsWith("/Label: Empty can"));
         Assert.True(Equipment.RevealItemRevealedCheck(GameData.Soda, EquipmentItemRuntime.FoodState.Default));
 
         // Raw fish feeds less than cooked and brings the food poisoning risk.
         EquipmentItemRuntime fish = Find(GameData.FishRaw);
         Assert.Equal(EquipmentItemRuntime.FoodState.Raw, fish.GetFoodState());
         hunger = Stat("hunger");
-        Do("click Character/Inventory/Backpack/Food/Slot_2_0");
+        Do("click Character/Inventory/Backpack/Food/Slot_2_0 right");
         Assert.Contains("Character/Inventory/Context/Title: Raw fish", Screen);
         Do("click Character/Inventory/Context/Expanded/Consume", "wait 0.5");
         Assert.Equal(hunger + 0.1f, Stat("hunger"), 2);
@@ -125,8 +125,8 @@ public class InventoryTests : GameTest
     [Fact]
     public void TheInventoryScreenShowsTheGridsByCategoryTheWeightInThePlayersUnitsSortsAndItsContextMenuConsumesSalvagesAndDestroys()
     {
-        Do("click Canvas/MainMenu/Buttons/Settings", "click Canvas/Settings/Game/Units/Next", "click Canvas/Settings/Game/Buttons/Apply",
-            "click Canvas/Settings/Tabs/Back", "wait 1");
+        Do("click Globals/Modal/Buttons/Ok", "click Canvas/MainMenu/Buttons/Settings", "click Canvas/Settings/Game/Units/Next",
+            "click Canvas/Settings/Game/Buttons/Apply", "click Canvas/Settings/Tabs/Back", "wait 1");
         NewGame();
         Do("look Loot/Soda", "press interaction_use", "look Loot/Fish", "press interaction_use", "look Loot/Hatchet", "press interaction_use", "wait 1");
 
@@ -143,22 +143,22 @@ public class InventoryTests : GameTest
         Assert.Equal(new[] { "Slot_0_0", "Slot_1_0", "Slot_2_0" }, Slots("Food"));
 
         // Drinking the soda leaves a gap that sorting closes.
-        Do("click Character/Inventory/Backpack/Food/Slot_1_0", "click Character/Inventory/Context/Expanded/Consume", "wait 1");
+        Do("click Character/Inventory/Backpack/Food/Slot_1_0 right", "click Character/Inventory/Context/Expanded/Consume", "wait 1");
         Assert.Equal(new[] { "Slot_0_0", "Slot_2_0" }, Slots("Food"));
         Do("press ui_sort", "wait 0.5");
         Assert.Equal(new[] { "Slot_0_0", "Slot_1_0" }, Slots("Food"));
         Assert.Equal((1, 0), (Find(GameData.FishRaw).inventoryGridPositionX, Find(GameData.FishRaw).inventoryGridPositionY));
 
         // Destroying takes one can of beans from the stack of three.
-        Do("click Character/Inventory/Backpack/Food/Slot_0_0");
+        Do("click Character/Inventory/Backpack/Food/Slot_0_0 right");
         Assert.Contains("Character/Inventory/Context/Title: Canned beans x3", Screen);
         Do("click Character/Inventory/Context/Expanded/Destroy", "wait 1");
         Assert.Equal(2, Equipment.CountItem(GameData.Beans));
 
         // Salvaging the hatchet gives an empty can; the knife has no salvage.
-        Do("click Character/Inventory/Categories/Tool", "wait 1", "click Character/Inventory/Backpack/Tool/Slot_0_0");
+        Do("click Character/Inventory/Categories/Tool", "wait 1", "click Character/Inventory/Backpack/Tool/Slot_0_0 right");
         Assert.DoesNotContain("Character/Inventory/Context/Expanded/Salvage [button]", Screen);
-        Do("click Character/Inventory/Context/Expanded/Cancel", "wait 1", "click Character/Inventory/Backpack/Tool/Slot_1_0");
+        Do("click Character/Inventory/Context/Expanded/Cancel", "wait 1", "click Character/Inventory/Backpack/Tool/Slot_1_0 right");
         Assert.Contains("Character/Inventory/Context/Title: Hatchet", Screen);
         int cans = Equipment.CountItem(GameData.CanEmpty);
         Do("click Character/Inventory/Context/Expanded/Salvage", "wait 1");
@@ -328,7 +328,7 @@ public class InventoryTests : GameTest
         Assert.Equal(parkaDecay + 0.5f, parka.ActualDecayLevel, 2);
         Assert.Equal(beansDecay + 24f / 720f, beans.ActualDecayLevel, 2);
         Assert.Equal(EquipmentItemRuntime.FoodState.Spoiled, fish.GetFoodState());
-        Do("press ui_inventory", "click Character/Inventory/Categories/Food", "wait 1", "click Character/Inventory/Backpack/Food/Slot_1_0");
+        Do("press ui_inventory", "click Character/Inventory/Categories/Food", "wait 1", "click Character/Inventory/Backpack/Food/Slot_1_0 right");
         Assert.Contains("Character/Inventory/Context/Title: Spoiled fish", Screen);
         Do("click Character/Inventory/Context/Expanded/Consume", "wait 1");
         Assert.Contains(SurvivorCore.InstanceHealthModule.EnabledAfflictions(), x => x.Data == GameData.FoodPoisoningRisk);
@@ -382,11 +382,9 @@ public class InventoryTests : GameTest
         NewGame();
         Do("look Loot/Soda", "press interaction_use", "look Loot/Fish", "press interaction_use", "wait 1");
         Do("press ui_inventory", "click Character/Inventory/Categories/Food", "wait 1");
-        var inventory = MelleLio.UI.Character.UIInventory.instance;
-        var slots = inventory.categories.Find(x => x.category == EquipmentItem.BackpackCategory.Food).backpackCategorySlots;
 
         // The fish, dragged onto the last cell of the second row.
-        Drag(slots[2], (Vector2)slots[7].transform.position + new Vector2(50f, -50f));
+        Do("drag Character/Inventory/Backpack/Food/Slot_2_0 Character/Inventory/Backpack/Food/Cell_3_1");
         EquipmentItemRuntime fish = Find(GameData.FishRaw);
         Assert.Equal((3, 1), (fish.inventoryGridPositionX, fish.inventoryGridPositionY));
         Assert.Contains("Character/Inventory/Backpack/Food/Slot_3_1 [button]", Screen);
@@ -394,7 +392,7 @@ public class InventoryTests : GameTest
 
         // The soda, dragged out to the drop zone: it lies at the survivor's feet.
         float weight = Equipment.ItemsGetWeight();
-        Drag(slots[1], (Vector2)inventory.dropSlotContainer.position + new Vector2(10f, 10f));
+        Do("drag Character/Inventory/Backpack/Food/Slot_1_0 Character/Inventory/Drop");
         Assert.Null(Find(GameData.Soda));
         Assert.True(Equipment.ItemsGetWeight() < weight);
         Do("press ui_inventory", "wait 1", "look DroppedItem(Clone)");
@@ -402,16 +400,6 @@ public class InventoryTests : GameTest
         Do("press interaction_use", "wait 1");
         Assert.NotNull(Find(GameData.Soda));
         AssertClean();
-    }
-
-    // The player's drag of a slot (the console has no drag): pressed on the slot, let go at a screen point.
-    private static void Drag(UIInventorySlot slot, Vector2 to)
-    {
-        var data = new UnityEngine.EventSystems.PointerEventData { position = to, dragging = true };
-        ((UnityEngine.EventSystems.IBeginDragHandler)slot).OnBeginDrag(data);
-        ((UnityEngine.EventSystems.IDragHandler)slot).OnDrag(data);
-        ((UnityEngine.EventSystems.IEndDragHandler)slot).OnEndDrag(data);
-        EngineHost.Step(PlayerConsole.FrameTime);
     }
 
     [Fact]
@@ -431,7 +419,7 @@ public class InventoryTests : GameTest
         Assert.Contains($"Character/Inventory/Weight: {Equipment.ItemsGetWeight():0.0}/20 kg", Screen);
         var inventory = MelleLio.UI.Character.UIInventory.instance;
         Assert.Equal(inventory.labelWeightOver, inventory.labelWeight.color);
-        Do("click Character/Inventory/Backpack/Craft/Slot_1_0");
+        Do("click Character/Inventory/Backpack/Craft/Slot_1_0 right");
         Assert.Contains("Character/Inventory/Context/Title: Heavy rock", Screen);
         Do("click Character/Inventory/Context/Expanded/Destroy", "wait 1");
         Assert.False(Equipment.OverWeight);

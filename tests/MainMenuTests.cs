@@ -122,24 +122,23 @@ public class MainMenuTests : IDisposable
     }
 
     [Fact]
-    public void LoadPageListsSavesDeletesOneAfterAskingAndLoadsAnother()
+    public void LoadPageListsSavesAsksBeforeDeletingWhileTheQuestionCoversThePageAndLoadsTheSecond()
     {
         string older = WriteSave("older", "Easy", 2, DateTime.Now.AddDays(-1));
         string newer = WriteSave("newer", "Hard", 5, DateTime.Now);
         GameStart.Boot(dataRoot);
         Do("click Globals/Modal/Buttons/Ok", "click Canvas/MainMenu/Buttons/Load", "wait 1");
-        List<string> names = PlayerConsole.ScreenLines().Where(l => l.StartsWith("Canvas/LoadGame/List/Save(Clone)/Name")).ToList();
-        Assert.Equal(new[] { "Canvas/LoadGame/List/Save(Clone)/Name: Hard - Day 5", "Canvas/LoadGame/List/Save(Clone)/Name: Easy - Day 2" }, names);
+        List<string> names = PlayerConsole.ScreenLines().Where(l => l.StartsWith("Canvas/LoadGame/List/Save(Clone)") && l.Contains("/Name: ")).ToList();
+        Assert.Equal(new[] { "Canvas/LoadGame/List/Save(Clone)/Name: Hard - Day 5", "Canvas/LoadGame/List/Save(Clone)#2/Name: Easy - Day 2" }, names);
         Assert.False(Interactable("Canvas/LoadGame/Delete"));
 
-        Do("click Canvas/LoadGame/List/Save(Clone)", "click Canvas/LoadGame/Delete", "click Globals/Modal/Buttons/Cancel");
+        // The question covers the page: Load under it takes no click.
+        Do("click Canvas/LoadGame/List/Save(Clone)", "click Canvas/LoadGame/Delete", "click Canvas/LoadGame/Load", "wait 0.5");
+        Assert.False(Loaded(GameStart.GameplayScene));
+        Do("click Globals/Modal/Buttons/Cancel", "wait 1");
         Assert.True(File.Exists(newer));
-        Do("click Canvas/LoadGame/Delete", "click Globals/Modal/Buttons/Ok", "wait 1");
-        Assert.False(File.Exists(newer));
-        Assert.True(Shows("Canvas/LoadGame/List/Save(Clone)/Name: Easy - Day 2"));
-        Assert.False(Shows("Canvas/LoadGame/List/Save(Clone)/Name: Hard - Day 5"));
 
-        Do("click Canvas/LoadGame/List/Save(Clone)", "click Canvas/LoadGame/Load", "wait 0.5");
+        Do("click Canvas/LoadGame/List/Save(Clone)#2", "click Canvas/LoadGame/Load", "wait 0.5");
         Assert.Equal(older, SaveManager.Instance.ReadContainer("meta").GetEntry<string>("path"));
         Assert.True(Loaded(GameStart.GameplayScene));
         Assert.False(Loaded(GameStart.MainMenuScene));

@@ -13,8 +13,8 @@ public class ToolsTests : GameTest
 {
     public ToolsTests() : base("tools")
     {
-        Do("click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start",
-            "click Globals/Modal/Buttons/Ok", "wait 12");
+        Do("click Globals/Modal/Buttons/Ok", "click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start",
+            "wait 12");
     }
 
     private static SurvivorEquipment Equipment => SurvivorCore.InstanceEquipmentModule;
@@ -25,13 +25,10 @@ public class ToolsTests : GameTest
         Do("look Tools/Bottle", "press interaction_use", "wait 1", "look Island/Camp/River", "press interaction_use", "wait 1");
         Assert.Contains("Character/Inventory/Categories/Containers [button, disabled]", Screen);
         Assert.Contains("Character/Inventory/Backpack/Containers/Slot_0_0 [button]", Screen);
-        Assert.Contains("Character/Inventory/Outputs/OutputSlot(Clone)/Count: Container", Screen);
-        // The bottle dragged onto the river's slot (what the screen does at the drag's end): it fills in three seconds.
+        Assert.Contains("Character/Inventory/Outputs/OutputSlot(Clone)/Label: Container", Screen);
+        // The bottle dragged onto the river's slot: it fills in three seconds.
         EquipmentItemRuntime bottle = Equipment.FindItem(GameData.Bottle);
-        UIInventory.InventoryOutputDescriptor slot = UIInventory.instance.LastOutputDescriptors.Single();
-        Assert.True(slot.handler.AllowSlotInput(slot.identifier, bottle));
-        slot.currentInstance.Add(bottle);
-        slot.handler.OnSlotInput(slot.identifier, bottle);
+        Do("drag Character/Inventory/Backpack/Containers/Slot_0_0 Character/Inventory/Outputs/OutputSlot(Clone)");
         Assert.False(Equipment.ContainsItem(bottle));
         Do("wait 4");
         EquipmentItemRuntime water = Equipment.FindItem(GameData.Water);
@@ -41,7 +38,7 @@ public class ToolsTests : GameTest
         Assert.Contains("Character/Inventory/Categories/Liquids [button, disabled]", Screen);
         SurvivorCore.InstanceHealthModule.StatAddValue("thirst", -0.4f);
         float thirst = SurvivorCore.InstanceHealthModule.StatGetValue("thirst");
-        Do("click Character/Inventory/Backpack/Liquids/Slot_0_0", "click Character/Inventory/Context/Expanded/Consume", "wait 1");
+        Do("click Character/Inventory/Backpack/Liquids/Slot_0_0 right", "click Character/Inventory/Context/Expanded/Consume", "wait 1");
         Assert.True(SurvivorCore.InstanceHealthModule.StatGetValue("thirst") > thirst + 0.15f);
         Assert.False(Equipment.ContainsItem(water));
         Assert.True(Equipment.ContainsItem(bottle));

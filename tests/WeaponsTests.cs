@@ -16,7 +16,7 @@ public class WeaponsTests : GameTest
 {
     public WeaponsTests() : base("weapons")
     {
-        Do("click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start", "click Globals/Modal/Buttons/Ok", "wait 3");
+        Do("click Globals/Modal/Buttons/Ok", "click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start", "wait 3");
     }
 
     private static SurvivorEquipment Equipment => SurvivorCore.InstanceEquipmentModule;
@@ -127,7 +127,7 @@ public class WeaponsTests : GameTest
         Assert.Equal(2, skills.GetLevel(GameData.SkillArchery));
         Assert.Equal(1f, skills.GetValue(GameData.SkillArchery, GameData.ArcheryDamage));
         Assert.Equal(wellbeing + 0.05f, SurvivorCore.InstanceHealthModule.SanityLevel, 2);
-        Assert.Contains("HUD/NoticeArea/Notices/Notice(Clone)/Category: A successful hunt", Screen);
+        Assert.Contains(Screen, x => x.EndsWith("/Category: A successful hunt"));
         Assert.Equal(1f, SessionManager.Instance.StatsGetValue(GameData.StatAnimalsKilled));
         AssertClean();
     }

@@ -228,11 +228,8 @@ public class WildlifeTests : GameTest
         NewGame(1);
         Do("click DebugTools/Panel/AddMeat", "look Wildlife/Snare", "press interaction_use", "wait 1");
         Trap snare = PlayerConsole.Find("Wildlife/Snare").GetComponent<Trap>();
-        UIInventory.InventoryOutputDescriptor lure = UIInventory.instance.LastOutputDescriptors.Single(x => x.identifier == "base");
-        EquipmentItemRuntime meat = SurvivorCore.InstanceEquipmentModule.ItemContainer.First(x => x.ReferenceId == "meat_deer");
-        // What the backpack screen does when the meat is dragged onto the snare's lure slot.
-        Assert.True(lure.handler.AllowSlotInput("base", meat));
-        lure.handler.OnSlotInput("base", meat);
+        // The meat dragged onto the snare's lure slot.
+        Assert.True(Put("base", SurvivorCore.InstanceEquipmentModule.ItemContainer.First(x => x.ReferenceId == "meat_deer")));
         Do("press ui_escape", "wait 1");
         Assert.Equal(Trap.TrapState.Armed, snare.CurrentTrapState);
         Assert.Equal(1, SurvivorCore.InstanceEquipmentModule.ItemContainer.Count(x => x.ReferenceId == "meat_deer"));

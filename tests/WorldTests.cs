@@ -26,7 +26,7 @@ public class WorldTests : GameTest
     // The menu's new game (0 easy, 1 hard, 2 custom; harsh: the custom hunger and thirst option), no tutorial, and the intro played out.
     private void NewGame(int difficulty, bool harsh = false)
     {
-        Do("click Canvas/MainMenu/Buttons/New");
+        Do("click Globals/Modal/Buttons/Ok", "click Canvas/MainMenu/Buttons/New");
         for (int i = 0; i < difficulty; i++)
         {
             Do("click Canvas/NewGame/Difficulty/Next");

@@ -1,7 +1,11 @@
-// Stand-in for Unity's PointerEventData: a plain record of one pointer event, filled by whoever sends it.
+// Stand-in for Unity's BaseEventData and PointerEventData: a plain record of one pointer event, filled by whoever sends it.
 namespace UnityEngine.EventSystems
 {
-    public class PointerEventData
+    public class BaseEventData
+    {
+    }
+
+    public class PointerEventData : BaseEventData
     {
         public enum InputButton
         {

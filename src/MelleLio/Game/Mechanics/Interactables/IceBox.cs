@@ -4,6 +4,7 @@ using MelleLio.Game.Survivor;
 using MelleLio.Game.Survivor.Equipment;
 using MelleLio.Game.Survivor.Health;
 using MelleLio.Game.Mechanics.Interactables;
+using MelleLio.UI.Character;
 using Sirenix.OdinInspector;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,7 +12,7 @@ using UnityEngine;
 namespace MelleLio.Game.Mechanics.Interactables
 {
     [HideMonoScript]
-    public class IceBox : InteractionLogic, IEnvironmentTimeListener, ISaveable
+    public class IceBox : InteractionLogic, IEnvironmentTimeListener, ISaveable, IInventorySlotIOHandler
     {
         [Title("Icebox Settings")]
         [SerializeField]
@@ -72,6 +73,33 @@ namespace MelleLio.Game.Mechanics.Interactables
         public override void Initialize(SurvivorCore survivorCoreInstance, InteractionLogic parentLogic = null)
         {
             base.Initialize(survivorCoreInstance, null);
+            RefreshSlots(true);
+        }
+        // The box's contents as one slot of the backpack screen, as Storage and SaltingSpot show theirs.
+        private void RefreshSlots(bool show)
+        {
+            var slot = new UIInventory.InventoryOutputDescriptor { currentInstance = new List<EquipmentItemRuntime>(Slots), handler = this, identifier = string.Empty,
+                label = $"{Slots.Count} / {MaxMeatSubs}", worldPos = transform.position, allowStack = true };
+            SurvivorEquipmentInstance.ShowBackpackInterface(EquipmentItem.BackpackCategory.Food, new List<UIInventory.InventoryOutputDescriptor> { slot }, show, () => InteractionEntity.InteractOver());
+        }
+        bool IInventorySlotIOHandler.AllowSlotInput(string slotIdentifier, EquipmentItemRuntime itemInstance)
+        {
+            return CanInput(itemInstance) && Slots.Count < MaxMeatSubs && !Slots.Contains(itemInstance);
+        }
+        void IInventorySlotIOHandler.OnSlotInput(string slotIdentifier, EquipmentItemRuntime itemInstance)
+        {
+            Input(itemInstance);
+            RefreshSlots(false);
+        }
+        void IInventorySlotIOHandler.OnSlotOutput(string slotIdentifier)
+        {
+            Output(Slots.Count - 1);
+            RefreshSlots(false);
+        }
+        void IInventorySlotIOHandler.OnSlotDestroy(string slotIdentifier)
+        {
+            Slots.RemoveAt(Slots.Count - 1);
+            RefreshSlots(false);
         }
         public override void Deinitialize()
         {
