@@ -19,7 +19,7 @@ namespace MelleLio.Engine.Settings.Graphics
 
             int index = (int)settingValue;
 
-            GetComponent<SurvivorHealth>().logAfflictions = index == 1;
+            GetComponent<SurvivorHealth>().logSanity = index == 1;
         }
     }
 }

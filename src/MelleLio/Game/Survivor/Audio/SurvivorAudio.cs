@@ -141,7 +141,7 @@ namespace MelleLio.Game.Survivor.Audio
 						HeadAudioSource.PlayOneShot(langClip.audioClipData, langClip.volumeMultiplier);
 					}
 		
-					if (!string.IsNullOrEmpty(s.stringLocaleId))
+					if (SubtitleAllowed && !string.IsNullOrEmpty(s.stringLocaleId))
 					{
 						SubtitleUI.text = LocalizationManager.GetString(s.stringLocaleId);
 					}
