@@ -32,12 +32,11 @@ public static partial class GameData
         Kit.Set(WeatherBlizzard, "useCooldown", true, "cooldownDuration", 3, "windProfile", StormWind);
         WeatherFog = Condition("weather_fog", 0f, 0f, 0.001f);
         // The storm climate: fog from 0.7 up, a blizzard below; it lasts at least three hours once it comes, and never on easy.
-        // Its third condition slot was left empty (a harmless slip the weather module checks for and skips).
         ClimateStorm = Kit.Data<EnvironmentWeatherClimateProfile>("climate_storm", "weatherClimateName", "climate_storm", "weatherClimateChance", 0.5f,
             "durationOverride", true, "durationMinimum", 3, "difficultyPropClimateChance", PropStormChance,
             "weatherConditionProfiles", new List<EnviWeatherConditionDescriptor>
             {
-                Chance(WeatherFog, 0.7f, 1f), Chance(WeatherBlizzard, 0f, 0.7f), Chance(null, 1f, 1f),
+                Chance(WeatherFog, 0.7f, 1f), Chance(WeatherBlizzard, 0f, 0.7f),
             });
         float[] storms = { 0f, 1f, 1f };
         for (int i = 0; i < storms.Length; i++)

@@ -53,8 +53,7 @@ public static partial class Gameplay
         SurvivorEffects effects = player.GetComponent<SurvivorEffects>();
         effects.EffectDescriptors.AddRange(new[]
         {
-            // The death effect's id was mistyped (health plays "eff_post_death"): the effects warn and play nothing; death goes on.
-            Kit.Set(new SurvivorEffectDescriptor(), "name", "Post Death", "id", "eff_death", "type", SurvivorEffectDescriptor.EffectType.camera,
+            Kit.Set(new SurvivorEffectDescriptor(), "name", "Post Death", "id", "eff_post_death", "type", SurvivorEffectDescriptor.EffectType.camera,
                 "targetAsCamera", shake, "duration", 3, "dialoguesList", new List<DialogueClip>()),
             Kit.Set(new SurvivorEffectDescriptor(), "name", "Effector Sanity", "id", "eff_effector_sanity", "type", SurvivorEffectDescriptor.EffectType.audioOnly,
                 "cooldownDuration", 60f, "dialoguesList", new List<DialogueClip> { GameData.LineVoices }),

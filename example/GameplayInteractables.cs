@@ -69,7 +69,8 @@ public static partial class Gameplay
         Kit.Add<BoxCollider>(river, "size", new Vector3(3f, 0.2f, 3f));
         waterEntity.gameObject.layer = LayerMask.NameToLayer("Interactable");
         Kit.Add<SphereCollider>(waterEntity.gameObject, "radius", 0.15f);
-        Kit.Set(waterEntity.GetComponent<WaterSource>(), "yieldItem", GameData.Water, "harvestableAudio", waterEntity.gameObject.AddComponent<AudioSource>());
+        Kit.Set(waterEntity.GetComponent<WaterSource>(), "yieldItem", GameData.Water, "harvestableAudio", waterEntity.gameObject.AddComponent<AudioSource>(),
+            "slotContainerLocaleId", "slot_container");
         Kit.Add<InteractionTrigger>(waterEntity.gameObject, "interactableTarget", waterEntity);
 
         // A berry bush: it needs a cutting tool in hand, gives berries and costs a little energy.

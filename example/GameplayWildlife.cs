@@ -136,8 +136,7 @@ public static partial class Gameplay
     {
         GameObject hut = Kit.Obj("HunterHut");
         hut.transform.position = new Vector3(30f, 0f, -10f);
-        // The shelf was set up without the slot its item shows in (a harmless slip: the game says so and the item is still there to take).
-        Pickable shelf = LootSpot("Shelf", hut, new Vector3(0f, 1f, 2f), false);
+        Pickable shelf = LootSpot("Shelf", hut, new Vector3(0f, 1f, 2f));
         Kit.Add<LootSpawnPoint>(shelf.gameObject, "itemPool", new List<LootVolumeEquipmentItem> { LootEntry(GameData.WildArrow), LootEntry(GameData.WildMeat) },
             "clothingPool", new List<LootVolumeEquipmentItem>(), "spawnAlways", true, "pickableComponent", shelf);
         var children = new List<LootVolumeChild>();
@@ -160,7 +159,7 @@ public static partial class Gameplay
     }
 
     // An empty spot an item can be put on and taken from; it stays when emptied.
-    private static Pickable LootSpot(string name, GameObject parent, Vector3 position, bool previewSlot = true)
+    private static Pickable LootSpot(string name, GameObject parent, Vector3 position)
     {
         GameObject go = Kit.Obj(name, parent, false);
         go.transform.localPosition = position;
@@ -168,7 +167,7 @@ public static partial class Gameplay
         Kit.Add<BoxCollider>(go, "size", new Vector3(0.4f, 0.3f, 0.4f), "center", new Vector3(0f, 0.15f, 0f));
         InteractionEntity entity = Kit.Add<InteractionEntity>(go, "hoverDescriptionLocaleId", "entity_take");
         Kit.Add<InteractionTrigger>(go, "interactableTarget", entity);
-        Pickable pickable = Kit.Add<Pickable>(go, "previewSlot", previewSlot ? Kit.Obj("Preview", go).transform : null, "onTakeDialogueClips", new List<DialogueClip>(),
+        Pickable pickable = Kit.Add<Pickable>(go, "previewSlot", Kit.Obj("Preview", go).transform, "onTakeDialogueClips", new List<DialogueClip>(),
             "onTakeEvent", new UnityEngine.Events.UnityEvent(), "interactionUseCharacterPause", false, "ItemAvailable", false, "dontDestroyOnTake", true);
         go.SetActive(true);
         return pickable;

@@ -164,8 +164,9 @@ public class HealthTests : GameTest
         Assert.True(Stat("health") <= 0f);
         Assert.True(player.Paused);
         Assert.False(PlayerConsole.Find("HUD", false).GetComponent<Canvas>().enabled);
-        // The death effect's id was mistyped in the scene: the survivor's effects warn of it and death goes on without it.
-        Assert.Contains("Trying to play non existent survivor effect: eff_post_death", log.ToString());
+        // The death's effect plays.
+        Assert.DoesNotContain("Trying to play non existent survivor effect", log.ToString());
+        Assert.True(player.GetComponent<MelleLio.Game.Survivor.Effects.SurvivorEffects>().EffectDescriptors.Find(x => x.Id == "eff_post_death").TimeSinceLastPlay > 0f);
         Do("wait 4");
         Assert.Contains("Death/Title: You did not survive", Screen);
         Assert.Contains("Death/Buttons/Checkpoint [button]", Screen);

@@ -78,8 +78,9 @@ public class WildlifeTests : GameTest
         var volume = new[] { loot["Pickable 0"], loot["Pickable 1"], loot["Pickable 2"] };
         Assert.Equal(1, volume.Count(x => x == "hide_deer"));
         Assert.Equal(2, volume.Count(x => x == "meat_deer"));
-        // The shelf has no slot to show its item in: the game says so, and the item is there all the same.
-        Assert.Contains("Trying to instantiate object on storage with invalid spawn point", log.ToString());
+        // The shelf shows its item in its slot.
+        Assert.Equal(1, PlayerConsole.Find("HunterHut/Shelf/Preview").transform.childCount);
+        Assert.DoesNotContain("invalid spawn point", log.ToString());
 
         string hideSpot = loot.First(x => x.Value == "hide_deer").Key;
         Do("look HunterHut/" + hideSpot, "press interaction_use", "wait 1");
@@ -99,6 +100,8 @@ public class WildlifeTests : GameTest
         loaded.Remove(hideSpot);
         loaded.Remove("Shelf");
         Assert.Equal(loot, loaded);
+        Do("look HunterHut/Shelf", "wait 1");
+        Assert.DoesNotContain("invalid spawn point", log.ToString());
         AssertClean();
     }
 

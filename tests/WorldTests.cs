@@ -85,7 +85,7 @@ public class WorldTests : GameTest
     public void EachHourTheWeatherPicksAClimateAndConditionTellsTheSkyAndTheWindFollows()
     {
         NewGame(1);
-        Assert.Contains("Warning: Weather profile not assigned in climate_storm", log.ToString());
+        Assert.DoesNotContain("Weather profile not assigned", log.ToString());
         Assert.Equal(new[] { "weather_clear", "weather_snow", "weather_fog", "weather_blizzard" },
             Weather.TargetEnviroZone.zoneWeatherPresets.Select(x => x.Name));
         for (int i = 0; i < 8; i++)
