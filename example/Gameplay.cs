@@ -42,7 +42,7 @@ public static partial class Gameplay
         BuildWildlifePart(player);
         BuildWeaponsPart(player);
         BuildSettingsPart(player);
-        Kit.Add<SaveLoadHandler>(Kit.Obj("SaveLoad", player), "savingStringLocaleId", "ui_menu_savegame_notice");
+        Kit.Add<SaveLoadHandler>(Kit.Obj("SaveLoad", player), "savingStringLocaleId", "ui_menu_savegame_notice", "autosaveMinutes", 2);
     }
 
     // The clock and weather: EnvironmentCore with its modules on one object, the sky, its weather zone and the wind zone.

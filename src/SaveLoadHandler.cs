@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 using MelleLio.Engine.Saves;
@@ -5,6 +6,7 @@ using MelleLio.Game.Survivor;
 using MelleLio.UI.Globals.Modal;
 using MelleLio.Engine.Localization;
 using MelleLio.Game.Survivor.Mapping;
+using MelleLio.UI.Globals;
 using static Save;
 
 public class SaveLoadHandler : MonoBehaviour
@@ -18,5 +20,17 @@ public class SaveLoadHandler : MonoBehaviour
     {
         SurvivorCoreInstance = GetComponentInParent<SurvivorCore>();
         SaveManager.Instance.SaveFileNotifyLoaded();
+    }
+
+    // Saves the game every autosaveMinutes of play (not while the survivor is paused), with the notice the bedroll's save shows
+    private IEnumerator Start()
+    {
+        while (true)
+        {
+            yield return new WaitForSeconds(autosaveMinutes * 60f);
+            yield return new WaitWhile(() => SurvivorCoreInstance.Paused);
+            SaveManager.Instance.SaveFileCreate(SaveManager.Instance.SaveDataPath, false, true);
+            UIHeadsUpNotification.Instance.ShowHeadsUpNotification(LocalizationManager.GetString(savingStringLocaleId), "");
+        }
     }
 }
