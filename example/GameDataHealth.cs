@@ -26,6 +26,8 @@ public static partial class GameData
     {
         Stamina = Stat("stamina", 1f, 0.5f);
         Stats.Contents.Add(Stamina);
+        // Counted by health when the survivor dies with alcohol poisoning.
+        SessionStats.TrackedStatsList.Add(SessionStat("health_afflictions_triggered_alcoholpoisoning_died"));
 
         Hypothermia = Ailment("hypothermia", Affliction.afflictionType.afflictionPassive, "statModifiers", new List<StatModifier> { Modifier(Health, true, "addGain", -0.3f) },
             "treatment", new List<AfflictionTreatment> { Toggled(HypothermiaTreatment, 0.25f), Timed("hypothermia_inside", TimeType.insideHours, 0.1f),

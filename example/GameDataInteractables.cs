@@ -41,9 +41,12 @@ public static partial class GameData
     public static Skill SkillFirestarting { get; private set; }
     public const string SkillFireWear = "fire_starter_wear";
     public const string SkillFireStamina = "fire_stamina";
+    public const string PropFireInstantHeat = "fire_instant_heat";
 
     static partial void CreateInteractablesPart()
     {
+        // A lit fire brings a shelter's volume to its full heat at once on easy, gradually on hard.
+        AddProp(PropFireInstantHeat, true, 1f, 0f);
         Bottle = Own("bottle_metal", ItemType.Generic, Category.Craft, "weight", 0.3f, "decayRateInUseOutside", 0.01f);
         // Water is raw (unsafe) until boiled over a fire; a pot over the fire melts snow into it.
         Water = Own("water", ItemType.Consumable, Category.Food, "itemConsumableClass", EquipmentItem.ConsumableSubType.Drink,
@@ -124,7 +127,8 @@ public static partial class GameData
             { "entity_pass", "Squeeze through", "Durchzwängen" }, { "entity_toy", "Wind chime", "Windspiel" }, { "entity_play", "Play", "Spielen" },
             { "entity_bush", "Berry bush", "Beerenstrauch" }, { "entity_photo", "Old photo", "Altes Foto" }, { "entity_take", "Take", "Nehmen" },
             { "entity_crate", "Wood crate", "Holzkiste" }, { "entity_icebox", "Ice box", "Kühlbox" }, { "entity_rack", "Drying rack", "Trockengestell" }, { "entity_workbench", "Workbench", "Werkbank" },
-            { "entity_repair", "Repair", "Reparieren" }, { "item_whetstone", "Whetstone", "Wetzstein" }, { "item_torch_pine", "Pine torch", "Kienfackel" }, { "slot_tool", "Tool", "Werkzeug" },
+            { "entity_repair", "Repair", "Reparieren" }, { "item_whetstone", "Whetstone", "Wetzstein" }, { "item_torch_pine", "Pine torch", "Kienfackel" },
+            { "ui_hud_torch_hints", "[$interaction_item_action_1$] Light it at a fire  [$interaction_item_action_2$] Put it out", "[$interaction_item_action_1$] Am Feuer anzünden  [$interaction_item_action_2$] Löschen" }, { "slot_tool", "Tool", "Werkzeug" },
             { "slot_material", "Material", "Material" }, { "skill_carpentry", "Carpentry", "Zimmern" },
             { "entity_craftbench", "Carving bench", "Schnitzbank" }, { "entity_salting", "Salting board", "Pökelbrett" },
             { "entity_salt", "Salt meat", "Fleisch pökeln" }, { "slot_meat", "Meat", "Fleisch" }, { "entity_craft", "Carve", "Schnitzen" },

@@ -12,6 +12,9 @@ public static partial class GameData
     public const string PropAnimalDepletion = "wildlife_depletion";
     public const string PropPredators = "wildlife_predators";
     public const string PropHazards = "general_hazards";
+    public const string PropAIBehaviour = "wildlife_behaviour";
+    public const string PropAITemperament = "wildlife_temperament";
+    public const string PropLootChance = "loot_spawn_chance";
 
     public static EquipmentItem WildMeat { get; private set; }
     public static EquipmentItem WildHide { get; private set; }
@@ -46,6 +49,10 @@ public static partial class GameData
         AddProp(PropAnimalDepletion, false, 0.5f, 1f);
         AddProp(PropPredators, true, 0f, 1f);
         AddProp(PropHazards, true, 0f, 1f);
+        // The animals' behaviour (1 as the agent is set, 2 cautious) and temperament (1 as set, 0 coward); the hut shelf's chance to be stocked.
+        AddProp(PropAIBehaviour, false, 2f, 1f);
+        AddProp(PropAITemperament, false, 0f, 1f);
+        AddProp(PropLootChance, false, 1f, 1f);
     }
 
     private static SkillLevelRange HarvestLevel(int start, int points, float meat)

@@ -157,7 +157,7 @@ public static partial class Gameplay
             "fireStarters", new List<FireStarter> { new FireStarter { targetItem = GameData.Matches, targetAnimation = "a_firestarting", targetAnimationDuration = 3f, staminaUsed = 0.05f } },
             "fireTinders", new List<EquipmentItem> { GameData.Tinder }, "fireFuels", new List<EquipmentItem> { GameData.WoodLog, GameData.Sticks },
             "temperatureRisingSpeed", 0.5f, "temperatureDecayingSpeed", 0.5f, "fireStoppingConditions", new List<EnvironmentWeatherConditionProfile>(),
-            "difficultyPropInstantHeat", "", "trackingOnFireLit", "", "questOnFireLit", "firestarted",
+            "difficultyPropInstantHeat", GameData.PropFireInstantHeat, "trackingOnFireLit", "", "questOnFireLit", "firestarted",
             "slotFuelLocaleId", "slot_fuel", "slotTinderLocaleId", "slot_tinder", "slotStarterLocaleId", "slot_starter",
             "skillFirestarting", GameData.SkillFirestarting, "skillEffectorWear", GameData.SkillFireWear, "skillEffectorStamina", GameData.SkillFireStamina,
             "interactionCameraTarget", fire.transform);

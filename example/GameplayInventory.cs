@@ -207,7 +207,8 @@ public static partial class Gameplay
             "bubbleNoBullet", Bubble("NoBullet"), "bubbleNoArrow", Bubble("NoArrow"), "bubbleAmmoLoaded", Bubble("AmmoLoaded"), "bubbleAmmoMissing", Bubble("AmmoMissing"),
             "labelWarning", Label("Warning", view.transform, "ui_hud_item_worn"), "labelBullets", Kit.Text("Bullets", view.transform),
             "labelControls", Kit.Text("Controls", view.transform), "itemGeneralHintsLocaleId", "ui_hud_item_hints", "itemMeleeHintsLocaleId", "ui_hud_melee_hints",
-            "itemBowHintsLocaleId", "ui_hud_bow_hints", "itemRifleHintsLocaleId", "ui_hud_rifle_hints", "holdBreathHintLocaleId", "ui_hud_hold_breath");
+            "itemBowHintsLocaleId", "ui_hud_bow_hints", "itemRifleHintsLocaleId", "ui_hud_rifle_hints", "holdBreathHintLocaleId", "ui_hud_hold_breath",
+            "itemRodHintsLocaleId", "ui_hud_rod_hints", "itemTorchHintsLocaleId", "ui_hud_torch_hints");
     }
 
     // The pings over the first-person view: freezing, fever, any serious affliction; and the clothes worn out.

@@ -78,6 +78,11 @@ public static partial class Gameplay
         var window = hud.Find("Tutorial").GetComponent<TutorialWindow>();
         window.tutorialList.Add(new TutorialWindow.Tutorial { id = "tut_shelter", title = "tut_shelter_title", message = "tut_shelter_text" });
         window.tutorialList.Add(new TutorialWindow.Tutorial { id = "tut_cold", title = "tut_cold_title", message = "tut_cold_text" });
+        // Those the survivor's health, the compass and the mapping ask for.
+        foreach (string id in new[] { "tut_health", "tut_energy", "tut_warmth", "tut_stats", "tut_sanity", "tut_afflictions", "tut_map", "tut_survey" })
+        {
+            window.tutorialList.Add(new TutorialWindow.Tutorial { id = id, title = id + "_title", message = id + "_text" });
+        }
         window.pauseCanvas = pauseView.Canvas;
         GameObject sign = Kit.Obj("Signpost");
         sign.transform.position = new Vector3(-30f, 0f, -30f);

@@ -130,7 +130,7 @@ public static partial class Gameplay
         }
     }
 
-    // A hunter's hut: a shelf spot that puts one item of its pool out on a new game, and a loot volume that fills the hut's three
+    // A hunter's hut: a shelf spot that puts one item of its pool out on a new game (at the difficulty's chance), and a loot volume that fills the hut's three
     // spots with a hide it always holds and food picked at random. Neither spawns again after a load.
     private static GameObject BuildLoot()
     {
@@ -138,7 +138,7 @@ public static partial class Gameplay
         hut.transform.position = new Vector3(30f, 0f, -10f);
         Pickable shelf = LootSpot("Shelf", hut, new Vector3(0f, 1f, 2f));
         Kit.Add<LootSpawnPoint>(shelf.gameObject, "itemPool", new List<LootVolumeEquipmentItem> { LootEntry(GameData.WildArrow), LootEntry(GameData.WildMeat) },
-            "clothingPool", new List<LootVolumeEquipmentItem>(), "spawnAlways", true, "pickableComponent", shelf);
+            "clothingPool", new List<LootVolumeEquipmentItem>(), "spawnAlways", false, "chanceToSpawnDifficultyProp", GameData.PropLootChance, "pickableComponent", shelf);
         var children = new List<LootVolumeChild>();
         for (int i = 0; i < 3; i++)
         {
@@ -158,14 +158,14 @@ public static partial class Gameplay
         return Kit.Set(new LootVolumeEquipmentItem(), "item", item, "spawnRarity", LootVolumeEquipmentItem.Rarity.Common);
     }
 
-    // An empty spot an item can be put on and taken from; it stays when emptied.
+    // An empty spot an item can be put on and taken from (nothing to take until then); it stays when emptied.
     private static Pickable LootSpot(string name, GameObject parent, Vector3 position)
     {
         GameObject go = Kit.Obj(name, parent, false);
         go.transform.localPosition = position;
         go.layer = LayerMask.NameToLayer("Interactable");
         Kit.Add<BoxCollider>(go, "size", new Vector3(0.4f, 0.3f, 0.4f), "center", new Vector3(0f, 0.15f, 0f));
-        InteractionEntity entity = Kit.Add<InteractionEntity>(go, "hoverDescriptionLocaleId", "entity_take");
+        InteractionEntity entity = Kit.Add<InteractionEntity>(go, "hoverDescriptionLocaleId", "entity_take", "isInteractable", false);
         Kit.Add<InteractionTrigger>(go, "interactableTarget", entity);
         Pickable pickable = Kit.Add<Pickable>(go, "previewSlot", Kit.Obj("Preview", go).transform, "onTakeDialogueClips", new List<DialogueClip>(),
             "onTakeEvent", new UnityEngine.Events.UnityEvent(), "interactionUseCharacterPause", false, "ItemAvailable", false, "dontDestroyOnTake", true);
@@ -328,6 +328,7 @@ public static partial class Gameplay
                 "aiBehaviourType", predator ? EmeraldAISystem.CurrentBehavior.Aggressive : EmeraldAISystem.CurrentBehavior.Passive,
                 "aiConfidenceType", predator ? EmeraldAISystem.ConfidenceType.Brave : EmeraldAISystem.ConfidenceType.Coward,
                 "aiAlertType", predator ? AIAgent.AlertBehaviour.Aggressive : AIAgent.AlertBehaviour.Flee,
+                "difficultyPropBehaviourOverride", GameData.PropAIBehaviour, "difficultyPropTemperamentOverride", GameData.PropAITemperament,
                 "healthPoints", predator ? 80 : 50, "fieldOfViewRange", predator ? 15f : 8f, "alertTimeout", new Vector2(10f, 20f),
                 "herdingAllowed", !predator, "herdingGroup", name.ToLowerInvariant(), "herdingFormationMinimumAI", 1, "herdingFormationRadius", 25f,
                 "herdingFollowType", AIAgent.HerdBehaviour.FollowAlpha, "herdingAlphaType", AIAgent.HerdAlphaType.Random, "herdingFollowRadius", 25f,

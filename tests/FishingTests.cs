@@ -118,7 +118,7 @@ public class FishingTests : GameTest
     {
         NewGame();
         Do("look Lake/Rod", "press interaction_use", "wait 1", "click DebugTools/Panel/AddMeat");
-        Assert.Equal("rod_fishing", SurvivorCore.InstanceEquipmentModule.EquipmentHandheldInstance.ItemInstance.ReferenceId);
+        Assert.Equal("fishing_rod", SurvivorCore.InstanceEquipmentModule.EquipmentHandheldInstance.ItemInstance.ReferenceId);
         var rod = SurvivorCore.InstanceEquipmentModule.EquipmentHandheldInstance.ObjectContainer.CurrentSlotObject.GetComponent<MelleLio.Game.Mechanics.Equipables.ItemFishingRod>();
 
         Do("look Lake/Water", "press interaction_item_action_1", "wait 1");

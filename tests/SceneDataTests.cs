@@ -4,11 +4,14 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using MelleLio.Engine.Environment;
 using MelleLio.Engine.Saves;
+using MelleLio.Game.Mechanics.Interactables;
+using MelleLio.Game.Survivor;
 using Newtonsoft.Json;
 using Xunit;
 
 // The data the scenes hold, as the player meets it: every text on the screens a new game walks through is a text, not a locale id;
-// a save's weather comes back from the climates' data.
+// a save's weather comes back from the climates' data; the tutorials the code asks for, the handheld hints and the difficulty
+// properties the components read are in the data.
 [Collection("Engine")]
 public class SceneDataTests : GameTest
 {
@@ -60,6 +63,30 @@ public class SceneDataTests : GameTest
         Do("press ui_escape", "wait 1", "click Pause/Buttons/LoadLatest", "wait 1");
         Assert.Same(GameData.ClimateStorm, EnvironmentModuleWeather.Instance.CurrentWeatherClimate);
         Assert.Equal(2, EnvironmentModuleWeather.Instance.CurrentClimateDuration);
+        AssertClean();
+    }
+
+    // Health asks for its tutorial when the survivor's condition is low: with the tutorial on, the embers bring it up and time stops.
+    [Fact]
+    public void BurningInTheEmbersBringsUpTheConditionTutorial()
+    {
+        Do("click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Start", "wait 15", "press ui_skip", "wait 1", "look Island/Embers");
+        for (int i = 0; i < 20 && !Screen.Contains("HUD/Tutorial/Page/Title: Condition"); i++)
+        {
+            Do("wait 1");
+        }
+        Assert.Contains("HUD/Tutorial/Page/Contents: Your <b><color=#A6A6A6>condition</b></color> drops when you are hurt. Rest, eat and keep warm to heal.", Screen);
+        Assert.Equal(0f, UnityEngine.Time.timeScale);
+        Assert.True(SurvivorCore.InstanceHealthModule.StatGetValue("health") > 0f);
+        AssertClean();
+    }
+
+    [Fact]
+    public void TheRodInHandShowsItsHints()
+    {
+        NewGame();
+        Do("look Lake/Rod", "press interaction_use", "wait 1");
+        Assert.Contains("HUD/Handheld/Controls: [LMB] Use |  | <size=120%>[LMB] Aim and cast, hold to reel in  [RMB] Take the line in</size>", Screen);
         AssertClean();
     }
 }

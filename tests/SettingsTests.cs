@@ -261,9 +261,10 @@ public class SettingsTests : IDisposable
         Do("press ui_skip", "wait 1", "click Pause/Buttons/Resume", "wait 1");
         Assert.Equal(1f, Time.timeScale);
 
-        Do("look Island/Shelter/Bedroll", "press interaction_use", "wait 6");
+        // The hours of sleep leave the survivor thirsty: health's tutorial on calories and hydration comes up in the night and is closed.
+        Do("look Island/Shelter/Bedroll", "press interaction_use", "wait 6", "press ui_skip", "wait 6");
         var seen = MelleLio.Engine.Saves.SaveManager.Instance.ReadContainer("tutorials").GetEntry<List<string>>("visitedTutorials");
-        Assert.Equal(new[] { "tut_shelter" }, seen);
+        Assert.Equal(new[] { "tut_shelter", "tut_stats" }, seen);
         Do("press ui_escape", "wait 1", "click Pause/Buttons/LoadLatest", "wait 12", "look Signpost", "wait 1");
         Assert.True(Shows("HUD/Interaction/Main/Label: Signpost"));
         Assert.False(Shows("HUD/Tutorial/Page/Title: Shelter"));
