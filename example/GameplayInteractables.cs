@@ -13,8 +13,8 @@ using UnityEngine;
 using UnityEngine.Events;
 
 // The world's interactables around the shelter: a cot, a campfire with a pot rest under a lean-to (with a drying rack and a hide
-// laid out to cure), a locked shed door, a ladder, a fallen tree to squeeze past, a wind chime, a river to drink from, a berry
-// bush, an old photo, a thrown stone, a wood crate, a workbench, a carving bench, a salting board and an ice box. Also what they
+// laid out to cure on a new game), a locked shed door, a ladder, a fallen tree to squeeze past, a wind chime, a river to drink from, a berry
+// bush, an old photo, a stone thrown on a new game, a wood crate, a workbench, a carving bench, a salting board and an ice box. Also what they
 // need of the player and the HUD: the animator's clips and climbing properties, the fire and cooking skills, a pine torch in the
 // hand slots, and the HUD's notification queue where no other part made one.
 public static partial class Gameplay
@@ -82,16 +82,12 @@ public static partial class Gameplay
             "missingItemLocaleId", "ui_hud_notification_missing_tool");
         Trigger(bush);
 
-        // An old photo to keep, and a throwing stone lying where it fell.
+        // An old photo to keep.
         GameObject photo = Interactable("OldPhoto", camp, new Vector3(-4f, 0f, 20f), new Vector3(0.4f, 0.2f, 0.4f), "entity_photo", "entity_take");
         GameObject preview = Kit.Obj("Preview", photo);
         Kit.Obj("Frame", preview);
         Kit.Add<Collectible>(photo, "itemReference", GameData.Keepsake, "previewContainer", preview.transform);
         Trigger(photo);
-        GameObject stone = Interactable("ThrownStone", camp, new Vector3(4f, 0f, 20f), new Vector3(0.3f, 0.3f, 0.3f), "", "entity_take");
-        Kit.Obj("Graphics", stone);
-        Kit.Add<ThrowableResult>(stone, "onTakeAnimation", "a_grab", "interactionUseCharacterPause", false).Input(new EquipmentItemRuntime(GameData.ThrowingStone));
-        Trigger(stone);
 
         // A wood crate for logs and sticks: two slots of five; a carried log goes straight in.
         GameObject crate = Interactable("WoodCrate", camp, new Vector3(8f, 0f, 2f), new Vector3(1f, 0.6f, 0.6f), "entity_crate", "entity_open_storage");
@@ -168,9 +164,7 @@ public static partial class Gameplay
         Kit.Add<DryingRack>(rack, "displaySlots", new List<Transform> { Point("Hook1", rack, new Vector3(-0.3f, 1.2f, 0f)), Point("Hook2", rack, new Vector3(0.3f, 1.2f, 0f)) },
             "slotFormatLocaleId", "slot_storage", "fireNearbyMultiplier", 2f, "allowedItems", new List<EquipmentItem> { GameData.Jacket, GameData.Hide });
         Trigger(rack);
-        GameObject hide = Interactable("LaidHide", leanTo, new Vector3(6.5f, 0f, 15f), new Vector3(0.6f, 0.1f, 0.4f), "entity_hide", "entity_take");
-        Kit.Add<PlaceableInstance>(hide, "perFireBonus", 1f, "interactionUseCharacterPause", false).OnPlaced(new EquipmentItemRuntime(GameData.Hide));
-        Trigger(hide);
+        LayOutOnNewgame(camp, leanTo);
 
         // A pot rest over the fire: food cooks on it, water boils, a pot melts snow and brews tea.
         GameObject spot = Kit.Obj("Cooking", fire);
@@ -186,15 +180,53 @@ public static partial class Gameplay
             "cookingSkill", GameData.SkillCooking, "skillEffectorCooking", GameData.SkillCookTime, "skillEffectorBurning", GameData.SkillBurnTime);
     }
 
+    // What the game makes at run time, and each destroys itself when taken: a new game (not a load) lays a hide out near the fire to
+    // cure, as a placing does, and throws a stone that falls by the camp, as a throw does (ItemMelee's calls), to lie there to take.
+    private static void LayOutOnNewgame(GameObject camp, GameObject leanTo)
+    {
+        GameObject hidePrefab = EngineHost.Prefab("LaidHide", go =>
+        {
+            Interactable(go, new Vector3(0.6f, 0.1f, 0.4f), "entity_hide", "entity_take");
+            Kit.Add<PlaceableInstance>(go, "perFireBonus", 1f, "interactionUseCharacterPause", false);
+            Trigger(go);
+        });
+        GameObject stonePrefab = EngineHost.Prefab("ThrownStone", go =>
+        {
+            Kit.Obj("Graphics", go);
+            Interactable(go, new Vector3(0.3f, 0.3f, 0.3f), "", "entity_take").IsInteractable = false;
+            Kit.Add<ThrowableResult>(go, "speed", 8f, "gravity", 1f, "onTakeAnimation", "a_grab", "interactionUseCharacterPause", false);
+            Trigger(go);
+        });
+        var laidOut = new UnityEvent();
+        laidOut.AddListener(() =>
+        {
+            GameObject hide = Object.Instantiate(hidePrefab);
+            hide.transform.position = leanTo.transform.position + new Vector3(-1.5f, 0f, 1f);
+            hide.GetComponent<PlaceableInstance>().OnPlaced(new EquipmentItemRuntime(GameData.Hide));
+
+            ThrowableResult stone = Object.Instantiate(stonePrefab).GetComponent<ThrowableResult>();
+            stone.transform.position = new Vector3(4f, 1.5f, 18f);
+            stone.InteractionEntity.IsInteractable = false;
+            stone.Input(new EquipmentItemRuntime(GameData.ThrowingStone));
+            stone.ThrowBegin(new Vector3(0f, -0.5f, 1f).normalized, LayerMask.GetMask("Default"), null);
+        });
+        Kit.Add<NewgameEvent>(camp, "onNewgameStarted", laidOut);
+    }
+
     // An interactable object (layer Interactable) at a world position: its collider stands on the ground, with the hover texts.
     private static GameObject Interactable(string name, GameObject parent, Vector3 position, Vector3 size, string titleId, string descriptionId)
     {
         GameObject go = Kit.Obj(name, parent);
         Place(go, position, 0f);
+        Interactable(go, size, titleId, descriptionId);
+        return go;
+    }
+
+    private static InteractionEntity Interactable(GameObject go, Vector3 size, string titleId, string descriptionId)
+    {
         go.layer = LayerMask.NameToLayer("Interactable");
         Kit.Add<BoxCollider>(go, "size", size, "center", new Vector3(0f, size.y / 2f, 0f));
-        Kit.Add<InteractionEntity>(go, "hoverTitleLocaleId", titleId, "hoverDescriptionLocaleId", descriptionId);
-        return go;
+        return Kit.Add<InteractionEntity>(go, "hoverTitleLocaleId", titleId, "hoverDescriptionLocaleId", descriptionId);
     }
 
     private static void Trigger(GameObject go) => Kit.Add<InteractionTrigger>(go, "interactableTarget", go.GetComponent<InteractionEntity>());
@@ -259,4 +291,13 @@ public static partial class Gameplay
             Kit.Add<UIHUDNotificationQueue>(queue, "notificationTemplate", note.gameObject, "notificationDuration", 3f, "hudCanvas", hud.GetComponent<Canvas>());
         }
     }
+}
+
+// Stand-in for the scene's new-game hook: calls its event when NewgameManager starts a new game (a load does not).
+public class NewgameEvent : MonoBehaviour, INewgameListener
+{
+    [SerializeField]
+    private UnityEvent onNewgameStarted;
+
+    void INewgameListener.OnNewgameStarted() => onNewgameStarted.Invoke();
 }

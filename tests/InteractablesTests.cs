@@ -272,11 +272,11 @@ public class InteractablesTests : GameTest
         Do("look " + Camp + "OldPhoto", "press interaction_use", "wait 1");
         Assert.Equal(1, Count(GameData.Keepsake));
         Assert.Equal(0, PlayerConsole.Find(Camp + "OldPhoto/Preview", false).transform.childCount);
-        Do("look " + Camp + "ThrownStone");
+        Do("look ThrownStone(Clone)");
         Assert.Contains("HUD/Interaction/Main/Label: Throwing stone", Screen);
         Do("press interaction_use", "wait 1");
         Assert.Equal(1, Count(GameData.ThrowingStone));
-        Assert.Null(PlayerConsole.Find(Camp + "ThrownStone", false));
+        Assert.Null(PlayerConsole.Find("ThrownStone(Clone)", false));
 
         Do("look " + Camp + "Cot", "press interaction_use", "wait 7");
         Dictionary<string, SaveContainer> save = LatestSave();
@@ -287,6 +287,8 @@ public class InteractablesTests : GameTest
         Assert.False(Logic<Collectible>("OldPhoto").InteractionEntity.IsInteractable);
         Assert.Equal(0, PlayerConsole.Find(Camp + "OldPhoto/Preview", false).transform.childCount);
         Assert.Equal(3, Count(GameData.Berries));
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<ThrowableResult>(), x => x.ItemInstance?.Reference == GameData.ThrowingStone);
+        Assert.Equal(1, Count(GameData.ThrowingStone));
         AssertClean();
     }
 
@@ -457,7 +459,7 @@ public class InteractablesTests : GameTest
     [Fact]
     public void ByTheLitFireTheRackDriesAJacketAndCuresAHideTwiceAsFastAndTheLaidHideCuresToo()
     {
-        var laid = Logic<PlaceableInstance>("LeanTo/LaidHide");
+        var laid = PlayerConsole.Find("LaidHide(Clone)").GetComponent<PlaceableInstance>();
         LightTheCampfire();
         EquipmentItemRuntime jacket = Equipment.CreateAndAddItem(GameData.Jacket);
         jacket.ActualWetness = 0.8f;
@@ -485,9 +487,15 @@ public class InteractablesTests : GameTest
         Assert.Null(rack.Slots[0]);
         Do("press ui_escape", "wait 1");
         UIInventory.instance.OnInventoryDisappear();
-        Do("look " + Camp + "LeanTo/LaidHide", "press interaction_use", "wait 1");
+        Do("look LaidHide(Clone)", "press interaction_use", "wait 1");
         Assert.Equal(1, Count(GameData.Hide));
-        Assert.Null(PlayerConsole.Find(Camp + "LeanTo/LaidHide", false));
+        Assert.Null(PlayerConsole.Find("LaidHide(Clone)", false));
+
+        // Made at run time, the taken hide is not laid out again by a load.
+        Do("look " + Camp + "Cot", "press interaction_use", "wait 7");
+        LoadLatest();
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<PlaceableInstance>());
+        Assert.Equal(1, Count(GameData.Hide));
         AssertClean();
     }
 
