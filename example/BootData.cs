@@ -127,6 +127,8 @@ public static partial class BootData
         { "control_movement_back", "Move back", "Rückwärts" },
         { "control_movement_right", "Move right", "Rechts" },
         { "control_movement_left", "Move left", "Links" },
+        { "control_motion_sprint", "Sprint", "Sprinten" },
+        { "control_motion_crouch", "Crouch", "Ducken" },
         { "control_interaction_use", "Use", "Benutzen" },
         { "control_interaction_item_action_1", "Item action", "Gegenstandsaktion" },
         { "control_interaction_item_action_2", "Item alternate action", "Zweite Gegenstandsaktion" },

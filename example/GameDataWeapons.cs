@@ -74,10 +74,11 @@ public static partial class GameData
             new List<SkillEffect> { ArcheryEffect(ArcheryDamage, damage), ArcheryEffect(ArcheryStamina, stamina), ArcheryEffect(ArcheryAimTime, 1f) });
     }
 
-    // What a hit on it sounds and looks like: a blade's and a projectile's clip and particles (blank placeholders).
+    // What a step or a hit on it sounds and looks like: a walking and a running step's clip, a blade's and a projectile's clip and particles (blank placeholders).
     private static HardSurfaceDescriptor Surface(string name, string id)
     {
-        return Kit.Data<HardSurfaceDescriptor>(name + " Surface", "surfaceName", id, "footstepsClips", new List<AudioClip>(), "runstepClips", new List<AudioClip>(),
+        return Kit.Data<HardSurfaceDescriptor>(name + " Surface", "surfaceName", id, "footstepsClips", new List<AudioClip> { AudioClip.Create("footstep_" + id, 4410, 1, 44100, false) },
+            "runstepClips", new List<AudioClip> { AudioClip.Create("runstep_" + id, 4410, 1, 44100, false) },
             "meleeHitAudioclip", AudioClip.Create("melee_hit_" + id, 4410, 1, 44100, false), "meleeHitParticle", EngineHost.Prefab("MeleeHit_" + id, x => x.AddComponent<ParticleSystem>()),
             "projectileHitAudioclip", AudioClip.Create("projectile_hit_" + id, 4410, 1, 44100, false),
             "projectileHitParticle", EngineHost.Prefab("ProjectileHit_" + id, x => x.AddComponent<ParticleSystem>()));

@@ -50,7 +50,7 @@ public static class GameStart
         };
         foreach (string name in new[]
         {
-            "interaction_use", "interaction_item_action_1", "interaction_item_action_2",
+            "motion_sprint", "motion_crouch", "interaction_use", "interaction_item_action_1", "interaction_item_action_2",
             "interaction_item_slot_1", "interaction_item_slot_2", "interaction_item_slot_3", "interaction_item_slot_4",
             "interaction_item_slot_next", "interaction_item_slot_prev",
             "ui_menu", "ui_map", "ui_inventory", "ui_journal", "ui_escape", "ui_affhud", "ui_more", "ui_skip", "ui_sort", "ui_submit",
@@ -68,6 +68,7 @@ public static class GameStart
         {
             ("movement_y", KeyCode.W, AxisRange.Positive), ("movement_y", KeyCode.S, AxisRange.Negative),
             ("movement_x", KeyCode.D, AxisRange.Positive), ("movement_x", KeyCode.A, AxisRange.Negative),
+            ("motion_sprint", KeyCode.LeftShift, AxisRange.Positive), ("motion_crouch", KeyCode.LeftControl, AxisRange.Positive),
             ("interaction_use", KeyCode.E, AxisRange.Positive),
             ("interaction_item_action_1", KeyCode.Mouse0, AxisRange.Positive), ("interaction_item_action_2", KeyCode.Mouse1, AxisRange.Positive),
             ("interaction_item_slot_1", KeyCode.Alpha1, AxisRange.Positive), ("interaction_item_slot_2", KeyCode.Alpha2, AxisRange.Positive),

@@ -46,6 +46,9 @@ public static partial class Gameplay
         Transform bottom = Point("Bottom", ladder, new Vector3(0f, 0f, -0.4f));
         Transform top = Point("Top", ladder, new Vector3(0f, 3f, -0.4f));
         Transform exit = Point("Exit", ladder, new Vector3(0f, 3f, 0.8f));
+        GameObject ledge = Kit.Obj("Ledge", camp);
+        Place(ledge, new Vector3(-12f, 0f, 21.65f), 0f);
+        Kit.Add<BoxCollider>(ledge, "size", new Vector3(1.5f, 3f, 3f), "center", new Vector3(0f, 1.5f, 0f));
         Kit.Add<ClimbableCore>(ladder, "bottomPoint", bottom, "topPoint", top, "exitPoint", exit, "climbingSpeed", 1.5f, "dampEndThreshold", 0.05f,
             "climbingItems", new List<EquipmentItem>(), "interactionUseCursor", false).enabled = false;
         Trigger(ladder);

@@ -47,14 +47,17 @@ public static partial class Gameplay
         GameObject voice = Kit.Obj("Audio", player);
         GameObject scent = Kit.Obj("Scent", player);
 
-        Kit.Add<SurvivorCore>(player, "cameraInstance", camera, "cameraContainerInstance", head.transform, "rightHand", right.transform, "leftHand", left.transform);
+        Kit.Add<SurvivorCore>(player, "cameraInstance", camera, "cameraContainerInstance", head.transform, "rightHand", right.transform, "leftHand", left.transform,
+            "fallingHealthAction", GameData.ActFall, "sessionTrackingOnDistance", GameData.StatDistance);
         Kit.Add<SurvivorAnimator>(player, "animatorInstances", animator, "dampSpeed", 10f, "dampSmooth", 0.1f, "animatorProperties", new List<SurvivorAnimatorProperty>
         {
             AnimProperty(AnimItemClass, AnimatorControllerParameterType.Int), AnimProperty(AnimItemBlend, AnimatorControllerParameterType.Float),
             AnimProperty(AnimItemChange, AnimatorControllerParameterType.Trigger),
+            Kit.Set(AnimProperty("Movement_Crouch", AnimatorControllerParameterType.Bool), "motionEvent", SurvivorAnimatorProperty.MovementType.MovementCrouch),
         });
         Kit.Add<SurvivorAudio>(player, "footAudioSource", voice.AddComponent<AudioSource>(), "headAudioSource", voice.AddComponent<AudioSource>(),
-            "damageAudioSource", voice.AddComponent<AudioSource>(), "uiSubtitle", subtitle);
+            "damageAudioSource", voice.AddComponent<AudioSource>(), "uiSubtitle", subtitle,
+            "footstepsLayerMask", (LayerMask)LayerMask.GetMask("Default"), "surfaceFallbackDescriptor", GameData.GroundSurface);
         Kit.Add<SurvivorHealth>(player, "stats", GameData.Stats, "statsConditionReference", GameData.Health, "statWarmthReference", GameData.Warmth,
             "warmthBelowZeroLoss", -0.05f, "warmthAboveZeroGain", 0.05f, "healthActionsDatabase", GameData.Actions,
             "healthAfflictions", GameData.Afflictions, "frostbiteRisk", GameData.FrostbiteRisk, "hypothermiaTreatmentPerMinute", "risk_hypothermia_treatment",

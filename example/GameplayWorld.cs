@@ -58,6 +58,7 @@ public static partial class Gameplay
         GameObject god = Kit.Obj("GodMode", panel.transform);
         god.AddComponent<RectTransform>();
         god.AddComponent<UnityEngine.UI.Toggle>().onValueChanged.AddListener(tools.ToggleGodMode);
+        god.GetComponent<UnityEngine.UI.Toggle>().onValueChanged.AddListener(tools.ToggleSuperSpeed);
         Kit.Text("Label", god.transform, "God mode");
 
         // The cabin, a streamed sub-scene loaded beside the island while it is up.

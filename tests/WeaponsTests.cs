@@ -168,10 +168,11 @@ public class WeaponsTests : GameTest
     {
         // Off the ground (a fall from a ledge), the swing does not start.
         Do("look Range/Rock");
+        Vector3 ground = SurvivorCore.Instance.transform.position;
         SurvivorCore.Instance.transform.position += Vector3.up * 3f;
         Do("press interaction_item_action_1", "wait 0.5");
         Assert.Null(PlayerConsole.Find("MeleeHit_rock(Clone)"));
-        SurvivorCore.Instance.transform.position -= Vector3.up * 3f;
+        SurvivorCore.Instance.transform.position = ground;
         Do("look Range/Rock", "press interaction_item_action_1", "wait 0.5");
         Assert.NotNull(PlayerConsole.Find("MeleeHit_rock(Clone)"));
 

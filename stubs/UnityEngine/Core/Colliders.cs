@@ -1,4 +1,6 @@
 // Stand-in for Unity's colliders, CharacterController and Rigidbody: world bounds from the transform for physics queries; simple moves.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public class Collider : Component
@@ -129,12 +131,65 @@ namespace UnityEngine
             }
         }
 
+        public float stepOffset { get; set; } = 0.3f;
+
+        // The move in its plainest form: across, unless a collider newly touched stands higher than a step; then up or down, the
+        // feet standing on the highest top they touch: a new one within a step of where they were (a step up, or the ground fallen
+        // onto), or one already touched no higher than the feet (the ground stood on; not a thing the body was set down inside).
         public void Move(Vector3 motion)
         {
-            if (enabled && gameObject.activeInHierarchy)
+            if (!enabled || !gameObject.activeInHierarchy)
             {
-                transform.position += motion;
+                return;
             }
+            Vector3 start = transform.position;
+            GetWorldBounds(out Vector3 min, out _);
+            float feet = min.y;
+            List<Collider> touching = Touching();
+            transform.position = start + new Vector3(motion.x, 0f, motion.z);
+            foreach (Collider c in Touching())
+            {
+                c.GetWorldBounds(out _, out Vector3 top);
+                if (!touching.Contains(c) && top.y > feet + stepOffset)
+                {
+                    transform.position = start;
+                    break;
+                }
+            }
+            transform.position += new Vector3(0f, motion.y, 0f);
+            float floor = float.NegativeInfinity;
+            foreach (Collider c in Touching())
+            {
+                c.GetWorldBounds(out _, out Vector3 top);
+                if (top.y <= feet + (touching.Contains(c) ? 0.01f : stepOffset))
+                {
+                    floor = Mathf.Max(floor, top.y);
+                }
+            }
+            if (floor > feet + motion.y)
+            {
+                Vector3 position = transform.position;
+                transform.position = new Vector3(position.x, start.y + floor - feet, position.z);
+            }
+        }
+
+        // The solid colliders the body overlaps, its own children's aside.
+        private List<Collider> Touching()
+        {
+            GetWorldBounds(out Vector3 min, out Vector3 max);
+            var result = new List<Collider>();
+            foreach (Collider c in EngineHost.colliders)
+            {
+                if (c != this && !c.transform.IsInside(transform) && Physics.Queryable(c, ~(1 << 2), QueryTriggerInteraction.Ignore))
+                {
+                    c.GetWorldBounds(out Vector3 cMin, out Vector3 cMax);
+                    if (Physics.Overlaps(min, max, cMin, cMax))
+                    {
+                        result.Add(c);
+                    }
+                }
+            }
+            return result;
         }
 
         internal override void GetWorldBounds(out Vector3 min, out Vector3 max)

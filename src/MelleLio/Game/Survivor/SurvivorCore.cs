@@ -1,3 +1,4 @@
+using MelleLio.Engine;
 using MelleLio.Game.Survivor.Animation;
 using MelleLio.Game.Survivor.Audio;
 using MelleLio.Game.Survivor.Building;
@@ -31,11 +32,20 @@ namespace MelleLio.Game.Survivor
         [Title("Movement Settings", titleAlignment: TitleAlignments.Left)]
         [SerializeField] private bool sprintIsToggle;
         [SerializeField] private bool crouchIsToggle;
+        [SerializeField] private float walkSpeed = 3f;
+        [SerializeField] private float sprintSpeed = 5f;
+        [SerializeField] private float crouchSpeed = 1.5f;
+        [SerializeField] private float crouchCameraDrop = 0.6f;
+        [SerializeField] private float gravity = 9.81f;
+        [SerializeField] private float stepLength = 0.8f;
+        [SerializeField] private float fallDamageHeight = 2f;
+        [SerializeField] private string sessionTrackingOnDistance;
 
         [Title("Body Settings", titleAlignment: TitleAlignments.Left)]
         [SerializeField] private Transform rightHand;
         [SerializeField] private Transform leftHand;
         [SerializeField] private Action climbingHealthAction;
+        [SerializeField] private Action fallingHealthAction;
 
         #endregion
 
@@ -103,6 +113,13 @@ namespace MelleLio.Game.Survivor
 
         private Vector3 CameraBaseLocalPosition { get; set; }
 
+        // The fall: vertical speed, and the height it started from (none while on the ground); the way walked not yet counted.
+        private float VerticalSpeed { get; set; }
+        private float FallStartHeight { get; set; } = float.NegativeInfinity;
+        private float WalkedDistance { get; set; }
+        private float StepProgress { get; set; }
+        private bool SprintToggled { get; set; }
+
         #endregion
 
         #region MonoBehaviour
@@ -113,6 +130,70 @@ namespace MelleLio.Game.Survivor
             {
                 CameraBaseLocalPosition = cameraInstance.transform.localPosition;
             }
+        }
+
+        // Looking by the mouse, crouching and sprinting, walking by the movement axes with gravity, the steps' sounds and head bob,
+        // the distance walked, and a fall's damage on landing: not while paused or while something else moves the body.
+        private void Update()
+        {
+            if (Paused || !MovementCharacterController.enabled)
+            {
+                FallStartHeight = float.NegativeInfinity;
+                return;
+            }
+
+            Vector2 turn = cameraMouseLook.LookRotation(new Vector2(Control.ListenAxis("virtualmouse_horizontal"), Control.ListenAxis("virtualmouse_vertical")) * cameraSensitivity);
+            transform.Rotate(new Vector3(0f, invertCameraX ? -turn.x : turn.x, 0f));
+            float pitch = Mathf.DeltaAngle(0f, cameraContainerInstance.localRotation.eulerAngles.x) - (invertCameraY ? -turn.y : turn.y);
+            cameraContainerInstance.localRotation = Quaternion.Euler(Mathf.Clamp(pitch, -90f, 90f), 0f, 0f);
+
+            bool crouchPressed = Control.ListenActionStart("motion_crouch");
+            if (crouchIsToggle ? crouchPressed : crouchPressed || Control.ListenActionEnd("motion_crouch"))
+            {
+                StateIsCrouch = crouchIsToggle ? !StateIsCrouch : crouchPressed;
+            }
+            SprintToggled = sprintIsToggle && SprintToggled != Control.ListenActionStart("motion_sprint");
+            bool sprinting = (sprintIsToggle ? SprintToggled : Control.ListenAction("motion_sprint")) && !SprintingPaused && !StateIsCrouch;
+
+            Vector3 direction = transform.right * Control.ListenAxis("movement_x") + transform.forward * Control.ListenAxis("movement_y");
+            if (direction.sqrMagnitude > 1f)
+            {
+                direction = direction.normalized;
+            }
+            float speed = DbgSuperSpeed ? DbgSuperSpeedValue : StateIsCrouch ? crouchSpeed : sprinting ? sprintSpeed * SurvivorEquipmentInstance.ClothingGetSprint() : walkSpeed;
+            VerticalSpeed = MovementCharacterController.isGrounded ? -gravity * Time.deltaTime : VerticalSpeed - gravity * Time.deltaTime;
+            Vector3 start = transform.position;
+            MovementCharacterController.Move((direction * speed + Vector3.up * VerticalSpeed) * Time.deltaTime);
+            Vector3 moved = transform.position - start;
+            moved.y = 0f;
+
+            WalkedDistance += moved.magnitude;
+            if (WalkedDistance >= 1f)
+            {
+                SessionManager.Instance.StatsAddValue(sessionTrackingOnDistance, (int)WalkedDistance);
+                WalkedDistance -= (int)WalkedDistance;
+            }
+
+            bool grounded = MovementCharacterController.isGrounded;
+            StepProgress += moved.magnitude;
+            if (StepProgress >= stepLength && grounded)
+            {
+                StepProgress = 0f;
+                SurvivorAudioInstance.WalkstepPlay(sprinting);
+                if (!cameraWalkBob.isBobing)
+                {
+                    StartCoroutine(cameraWalkBob.DoBobCycle());
+                }
+            }
+            ActualCameraHeightOffset += cameraWalkBob.Offset() - (StateIsCrouch ? crouchCameraDrop : 0f);
+            CharacterAnimationModule.OnMotionEvent(SurvivorAnimatorProperty.MovementType.MovementCrouch, StateIsCrouch);
+
+            float fall = FallStartHeight - transform.position.y;
+            if (grounded && fall > fallDamageHeight && !DbgDisableFallDamage)
+            {
+                SurvivorHealthInstance.TriggerHealthAction(fallingHealthAction, 1f / (fall - fallDamageHeight));
+            }
+            FallStartHeight = grounded ? float.NegativeInfinity : Mathf.Max(FallStartHeight, transform.position.y);
         }
 
         private void LateUpdate()
