@@ -1,4 +1,4 @@
-// Stand-in for Unity's colliders, CharacterController and Rigidbody: world bounds from the transform for physics queries; simple moves.
+// Stand-in for Unity's colliders, CharacterController and Rigidbody: world bounds from the transform for physics queries; a controller's moves that stop at walls and stand on floors.
 using System.Collections.Generic;
 
 namespace UnityEngine
