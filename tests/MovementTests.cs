@@ -85,10 +85,10 @@ public class MovementTests : GameTest
         Assert.Equal(yaw + 20f, Yaw, 1);
         Assert.Equal(-20f, Pitch, 1);
 
-        // Twice the sensitivity turns twice as far; inverted, the same movement turns the view down.
-        Settings(Times(10, "Sensitivity/More").Append("InvertY/Next").ToArray());
+        // Twice the sensitivity turns twice as far; inverted, the same movement turns the view left and down.
+        Settings(Times(10, "Sensitivity/More").Concat(new[] { "InvertX/Next", "InvertY/Next" }).ToArray());
         Do("axis virtualmouse_horizontal 10", "axis virtualmouse_horizontal 0", "axis virtualmouse_vertical 10", "axis virtualmouse_vertical 0");
-        Assert.Equal(yaw + 60f, Yaw, 1);
+        Assert.Equal(yaw - 20f, Yaw, 1);
         Assert.Equal(20f, Pitch, 1);
         Do("axis virtualmouse_vertical 100", "axis virtualmouse_vertical 0");
         Assert.Equal(90f, Pitch, 1);
@@ -99,9 +99,9 @@ public class MovementTests : GameTest
         Settings(Times(5, "Smoothing/More"));
         yaw = Yaw;
         Do("axis virtualmouse_horizontal 10");
-        Assert.InRange(Mathf.DeltaAngle(yaw, Yaw), 10f, 35f);
+        Assert.InRange(Mathf.DeltaAngle(yaw, Yaw), -35f, -10f);
         Do("axis virtualmouse_horizontal 0", "wait 1");
-        Assert.Equal(40f, Mathf.DeltaAngle(yaw, Yaw), 1);
+        Assert.Equal(-40f, Mathf.DeltaAngle(yaw, Yaw), 1);
 
         // No head bob: the camera keeps its height while walking.
         Settings(Times(10, "Headbob/Less"));
@@ -155,7 +155,8 @@ public class MovementTests : GameTest
         Assert.Equal("Pause/Settings/Controls/List/Binding(Clone)/Key/Label: Left Control", controls[sprint + 5]);
         Do("click Pause/Settings/Tabs/Back", "click Pause/Buttons/Resume", "wait 1");
 
-        Assert.InRange(Forward("press motion_sprint 1"), 5.1f, 5.4f);
+        // The worn wool jacket takes a tenth off the sprint.
+        Assert.InRange(Forward("press motion_sprint 1"), 4.6f, 4.9f);
         Assert.Equal("runstep_ground", Player.SurvivorAudioInstance.FootAudioSource.clip.name);
         Assert.InRange(Forward("wait 1"), 3f, 3.2f);
         Assert.InRange(Forward("press motion_crouch 1"), 1.6f, 1.9f);
@@ -163,16 +164,21 @@ public class MovementTests : GameTest
 
         Settings("Crouch/Next", "Sprint/Next");
         Do("press motion_sprint");
-        Assert.InRange(Forward("wait 1"), 5f, 5.4f);
+        Assert.InRange(Forward("wait 1"), 4.5f, 4.9f);
         Do("press motion_sprint");
         Assert.InRange(Forward("wait 1"), 3f, 3.2f);
-        Do("press motion_crouch");
+        Do("press motion_crouch", "wait 1");
         Assert.True(Player.StateIsCrouch);
+        Assert.True(Player.CharacterAnimationModule.AnimatorInstances.GetBool("Movement_Crouch"));
         Assert.Equal(-0.6f, CameraHeight, 2);
         Assert.InRange(Forward("wait 1"), 1.5f, 1.6f);
         Do("press motion_crouch", "wait 1");
         Assert.False(Player.StateIsCrouch);
         Assert.Equal(0f, CameraHeight, 2);
+
+        // Carrying a log in both arms, the survivor does not sprint.
+        Do("look Loot/Log", "press interaction_use", "wait 1", "press motion_sprint");
+        Assert.InRange(Forward("wait 1"), 3f, 3.2f);
         AssertClean();
     }
 }
