@@ -11,8 +11,8 @@ public class MovementTests : GameTest
 {
     public MovementTests() : base("movement")
     {
-        Do("click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start",
-            "click Globals/Modal/Buttons/Ok", "wait 12");
+        Do("click Globals/Modal/Buttons/Ok", "click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start",
+            "wait 12");
     }
 
     private static SurvivorCore Player => SurvivorCore.Instance;
