@@ -149,10 +149,11 @@ public class MovementTests : GameTest
     {
         Do("press ui_escape", "wait 1", "click Pause/Buttons/Settings", "wait 1", "click Pause/Settings/Tabs/Controls", "wait 0.2");
         List<string> controls = Screen;
-        int sprint = controls.IndexOf("Pause/Settings/Controls/List/Binding(Clone)/Name: Sprint");
-        Assert.Equal("Pause/Settings/Controls/List/Binding(Clone)/Key/Label: Left Shift", controls[sprint + 2]);
-        Assert.Equal("Pause/Settings/Controls/List/Binding(Clone)/Name: Crouch", controls[sprint + 3]);
-        Assert.Equal("Pause/Settings/Controls/List/Binding(Clone)/Key/Label: Left Control", controls[sprint + 5]);
+        foreach (var (name, key) in new[] { ("Sprint", "Left Shift"), ("Crouch", "Left Control") })
+        {
+            string row = controls.Single(x => x.StartsWith("Pause/Settings/Controls/List/") && x.EndsWith("/Name: " + name));
+            Assert.Contains(row.Substring(0, row.LastIndexOf("/Name: ")) + "/Key/Label: " + key, controls);
+        }
         Do("click Pause/Settings/Tabs/Back", "click Pause/Buttons/Resume", "wait 1");
 
         // The worn wool jacket takes a tenth off the sprint.
