@@ -256,7 +256,7 @@ public class PlayerConsole
         EngineHost.Step(FrameTime);
     }
 
-    // The game has no walking of its own: stand the player a step away from the object and face it, as a player walking up to it would.
+    // A shortcut for walking up to it: stand the player a step away from the object and face it.
     public void Look(string path)
     {
         GameObject target = Find(path);

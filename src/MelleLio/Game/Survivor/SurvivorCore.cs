@@ -1,4 +1,5 @@
 using MelleLio.Engine;
+using MelleLio.Engine.Saves;
 using MelleLio.Game.Survivor.Animation;
 using MelleLio.Game.Survivor.Audio;
 using MelleLio.Game.Survivor.Building;
@@ -267,21 +268,21 @@ namespace MelleLio.Game.Survivor
         // The survivor's place and facing, kept in its own container as each module keeps its own
         void ISaveable.OnGameLoaded()
         {
-            var saveContainer = MelleLio.Engine.Saves.SaveManager.Instance.ReadContainer("survivorCore");
+            var saveContainer = SaveManager.Instance.ReadContainer("survivorCore");
             if (saveContainer == null)
             {
                 return;
             }
-            transform.position = saveContainer.GetEntry<MelleLio.Engine.Saves.SaveableVector3>("position").ToVector3();
-            transform.rotation = Quaternion.Euler(saveContainer.GetEntry<MelleLio.Engine.Saves.SaveableVector3>("rotation").ToVector3());
+            transform.position = saveContainer.GetEntry<SaveableVector3>("position").ToVector3();
+            transform.rotation = Quaternion.Euler(saveContainer.GetEntry<SaveableVector3>("rotation").ToVector3());
         }
 
         void ISaveable.OnGameSaving()
         {
-            var saveContainer = new MelleLio.Engine.Saves.SaveContainer("survivorCore");
-            saveContainer.SetEntry("position", new MelleLio.Engine.Saves.SaveableVector3(transform.position));
-            saveContainer.SetEntry("rotation", new MelleLio.Engine.Saves.SaveableVector3(transform.rotation.eulerAngles));
-            MelleLio.Engine.Saves.SaveManager.Instance.UpdateSave(saveContainer);
+            var saveContainer = new SaveContainer("survivorCore");
+            saveContainer.SetEntry("position", new SaveableVector3(transform.position));
+            saveContainer.SetEntry("rotation", new SaveableVector3(transform.rotation.eulerAngles));
+            SaveManager.Instance.UpdateSave(saveContainer);
         }
 
         #endregion
