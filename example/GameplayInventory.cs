@@ -306,6 +306,9 @@ public static partial class Gameplay
         };
         view.ShowBehavior.OnStart.Event.AddListener(refresh);
         characterView.ShowBehavior.OnStart.Event.AddListener(() => { if (view.IsVisible) { refresh(); } });
+        // The backpack's close callback (an interactable's end) runs as the character screen hides, wired on its hide event as a scene
+        // wires it: the page's own hide, which UIInventory hooks itself, does not come while the page stays up under the screen.
+        characterView.HideBehavior.OnStart.Event.AddListener(inventory.OnInventoryDisappear);
     }
 
     private static NotificationPing Ping(Transform parent, string name)

@@ -64,9 +64,7 @@ public class FishingTests : GameTest
         Assert.Equal(1, PlayerConsole.Find("Lake/Fish").GetComponent<FishManagerVolume>().volumeFishGroups[0].Count);
 
         // Leaving the hole gives the tackle back, worn by the catch; untended, the hole freezes over within ten minutes.
-        // (The backpack's close callback, which the character screen's own hide does not call yet, ends the interaction.)
         Do("press ui_escape", "wait 1");
-        UIInventory.instance.OnInventoryDisappear();
         Assert.True(Carried("tackle_fishing").ActualDecayLevel > 0f);
         Assert.InRange(hole.IsFrozen, 0.1f, 0.5f);
         Assert.False(PlayerConsole.Find("Lake/IceHole/Ice").GetComponent<MeshRenderer>().enabled);
@@ -133,7 +131,6 @@ public class FishingTests : GameTest
         Assert.NotNull(Carried("fish_raw"));
         Assert.True(rod.IsAiming);
         Do("press ui_escape", "wait 1");
-        UIInventory.instance.OnInventoryDisappear();
         Do("wait 0.5");
         Assert.False(rod.IsAiming);
         Assert.False(SurvivorCore.Instance.Paused);

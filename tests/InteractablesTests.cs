@@ -156,7 +156,13 @@ public class InteractablesTests : GameTest
         Assert.Equal(1, Count(GameData.Bottle));
         Assert.False(((Light)Get(fire, "lightInstance")).enabled);
 
+        // The fire's slots come again with the food shown, which closes the character screen and with it the interaction.
+        Do("wait 1");
+        Assert.DoesNotContain("Character/Inventory/Title: Inventory", Screen);
+        Assert.Null(fire.SurvivorCoreInstance);
+
         // Lit again with the last match, it burns out after its half hour: back to idle, one start left.
+        Do("press interaction_use", "wait 1");
         Assert.Equal(new[] { "tinder" }, Slots);
         Assert.True(Put("tinder", Equipment.FindItem(GameData.Tinder)));
         Assert.True(Put("starter", Equipment.FindItem(GameData.Matches)));
@@ -310,10 +316,8 @@ public class InteractablesTests : GameTest
         TakeOut("1");
         Assert.Equal(1, Count(GameData.Sticks));
         Assert.Equal(new[] { 1, 2 }, crate.Slots.Select(x => x.Count(y => y != null)));
-        // Closing the backpack: the character screen goes, and the backpack's close callback (which the screen's own hide does not
-        // call yet) ends the crate's interaction.
+        // Closing the backpack: the character screen goes, and its hide ends the crate's interaction.
         Do("press ui_escape", "wait 1");
-        UIInventory.instance.OnInventoryDisappear();
         Assert.Null(crate.SurvivorCoreInstance);
         Assert.False(SurvivorCore.Instance.Paused);
 
@@ -387,7 +391,6 @@ public class InteractablesTests : GameTest
         EquipmentItemRuntime meat = Equipment.CreateAndAddItem(GameData.MeatRaw);
         Assert.True(Put("base", meat));
         Do("press ui_escape", "wait 1");
-        UIInventory.instance.OnInventoryDisappear();
         Do("look " + Camp + "ShedKey", "press interaction_use", "wait 1", "look " + Camp + "ShedDoor", "press interaction_use", "wait 1");
         Assert.False(Logic<SimpleDoor>("ShedDoor").LockedStatus);
 
@@ -430,7 +433,6 @@ public class InteractablesTests : GameTest
         Assert.True(Put("", meat));
         Assert.Contains("Character/Inventory/Outputs/OutputSlot(Clone)/Label: 1 / 10", Screen);
         Do("press ui_escape", "wait 1");
-        UIInventory.instance.OnInventoryDisappear();
         Assert.Null(box.SurvivorCoreInstance);
         Do("wait 4");
         Assert.Equal(10f - 0.5f * (EnvironmentCore.Instance.GameplayMinutes - minutes), meat.ActualTemperature, 2);
@@ -472,7 +474,6 @@ public class InteractablesTests : GameTest
         Assert.True(Equipment.ContainsItem(hide));
         Assert.Null(rack.Slots[1]);
         Do("press ui_escape", "wait 1");
-        UIInventory.instance.OnInventoryDisappear();
         Do("look " + Camp + "LeanTo/LaidHide", "press interaction_use", "wait 1");
         Assert.Equal(2, Count(GameData.Hide));
         Assert.Null(PlayerConsole.Find(Camp + "LeanTo/LaidHide", false));

@@ -24,7 +24,7 @@ public class PlacedTests : GameTest
 
     public PlacedTests() : base("placed")
     {
-        Do("click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start", "click Globals/Modal/Buttons/Ok", "wait 3");
+        Do("click Globals/Modal/Buttons/Ok", "click Canvas/MainMenu/Buttons/New", "click Canvas/NewGame/Tutorial/Previous", "click Canvas/NewGame/Start", "wait 3");
     }
 
     private static SurvivorEquipment Equipment => SurvivorCore.InstanceEquipmentModule;

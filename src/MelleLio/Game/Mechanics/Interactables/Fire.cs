@@ -326,6 +326,7 @@ namespace MelleLio.Game.Mechanics.Interactables
 
             SurvivorEquipmentInstance.HandheldOverrideStart("firestarting");
             SurvivorEquipmentInstance.ToggleOverrideGraphics(RequirementStarter.ReferenceId);
+            MelleLio.UI.Character.UIInventory.instance.SetInteractableListener(null);
             SurvivorEquipmentInstance.HideBackpackInterface();
 
             StartingWillPlayDialogue = starter.useStruggleDialogue && UnityEngine.Random.Range(0, 3) == 1;
