@@ -373,7 +373,6 @@ public static partial class Gameplay
         foreach (string id in ClothingSlots)
         {
             GameObject slot = Panel(id, panel.transform);
-            slot.AddComponent<EventTrigger>();
             UIView details = Kit.View("Details", slot.transform);
             UIProgressBar Bar(string name) => ProgressBar(Panel(name, details.transform));
             var view = Kit.Add<UIInventoryClothingDetails>(details.gameObject, "labelTitle", Kit.Text("Title", details.transform),
@@ -382,8 +381,12 @@ public static partial class Gameplay
                 "buttonShred", LabelButton("Shred", details.transform, "ui_cloth_shred"), "buttonDestroy", LabelButton("Destroy", details.transform, "ui_cloth_destroy"),
                 "buttonDrop", LabelButton("Drop", details.transform, "ui_cloth_drop"));
             Image image = slot.AddComponent<Image>();
-            // The details show while the pointer is over the slot; its click stands for that.
-            slot.AddComponent<Button>().onClick.AddListener(() => details.Show());
+            // The details show while the pointer is over the slot (the panel enables its trigger while the slot is worn).
+            var enter = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
+            enter.callback.AddListener(x => details.Show());
+            var exit = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
+            exit.callback.AddListener(x => details.Hide());
+            Kit.Add<EventTrigger>(slot, "triggers", new List<EventTrigger.Entry> { enter, exit });
             descriptors.Add(new UIInventoryClothing.UIClothingDescriptor { slotId = id, slotImage = image,
                 progressorImage = Kit.Obj("Condition", slot).AddComponent<Image>(), alertView = Kit.View("Worn", slot.transform), detailsView = view });
         }

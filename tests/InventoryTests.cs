@@ -433,8 +433,12 @@ public class InventoryTests : GameTest
     public void TheClothingPanelsDetailsDropWhatIsWornToLieOnTheGroundWhereItCanBeWornAgain()
     {
         NewGame();
-        Do("press ui_inventory", "wait 1", "click Character/Inventory/Clothing/slot_torso", "wait 1");
+        Do("press ui_inventory", "wait 1", "hover Character/Inventory/Clothing/slot_torso", "wait 1");
         Assert.Contains("Character/Inventory/Clothing/slot_torso/Details/Title: Wool jacket", Screen);
+        // The pointer leaving the slot hides its details; coming back shows them again.
+        Do("hover Character/Inventory/Weight", "wait 1");
+        Assert.DoesNotContain(Screen, x => x.StartsWith("Character/Inventory/Clothing/slot_torso/Details/"));
+        Do("hover Character/Inventory/Clothing/slot_torso", "wait 1");
         Assert.Contains("Character/Inventory/Clothing/slot_torso/Details/Drop [button]", Screen);
         Assert.DoesNotContain("Character/Inventory/Clothing/slot_torso/Details/Shred [button]", Screen);
         EquipmentItemRuntime jacket = Equipment.GetItemInEquipmentSlot("slot_torso");
