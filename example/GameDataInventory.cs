@@ -52,10 +52,10 @@ public static partial class GameData
             "canEquip", true, "equipmentSlotId", "slot_tool", "weight", 1.2f, "animatorClass", 2, "decayRateInUseOutside", 0.25f,
             "startingCondition", new Vector2(0.9f, 0.9f), "salvagingPossible", true,
             "salvagingResults", new List<EquipmentItemStack> { new EquipmentItemStack(CanEmpty, 1) });
-        Parka = Item("parka", ItemType.Equipable, Category.Hidden, "itemEquipableClass", EquipmentItem.EquipableType.Clothing,
+        Parka = Item("parka", ItemType.Equipable, Category.Craft, "itemEquipableClass", EquipmentItem.EquipableType.Clothing,
             "canEquip", true, "equipmentSlotId", "slot_torso", "coldProofness", 5f, "protectionBonus", 0.05f, "weight", 2.5f,
             "decayRateInUseOutside", 0.5f, "startingCondition", new Vector2(0.8f, 0.8f), "hasWetness", true);
-        HatWool = Item("hat_wool", ItemType.Equipable, Category.Hidden, "itemEquipableClass", EquipmentItem.EquipableType.Clothing,
+        HatWool = Item("hat_wool", ItemType.Equipable, Category.Craft, "itemEquipableClass", EquipmentItem.EquipableType.Clothing,
             "canEquip", true, "equipmentSlotId", "slot_head", "coldProofness", 1f, "weight", 0.2f, "startingCondition", new Vector2(1f, 1f));
         BlueprintSnare = Item("blueprint_snare", ItemType.Crafting, Category.Hidden, "itemCraftingClass", EquipmentItem.CraftingSubType.Blueprint,
             "hasCondition", false, "dropable", false);

@@ -61,7 +61,7 @@ public static partial class GameData
     private static void CreateItems()
     {
         IslandMap = Item("map_island", ItemType.Generic, Category.Hidden, "hasCondition", false);
-        Jacket = Item("jacket_wool", ItemType.Equipable, Category.Hidden, "itemEquipableClass", EquipmentItem.EquipableType.Clothing,
+        Jacket = Item("jacket_wool", ItemType.Equipable, Category.Craft, "itemEquipableClass", EquipmentItem.EquipableType.Clothing,
             "canEquip", true, "equipmentSlotId", "slot_torso", "coldProofness", 3f, "weight", 1.5f, "decayRateInUseOutside", 0.0005f, "hasWetness", true);
         Knife = Item("knife_hunting", ItemType.Equipable, Category.Tool, "itemEquipableClass", EquipmentItem.EquipableType.Tool,
             "canEquip", true, "equipmentSlotId", "slot_tool", "weight", 0.3f, "animatorClass", 1, "decayRateInUseOutside", 0.002f);

@@ -449,10 +449,12 @@ public class InteractablesTests : GameTest
     }
 
     [Fact]
-    public void ByTheLitFireTheRackCuresAHideTwiceAsFastAndTheLaidHideCuresToo()
+    public void ByTheLitFireTheRackCuresAHideAndDriesTheWornJacketTwiceAsFastAndTheLaidHideCuresToo()
     {
         var laid = Logic<PlaceableInstance>("LeanTo/LaidHide");
         EquipmentItemRuntime hide = Equipment.CreateAndAddItem(GameData.Hide);
+        EquipmentItemRuntime jacket = Equipment.GetItemInEquipmentSlot("slot_torso");
+        jacket.ActualWetness = 1f;
         LightTheCampfire();
         var rack = Logic<DryingRack>("LeanTo/DryingRack");
         Do("look " + Camp + "LeanTo/DryingRack");
@@ -461,6 +463,9 @@ public class InteractablesTests : GameTest
         Assert.Equal(new[] { "0", "1" }, Slots);
         Assert.False(Put("0", Equipment.FindItem(GameData.Beans)));
         Assert.True(Put("1", hide));
+        // The jacket worn lies among the materials: taken off onto the rack.
+        Assert.True(Put("0", jacket));
+        Assert.Null(Equipment.GetItemInEquipmentSlot("slot_torso"));
         int minutes = EnvironmentCore.Instance.GameplayMinutes;
         float laidCured = laid.ItemInstance.MaterialSkinCured;
 
@@ -468,10 +473,14 @@ public class InteractablesTests : GameTest
         Do("wait 10");
         int passed = EnvironmentCore.Instance.GameplayMinutes - minutes;
         Assert.Equal(1f / 60f * 2f * passed, hide.MaterialSkinCured, 3);
+        // The wet jacket dries 1.2 an hour, doubled.
+        Assert.Equal(1f - 1.2f / 60f * 2f * passed, jacket.ActualWetness, 3);
         Assert.True(laid.ItemInstance.MaterialSkinCured > laidCured);
 
         TakeOut("1");
         Assert.True(Equipment.ContainsItem(hide));
+        TakeOut("0");
+        Assert.True(Equipment.ContainsItem(jacket));
         Assert.Null(rack.Slots[1]);
         Do("press ui_escape", "wait 1");
         Do("look " + Camp + "LeanTo/LaidHide", "press interaction_use", "wait 1");

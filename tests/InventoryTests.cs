@@ -413,13 +413,13 @@ public class InventoryTests : GameTest
         Do("wait 3");
         Assert.True(Equipment.MinutesOverWeight > 0);
 
-        // The two-by-two rock goes beside the matches in the materials grid; the weight shows over.
+        // The two-by-two rock goes beside the jacket worn and the matches in the materials grid; the weight shows over.
         Do("press ui_inventory", "click Character/Inventory/Categories/Craft", "wait 1");
-        Assert.Equal((1, 0), (rock.inventoryGridPositionX, rock.inventoryGridPositionY));
+        Assert.Equal((2, 0), (rock.inventoryGridPositionX, rock.inventoryGridPositionY));
         Assert.Contains($"Character/Inventory/Weight: {Equipment.ItemsGetWeight():0.0}/20 kg", Screen);
         var inventory = MelleLio.UI.Character.UIInventory.instance;
         Assert.Equal(inventory.labelWeightOver, inventory.labelWeight.color);
-        Do("click Character/Inventory/Backpack/Craft/Slot_1_0 right");
+        Do("click Character/Inventory/Backpack/Craft/Slot_2_0 right");
         Assert.Contains("Character/Inventory/Context/Title: Heavy rock", Screen);
         Do("click Character/Inventory/Context/Expanded/Destroy", "wait 1");
         Assert.False(Equipment.OverWeight);
