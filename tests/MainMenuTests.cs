@@ -67,10 +67,9 @@ public class MainMenuTests : IDisposable
         Do("click Globals/Modal/Buttons/Ok", "wait 1");
         Assert.False(Shows("Globals/Modal/Title: Early access"));
 
-        // Back to the main menu with a save on disk, the way the pause menu returns to it.
+        // The next start, with a save on disk: the popup does not show again.
         WriteSave("a", "Hard", 3, DateTime.Now);
-        GameSceneManager.Instance.UnloadScene(GameStart.MainMenuScene);
-        GameSceneManager.Instance.LoadScene(GameStart.MainMenuScene);
+        GameStart.Boot(dataRoot);
         Do("wait 1");
         Assert.True(Interactable("Canvas/MainMenu/Buttons/Continue"));
         Assert.True(Interactable("Canvas/MainMenu/Buttons/Load"));
