@@ -80,6 +80,7 @@ public static class GameStart
             ("ui_sort", KeyCode.T, AxisRange.Positive), ("ui_submit", KeyCode.Return, AxisRange.Positive),
             ("ui_tab_next", KeyCode.E, AxisRange.Positive), ("ui_tab_prev", KeyCode.Q, AxisRange.Positive),
             ("ui_map_pushpin", KeyCode.P, AxisRange.Positive),
+            ("interaction_scroll", StandInDevice.MouseWheel, AxisRange.Positive), ("interaction_scroll", StandInDevice.MouseWheel, AxisRange.Negative),
             ("ui_context_a", KeyCode.F, AxisRange.Positive), ("ui_context_b", KeyCode.G, AxisRange.Positive),
             ("ui_context_x", KeyCode.C, AxisRange.Positive), ("ui_context_y", KeyCode.V, AxisRange.Positive),
         };

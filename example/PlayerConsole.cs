@@ -40,7 +40,7 @@ public class PlayerConsole
             case "drag": Drag(rest); break;
             case "hover": Hover(rest); break;
             case "point": StandInDevice.MoveMouse(new Vector2(Number(words[0]), Number(words[1]))); EngineHost.Step(FrameTime); break;
-            case "scroll": Scroll(rest.Substring(0, rest.LastIndexOf(' ')), Number(words[words.Length - 1])); break;
+            case "scroll": Scroll(words.Length > 1 ? rest.Substring(0, rest.LastIndexOf(' ')) : null, Number(words[words.Length - 1])); break;
             case "press": Press(words[0], words.Length > 1 ? Number(words[1]) : 0f); break;
             case "axis": StandInDevice.SetAxis(words[0], Number(words[1])); EngineHost.Step(FrameTime); break;
             case "look": Look(rest); break;
@@ -146,10 +146,11 @@ public class PlayerConsole
         hovered = target;
     }
 
-    // The mouse wheel over the target: DY steps up (less than zero: down).
+    // The mouse wheel over the target (or over the world, without a path): DY steps up (less than zero: down).
     public void Scroll(string path, float delta)
     {
-        GameObject target = Reach(path);
+        StandInDevice.TurnWheel(delta);
+        GameObject target = path != null ? Reach(path) : null;
         if (target != null && !Send<IScrollHandler>(target, x => x.OnScroll(new PointerEventData { position = ScreenPlace(target), scrollDelta = new Vector2(0f, delta) })))
         {
             output.WriteLine("nothing to scroll at " + path);

@@ -210,6 +210,9 @@ public class CraftingTests : GameTest
         GameObject preview = SurvivorCore.InstanceBuildModule.PreviewObject;
         Assert.Equal(new Vector3(4f, 0f, 2f), preview.transform.position);
         Assert.False(preview.GetComponent<BoxCollider>().enabled);
+        // The wheel turns the preview.
+        Do("scroll 3");
+        Assert.True(preview.transform.rotation.eulerAngles.y > 0f);
 
         Do("press interaction_item_action_1", "wait 1");
         Assert.Null(SurvivorCore.InstanceBuildModule.PreviewObject);

@@ -63,6 +63,9 @@ public class HandsTests : GameTest
             "click Canvas/Settings/Controls/List/Binding(Clone)#2/Key", "wait 0.2", "press DownArrow", "wait 0.1");
         Assert.Contains("Canvas/Settings/Controls/List/Binding(Clone)#2/Key/Label: Down Arrow", Screen);
         Assert.Contains("Canvas/Settings/Controls/List/Binding(Clone)/Key/Label: W", Screen);
+        // Scroll's two rows (up and down) are bound to the mouse wheel.
+        Assert.Equal(2, Screen.Count(x => x.EndsWith("/Key/Label: Mouse Wheel")));
+        Assert.DoesNotContain(Screen, x => x.EndsWith("MISSING BINDING"));
         Do("click Canvas/Settings/Controls/Buttons/Apply", "press DownArrow");
         Assert.Equal(-1f, Control.ListenAxis("movement_y"));
         AssertClean();

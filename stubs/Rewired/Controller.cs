@@ -16,7 +16,7 @@ namespace Rewired
 
         internal static ControllerType TypeOfKey(KeyCode key)
         {
-            return key.ToString().StartsWith("Mouse") ? ControllerType.Mouse : ControllerType.Keyboard;
+            return key == StandInDevice.MouseWheel || key.ToString().StartsWith("Mouse") ? ControllerType.Mouse : ControllerType.Keyboard;
         }
     }
 
@@ -27,5 +27,6 @@ namespace Rewired
         }
 
         public Vector2 screenPosition { get; internal set; }
+        internal float wheelDelta { get; set; }
     }
 }

@@ -137,6 +137,10 @@ namespace Rewired
         private static string KeyName(KeyCode key)
         {
             string name = key.ToString();
+            if (key == StandInDevice.MouseWheel)
+            {
+                return "Mouse Wheel";
+            }
             if (name == "Mouse0")
             {
                 return "Left Mouse Button";

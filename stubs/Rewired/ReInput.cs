@@ -75,6 +75,19 @@ namespace Rewired
                 }
             }
             pressedKeys.Clear();
+            // The wheel turned this frame: its up or down element (by the turn's sign) gives the turn to its action.
+            if (controllers.Mouse.wheelDelta != 0f)
+            {
+                player.controllers.lastActive = controllers.Mouse;
+                foreach (ActionElementMap elementMap in player.controllers.maps.All.Where(x => x.enabled && x.controllerType == ControllerType.Mouse).SelectMany(x => x.AllElementMaps))
+                {
+                    if (elementMap.keyCode == StandInDevice.MouseWheel && (elementMap.axisContribution == AxisRange.Negative) == (controllers.Mouse.wheelDelta < 0f))
+                    {
+                        player.Tap(elementMap.actionId, controllers.Mouse.wheelDelta);
+                    }
+                }
+                controllers.Mouse.wheelDelta = 0f;
+            }
             player.Tick();
         }
 

@@ -6,6 +6,9 @@ namespace Rewired
 {
     public static class StandInDevice
     {
+        // The mouse wheel, bound as a key code that no key has (up: the positive range, down: the negative).
+        public const KeyCode MouseWheel = (KeyCode)1000;
+
         public static void Hold(string actionName)
         {
             ReInput.Player.Hold(Action(actionName).id, true);
@@ -30,6 +33,11 @@ namespace Rewired
         {
             ReInput.Player.controllers.lastActive = ReInput.controllers.Get(Controller.TypeOfKey(key), 0);
             ReInput.PressKey(key);
+        }
+
+        public static void TurnWheel(float delta)
+        {
+            ReInput.controllers.Mouse.wheelDelta += delta;
         }
 
         public static void MoveMouse(Vector2 screenPosition)
