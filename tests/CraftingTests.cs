@@ -38,6 +38,15 @@ public class CraftingTests : GameTest
         Do("look Camp/Radio", "press interaction_use", "look Camp/Supplies", "press interaction_use", "wait 1");
     }
 
+    // From the journal: the rope's context menu in the backpack salvages it, and back to the journal.
+    private void SalvageTheRope()
+    {
+        var rope = SurvivorCore.InstanceEquipmentModule.FindItem(GameData.Rope);
+        Do("press ui_inventory", "click Character/Inventory/Categories/Craft",
+            $"click Character/Inventory/Backpack/Craft/Slot_{rope.inventoryGridPositionX}_{rope.inventoryGridPositionY} right",
+            "click Character/Inventory/Context/Expanded/Salvage", "press ui_journal");
+    }
+
     [Fact]
     public void CraftingFromTheJournalTakesTheMaterialsAddsTheItemAndAPointAndWithoutMaterialsDoesNothing()
     {
@@ -60,7 +69,7 @@ public class CraftingTests : GameTest
         Assert.Contains(Rope + "/Craft [button, disabled]", Screen);
         Assert.Contains(Rope + "/Craft/Label: Missing materials", Screen);
         Assert.False(SurvivorCore.InstanceCraftModule.CanCraft(GameData.RecipeRope));
-        SurvivorCore.InstanceCraftModule.Craft(GameData.RecipeRope);
+        Do("click " + Rope + "/Craft", "wait 1");
         Assert.Equal(1, Count("rope"));
         Assert.Equal(1, Count("wood_stick"));
         Assert.Equal(1, SessionManager.Instance.StatsGetValue(GameData.StatItemsCrafted));
@@ -72,7 +81,7 @@ public class CraftingTests : GameTest
     {
         StartCampAndTakeSupplies();
         Do("press ui_journal", "click " + Rope + "/Craft", "wait 1");
-        SurvivorCore.InstanceCraftModule.Salvage(SurvivorCore.InstanceEquipmentModule.FindItem(GameData.Rope));
+        SalvageTheRope();
         Assert.Equal(0, Count("rope"));
         Assert.Equal(2, Count("cloth_rag"));
         Do("click Character/Journal/Sections/Skills");
@@ -165,7 +174,7 @@ public class CraftingTests : GameTest
     {
         StartCampAndTakeSupplies();
         Do("press ui_journal", "click " + Rope + "/Craft", "wait 1");
-        SurvivorCore.InstanceCraftModule.Salvage(SurvivorCore.InstanceEquipmentModule.FindItem(GameData.Rope));
+        SalvageTheRope();
         Do("press ui_journal", "press ui_journal", "click " + Rope + "/Craft", "press ui_journal", "look Lighthouse", "wait 4", "press ui_map");
         Do("point 120 80", "press ui_map_pushpin", "press ui_map");
         Vector2 pin = SurvivorCore.InstanceMappingModule.Pins[0];

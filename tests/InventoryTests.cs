@@ -241,8 +241,9 @@ public class InventoryTests : GameTest
         Do("press interaction_item_slot_prev", "wait 1");
         Assert.Equal(1, Equipment.EquipmentHandheldIdx);
 
-        // Busy hands (climbing, starting a fire...): the slot keys do nothing, and nothing can be taken, the prompt says why.
-        Equipment.HandheldOverrideStart("climbing");
+        // Busy hands (a log carried in both arms, climbing, starting a fire...): the slot keys do nothing, and nothing can be taken,
+        // the prompt says why.
+        Do("look Loot/Log", "press interaction_use", "wait 1");
         Do("press interaction_item_slot_1", "wait 1");
         Assert.Equal(1, Equipment.EquipmentHandheldIdx);
         Assert.False(hatchet.enabled);
@@ -251,7 +252,7 @@ public class InventoryTests : GameTest
         Assert.DoesNotContain(Screen, x => x.StartsWith("HUD/Interaction/Main/Command"));
         Do("press interaction_use", "wait 1");
         Assert.Null(Find(GameData.Soda));
-        Equipment.HandheldOverrideReset();
+        Do("press interaction_item_action_2", "wait 1", "look Loot/Soda");
         Assert.True(hatchet.enabled);
         Do("press interaction_use", "press interaction_item_slot_1", "wait 1");
         Assert.NotNull(Find(GameData.Soda));
