@@ -156,7 +156,13 @@ public class InteractablesTests : GameTest
         Assert.Equal(1, Count(GameData.Bottle));
         Assert.False(((Light)Get(fire, "lightInstance")).enabled);
 
+        // The fire's slots come again with the food shown, which closes the character screen and with it the interaction.
+        Do("wait 1");
+        Assert.DoesNotContain("Character/Inventory/Title: Inventory", Screen);
+        Assert.Null(fire.SurvivorCoreInstance);
+
         // Lit again with the last match, it burns out after its half hour: back to idle, one start left.
+        Do("press interaction_use", "wait 1");
         Assert.Equal(new[] { "tinder" }, Slots);
         Assert.True(Put("tinder", Equipment.FindItem(GameData.Tinder)));
         Assert.True(Put("starter", Equipment.FindItem(GameData.Matches)));
@@ -312,10 +318,8 @@ public class InteractablesTests : GameTest
         TakeOut("1");
         Assert.Equal(1, Count(GameData.Sticks));
         Assert.Equal(new[] { 1, 2 }, crate.Slots.Select(x => x.Count(y => y != null)));
-        // Closing the backpack: the character screen goes, and the backpack's close callback (which the screen's own hide does not
-        // call yet) ends the crate's interaction.
+        // Closing the backpack: the character screen goes, and its hide ends the crate's interaction.
         Do("press ui_escape", "wait 1");
-        UIInventory.instance.OnInventoryDisappear();
         Assert.Null(crate.SurvivorCoreInstance);
         Assert.False(SurvivorCore.Instance.Paused);
 
@@ -389,7 +393,6 @@ public class InteractablesTests : GameTest
         EquipmentItemRuntime meat = Equipment.CreateAndAddItem(GameData.MeatRaw);
         Assert.True(Put("base", meat));
         Do("press ui_escape", "wait 1");
-        UIInventory.instance.OnInventoryDisappear();
         Do("look " + Camp + "ShedKey", "press interaction_use", "wait 1", "look " + Camp + "ShedDoor", "press interaction_use", "wait 1");
         Assert.False(Logic<SimpleDoor>("ShedDoor").LockedStatus);
 
@@ -432,7 +435,6 @@ public class InteractablesTests : GameTest
         Assert.True(Put("", meat));
         Assert.Contains("Character/Inventory/Outputs/OutputSlot(Clone)/Label: 1 / 10", Screen);
         Do("press ui_escape", "wait 1");
-        UIInventory.instance.OnInventoryDisappear();
         Assert.Null(box.SurvivorCoreInstance);
         Do("wait 4");
         Assert.Equal(10f - 0.5f * (EnvironmentCore.Instance.GameplayMinutes - minutes), meat.ActualTemperature, 2);
@@ -449,10 +451,12 @@ public class InteractablesTests : GameTest
     }
 
     [Fact]
-    public void ByTheLitFireTheRackCuresAHideTwiceAsFastAndTheLaidHideCuresToo()
+    public void ByTheLitFireTheRackCuresAHideAndDriesTheWornJacketTwiceAsFastAndTheLaidHideCuresToo()
     {
         var laid = PlayerConsole.Find("LaidHide(Clone)").GetComponent<PlaceableInstance>();
         EquipmentItemRuntime hide = Equipment.CreateAndAddItem(GameData.Hide);
+        EquipmentItemRuntime jacket = Equipment.GetItemInEquipmentSlot("slot_torso");
+        jacket.ActualWetness = 1f;
         LightTheCampfire();
         var rack = Logic<DryingRack>("LeanTo/DryingRack");
         Do("look " + Camp + "LeanTo/DryingRack");
@@ -461,6 +465,9 @@ public class InteractablesTests : GameTest
         Assert.Equal(new[] { "0", "1" }, Slots);
         Assert.False(Put("0", Equipment.FindItem(GameData.Beans)));
         Assert.True(Put("1", hide));
+        // The jacket worn lies among the materials: taken off onto the rack.
+        Assert.True(Put("0", jacket));
+        Assert.Null(Equipment.GetItemInEquipmentSlot("slot_torso"));
         int minutes = EnvironmentCore.Instance.GameplayMinutes;
         float laidCured = laid.ItemInstance.MaterialSkinCured;
 
@@ -468,13 +475,16 @@ public class InteractablesTests : GameTest
         Do("wait 10");
         int passed = EnvironmentCore.Instance.GameplayMinutes - minutes;
         Assert.Equal(1f / 60f * 2f * passed, hide.MaterialSkinCured, 3);
+        // The wet jacket dries 1.2 an hour, doubled.
+        Assert.Equal(1f - 1.2f / 60f * 2f * passed, jacket.ActualWetness, 3);
         Assert.True(laid.ItemInstance.MaterialSkinCured > laidCured);
 
         TakeOut("1");
         Assert.True(Equipment.ContainsItem(hide));
+        TakeOut("0");
+        Assert.True(Equipment.ContainsItem(jacket));
         Assert.Null(rack.Slots[1]);
         Do("press ui_escape", "wait 1");
-        UIInventory.instance.OnInventoryDisappear();
         Do("look LaidHide(Clone)", "press interaction_use", "wait 1");
         Assert.Equal(2, Count(GameData.Hide));
         Assert.Null(PlayerConsole.Find("LaidHide(Clone)", false));

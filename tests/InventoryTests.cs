@@ -241,8 +241,9 @@ public class InventoryTests : GameTest
         Do("press interaction_item_slot_prev", "wait 1");
         Assert.Equal(1, Equipment.EquipmentHandheldIdx);
 
-        // Busy hands (climbing, starting a fire...): the slot keys do nothing, and nothing can be taken, the prompt says why.
-        Equipment.HandheldOverrideStart("climbing");
+        // Busy hands (a log carried in both arms, climbing, starting a fire...): the slot keys do nothing, and nothing can be taken,
+        // the prompt says why.
+        Do("look Loot/Log", "press interaction_use", "wait 1");
         Do("press interaction_item_slot_1", "wait 1");
         Assert.Equal(1, Equipment.EquipmentHandheldIdx);
         Assert.False(hatchet.enabled);
@@ -251,7 +252,7 @@ public class InventoryTests : GameTest
         Assert.DoesNotContain(Screen, x => x.StartsWith("HUD/Interaction/Main/Command"));
         Do("press interaction_use", "wait 1");
         Assert.Null(Find(GameData.Soda));
-        Equipment.HandheldOverrideReset();
+        Do("press interaction_item_action_2", "wait 1", "look Loot/Soda");
         Assert.True(hatchet.enabled);
         Do("press interaction_use", "press interaction_item_slot_1", "wait 1");
         Assert.NotNull(Find(GameData.Soda));
@@ -413,13 +414,13 @@ public class InventoryTests : GameTest
         Do("wait 3");
         Assert.True(Equipment.MinutesOverWeight > 0);
 
-        // The two-by-two rock goes beside the matches in the materials grid; the weight shows over.
+        // The two-by-two rock goes beside the jacket worn and the matches in the materials grid; the weight shows over.
         Do("press ui_inventory", "click Character/Inventory/Categories/Craft", "wait 1");
-        Assert.Equal((1, 0), (rock.inventoryGridPositionX, rock.inventoryGridPositionY));
+        Assert.Equal((2, 0), (rock.inventoryGridPositionX, rock.inventoryGridPositionY));
         Assert.Contains($"Character/Inventory/Weight: {Equipment.ItemsGetWeight():0.0}/20 kg", Screen);
         var inventory = MelleLio.UI.Character.UIInventory.instance;
         Assert.Equal(inventory.labelWeightOver, inventory.labelWeight.color);
-        Do("click Character/Inventory/Backpack/Craft/Slot_1_0 right");
+        Do("click Character/Inventory/Backpack/Craft/Slot_2_0 right");
         Assert.Contains("Character/Inventory/Context/Title: Heavy rock", Screen);
         Do("click Character/Inventory/Context/Expanded/Destroy", "wait 1");
         Assert.False(Equipment.OverWeight);
@@ -433,8 +434,12 @@ public class InventoryTests : GameTest
     public void TheClothingPanelsDetailsDropWhatIsWornToLieOnTheGroundWhereItCanBeWornAgain()
     {
         NewGame();
-        Do("press ui_inventory", "wait 1", "click Character/Inventory/Clothing/slot_torso", "wait 1");
+        Do("press ui_inventory", "wait 1", "hover Character/Inventory/Clothing/slot_torso", "wait 1");
         Assert.Contains("Character/Inventory/Clothing/slot_torso/Details/Title: Wool jacket", Screen);
+        // The pointer leaving the slot hides its details; coming back shows them again.
+        Do("hover Character/Inventory/Weight", "wait 1");
+        Assert.DoesNotContain(Screen, x => x.StartsWith("Character/Inventory/Clothing/slot_torso/Details/"));
+        Do("hover Character/Inventory/Clothing/slot_torso", "wait 1");
         Assert.Contains("Character/Inventory/Clothing/slot_torso/Details/Drop [button]", Screen);
         Assert.DoesNotContain("Character/Inventory/Clothing/slot_torso/Details/Shred [button]", Screen);
         EquipmentItemRuntime jacket = Equipment.GetItemInEquipmentSlot("slot_torso");
