@@ -44,7 +44,7 @@ public static partial class Gameplay
         BuildWeaponsPart(player);
         BuildSettingsPart(player);
         BuildPlacedPart(systems, player);
-        Kit.Add<SaveLoadHandler>(Kit.Obj("SaveLoad", player), "savingStringLocaleId", "ui_menu_savegame_notice", "autosaveMinutes", 2);
+        Kit.Add<SaveLoadHandler>(Kit.Obj("SaveLoad", player), "savingStringLocaleId", "ui_menu_savegame_notice");
     }
 
     // The clock and weather: EnvironmentCore with its modules on one object, the sky, its weather zone and the wind zone.

@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-// The autosave: the island's SaveLoadHandler saves the game every autosaveMinutes of play (two on this island), with the saving notice.
+// The autosave: the island's SaveLoadHandler saves the game every autosaveMinutes of play (ten, the game's own), with the saving notice.
 [Collection("Engine")]
 public class AutosaveTests : GameTest
 {
@@ -14,13 +14,13 @@ public class AutosaveTests : GameTest
     private string SaveFolder => Path.Combine(dataRoot, GameStart.ProductName, "Saves");
 
     [Fact]
-    public void TwoMinutesOfPlaySaveTheGameWithTheNoticeAndTheMenuContinuesFromIt()
+    public void TenMinutesOfPlaySaveTheGameWithTheNoticeAndTheMenuContinuesFromIt()
     {
         NewGame();
-        Do("wait 100");
+        Do("wait 590");
         Assert.Equal(0, Saves);
         Assert.DoesNotContain("HUD/HeadsUp/Title: Game saved", Screen);
-        Do("wait 20");
+        Do("wait 9");
         Assert.Equal(1, Saves);
         Assert.Contains("HUD/HeadsUp/Title: Game saved", Screen);
 

@@ -96,7 +96,7 @@ public class PlacedTests : GameTest
     }
 
     // The loadout: a row selected shows its actions (beans can't be equipped); dropping one and then all; the knife equipped to the
-    // second hand slot. Scrolled down (there is no scroll verb yet: the position is set as the wheel would), the list is back at the
+    // second hand slot. Scrolled down by the wheel, the list is back at the
     // top when its page shows again. The afflictions' rows stand one below the other.
     [Fact]
     public void TheLoadoutDropsAndEquipsAndIsBackAtTheTopWhenShown()
@@ -115,8 +115,7 @@ public class PlacedTests : GameTest
         Assert.Same(GameData.Knife, Equipment.EquipmentSlots.Find(x => x.Id == "slot_tool_2").ItemInstance.Reference);
 
         UIScrollView scroll = Placed<UIScrollView>("Character/Inventory/Loadout");
-        scroll.verticalNormalizedPosition = 0f;
-        Do("press ui_map", "wait 1");
+        Do("scroll Character/Inventory/Loadout -20", "press ui_map", "wait 1");
         Assert.Equal(0f, scroll.verticalNormalizedPosition);
         Do("press ui_inventory", "wait 1");
         Assert.Equal(1f, scroll.verticalNormalizedPosition);

@@ -82,11 +82,13 @@ public class SceneDataTests : GameTest
     }
 
     [Fact]
-    public void TheRodInHandShowsItsHints()
+    public void TheRodAndTheTorchInHandShowTheirHints()
     {
         NewGame();
         Do("look Lake/Rod", "press interaction_use", "wait 1");
         Assert.Contains("HUD/Handheld/Controls: [LMB] Use |  | <size=120%>[LMB] Aim and cast, hold to reel in  [RMB] Take the line in</size>", Screen);
+        Do("look Island/Camp/Torch", "press interaction_use", "wait 1", "press interaction_item_slot_2", "wait 1");
+        Assert.Contains("HUD/Handheld/Controls: [LMB] Use |  | <size=120%>[LMB] Light it at a fire  [RMB] Put it out</size>", Screen);
         AssertClean();
     }
 }

@@ -1,12 +1,13 @@
-// Stand-in for Unity's ScrollRect: stores the scroll position (0..1 on each axis) and mirrors it on its vertical scrollbar; no layout.
+// Stand-in for Unity's ScrollRect: stores the scroll position (0..1 on each axis; a list starts at its top, 1) and mirrors it on its vertical scrollbar; the wheel
+// moves it a tenth a notch; no layout.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class ScrollRect : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class ScrollRect : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
         private float horizontal;
-        private float vertical;
+        private float vertical = 1f;
 
         public RectTransform content { get; set; }
 
@@ -55,6 +56,11 @@ namespace UnityEngine.UI
 
         public virtual void OnEndDrag(PointerEventData eventData)
         {
+        }
+
+        public virtual void OnScroll(PointerEventData eventData)
+        {
+            verticalNormalizedPosition += eventData.scrollDelta.y * 0.1f;
         }
     }
 }
