@@ -257,11 +257,7 @@ public static partial class Gameplay
             Button tab = LabelButton(grid.category.ToString(), tabs.transform, "ui_inventory_" + grid.name);
             // The tab's hint shows on the backpack panel while the pointer is over it, wired through an event trigger as a scene wires it.
             BackpackButton hint = Kit.Add<BackpackButton>(tab.gameObject, "backpackPanel", hints, "description", InventoryHints[tabButtons.Count]);
-            var enter = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
-            enter.callback.AddListener(x => hint.OnPointerEnter());
-            var exit = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
-            exit.callback.AddListener(x => hint.OnPointerExit());
-            Kit.Add<EventTrigger>(tab.gameObject, "triggers", new List<EventTrigger.Entry> { enter, exit });
+            HoverTrigger(tab.gameObject, hint.OnPointerEnter, hint.OnPointerExit);
             tab.gameObject.SetActive(false);
             Ping(tab.transform, "Ping");
             tab.gameObject.SetActive(true);
@@ -310,6 +306,16 @@ public static partial class Gameplay
         // The backpack's close callback (an interactable's end) runs as the character screen hides, wired on its hide event as a scene
         // wires it: the page's own hide, which UIInventory hooks itself, does not come while the page stays up under the screen.
         characterView.HideBehavior.OnStart.Event.AddListener(inventory.OnInventoryDisappear);
+    }
+
+    // An event trigger wired as a scene wires one: its pointer enter and exit entries call these.
+    private static void HoverTrigger(GameObject go, System.Action enter, System.Action exit)
+    {
+        var enterEntry = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
+        enterEntry.callback.AddListener(x => enter());
+        var exitEntry = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
+        exitEntry.callback.AddListener(x => exit());
+        Kit.Add<EventTrigger>(go, "triggers", new List<EventTrigger.Entry> { enterEntry, exitEntry });
     }
 
     private static NotificationPing Ping(Transform parent, string name)
@@ -383,11 +389,7 @@ public static partial class Gameplay
                 "buttonDrop", LabelButton("Drop", details.transform, "ui_cloth_drop"));
             Image image = slot.AddComponent<Image>();
             // The details show while the pointer is over the slot (the panel enables its trigger while the slot is worn).
-            var enter = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
-            enter.callback.AddListener(x => details.Show());
-            var exit = new EventTrigger.Entry { eventID = EventTriggerType.PointerExit };
-            exit.callback.AddListener(x => details.Hide());
-            Kit.Add<EventTrigger>(slot, "triggers", new List<EventTrigger.Entry> { enter, exit });
+            HoverTrigger(slot, () => details.Show(), () => details.Hide());
             descriptors.Add(new UIInventoryClothing.UIClothingDescriptor { slotId = id, slotImage = image,
                 progressorImage = Kit.Obj("Condition", slot).AddComponent<Image>(), alertView = Kit.View("Worn", slot.transform), detailsView = view });
         }

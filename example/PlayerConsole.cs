@@ -226,8 +226,7 @@ public class PlayerConsole
                 }
                 catch (System.Exception e)
                 {
-                    Debug.LogException(e);
-                    EngineHost.Exceptions.Add(e);
+                    EngineHost.ReportException(e);
                 }
             }
         }

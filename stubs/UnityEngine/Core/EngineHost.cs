@@ -20,7 +20,8 @@ namespace UnityEngine
             OnDisable,
             OnDestroy,
             OnTriggerEnter,
-            OnTriggerExit
+            OnTriggerExit,
+            OnAnimatorIK
         }
 
         public static readonly List<Exception> Exceptions = new List<Exception>();
@@ -157,7 +158,7 @@ namespace UnityEngine
             Resetting?.Invoke();
         }
 
-        internal static void ReportException(Exception e)
+        public static void ReportException(Exception e)
         {
             Debug.LogException(e);
             Exceptions.Add(e);
@@ -191,7 +192,7 @@ namespace UnityEngine
             MethodInfo[] methods = new MethodInfo[messageNames.Length];
             for (int i = 0; i < methods.Length; i++)
             {
-                bool takesCollider = i >= (int)Message.OnTriggerEnter;
+                Type takes = i == (int)Message.OnAnimatorIK ? typeof(int) : i >= (int)Message.OnTriggerEnter ? typeof(Collider) : null;
                 for (Type t = type; methods[i] == null && t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(Object); t = t.BaseType)
                 {
                     foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -201,7 +202,7 @@ namespace UnityEngine
                             continue;
                         }
                         ParameterInfo[] parameters = m.GetParameters();
-                        if (takesCollider ? parameters.Length == 1 && parameters[0].ParameterType.IsAssignableFrom(typeof(Collider)) : parameters.Length == 0)
+                        if (takes != null ? parameters.Length == 1 && parameters[0].ParameterType.IsAssignableFrom(takes) : parameters.Length == 0)
                         {
                             methods[i] = m;
                             break;
@@ -213,7 +214,12 @@ namespace UnityEngine
             return methods;
         }
 
-        internal static void Send(Object target, Message message, Collider other = null)
+        internal static bool Receives(Object target, Message message)
+        {
+            return MessagesOf(target.GetType())[(int)message] != null;
+        }
+
+        internal static void Send(Object target, Message message, object argument = null)
         {
             MethodInfo method = MessagesOf(target.GetType())[(int)message];
             if (method == null)
@@ -222,7 +228,7 @@ namespace UnityEngine
             }
             try
             {
-                object result = method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, other is null ? null : new object[] { other }, null);
+                object result = method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, argument is null ? null : new object[] { argument }, null);
                 if (message == Message.Start && result is IEnumerator routine && target is MonoBehaviour behaviour)
                 {
                     behaviour.StartCoroutine(routine);

@@ -69,7 +69,6 @@ namespace UnityEngine
         private readonly Dictionary<AvatarIKGoal, IKTarget> goals = new Dictionary<AvatarIKGoal, IKTarget>();
         private readonly Dictionary<AvatarIKHint, IKTarget> hints = new Dictionary<AvatarIKHint, IKTarget>();
         private static readonly List<Animator> scheduled = new List<Animator>();
-        private static readonly Dictionary<Type, MethodInfo> ikReceivers = new Dictionary<Type, MethodInfo>();
         private readonly List<(int layer, float at, string function)> pending = new List<(int, float, string)>();
         private Vector3 lookAtPosition;
         private float lookAtWeight;
@@ -169,22 +168,12 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in EngineHost.behaviours.ToArray())
             {
-                Type type = mb.GetType();
-                if (!ikReceivers.TryGetValue(type, out MethodInfo method))
+                if (mb.live && mb.started && !mb.isDestroyed && EngineHost.Receives(mb, EngineHost.Message.OnAnimatorIK))
                 {
-                    method = type.GetMethod("OnAnimatorIK", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(int) }, null);
-                    ikReceivers[type] = method;
-                }
-                Animator animator = method == null || mb.isDestroyed || !mb.live || !mb.started ? null : mb.GetComponent<Animator>();
-                if (animator != null && animator.isActiveAndEnabled)
-                {
-                    try
+                    Animator animator = mb.GetComponent<Animator>();
+                    if (animator != null && animator.isActiveAndEnabled)
                     {
-                        method.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, new object[] { 0 }, null);
-                    }
-                    catch (Exception ex)
-                    {
-                        EngineHost.ReportException(ex);
+                        EngineHost.Send(mb, EngineHost.Message.OnAnimatorIK, 0);
                     }
                 }
             }
