@@ -20,6 +20,7 @@ public static partial class GameData
     public static Action ActSpring { get; private set; }
     public static Action ActFumes { get; private set; }
     public static Action ActFall { get; private set; }
+    public static Action ActOverweight { get; private set; }
     public static DialogueClip LineCold { get; private set; }
     public static DialogueClip LineVoices { get; private set; }
 
@@ -47,7 +48,9 @@ public static partial class GameData
         ActFumes = HealthAction("act_fumes", Modifier(Effect.Stat, "statTarget", Energy, "statModifierValue", -0.1f));
         // A fall from higher than two metres: condition lost for each metre more.
         ActFall = HealthAction("act_fall", Modifier(Effect.Stat, "statTarget", Health, "statModifierValue", -0.1f));
-        Actions.Contents.AddRange(new[] { ActChill, ActSpring, ActFumes, ActFall });
+        // Each hour over the weight limit tires the survivor.
+        ActOverweight = HealthAction("act_overweight", Modifier(Effect.Stat, "statTarget", Energy, "statModifierValue", -0.05f));
+        Actions.Contents.AddRange(new[] { ActChill, ActSpring, ActFumes, ActFall, ActOverweight });
 
         // Energy: rested, or tired (stamina capped at half, hunger lost faster). Warmth: warm, chilly (the chill each hour), freezing.
         var tired = Kit.Data<StatModifierBundle>("mods_tired", "bundleId", "mods_tired", "bundleContents", new List<StatModifier>

@@ -30,6 +30,7 @@ public static partial class GameData
     public static EquipmentItem Tea { get; private set; }
     public static List<CookingSpotRecipe> CookingRecipes { get; private set; }
     public static DialogueClip Mutter { get; private set; }
+    public static DialogueClip LockedLine { get; private set; }
     public static Skill SkillCooking { get; private set; }
     public static Skill SkillCarpentry { get; private set; }
     public static MelleLio.Game.Survivor.Crafting.CraftingRecipe RecipeFeatherSticks { get; private set; }
@@ -76,6 +77,7 @@ public static partial class GameData
             "equipmentSlotId", "slot_tool", "weight", 0.5f, "animatorClass", 2, "decayRateInUseOutside", 0.005f);
         CookingRecipes = new List<CookingSpotRecipe> { new CookingSpotRecipe { baseItem = Pot, subItem = TeaHerb, allowTaking = true, resultItem = Tea } };
         Mutter = Kit.Data<DialogueClip>("dlg_mutter");
+        LockedLine = Line("voice_door_locked");
         WoodLog = Own("wood_log", ItemType.Crafting, Category.Craft, "itemCraftingClass", EquipmentItem.CraftingSubType.Material,
             "weight", 3f, "burningTimeRestored", 0.5f, "hasCondition", false);
         Sticks = Own("fuel_sticks", ItemType.Crafting, Category.Craft, "itemCraftingClass", EquipmentItem.CraftingSubType.Material,
@@ -122,7 +124,7 @@ public static partial class GameData
         AddStringTable("interactables", new string[,]
         {
             { "entity_bed", "Cot", "Feldbett" }, { "entity_campfire", "Campfire", "Lagerfeuer" }, { "entity_use", "Use", "Benutzen" },
-            { "entity_shed_door", "Shed door", "Schuppentür" }, { "entity_open", "Open / close", "Öffnen / schließen" },
+            { "entity_shed_door", "Shed door", "Schuppentür" }, { "voice_door_locked", "Locked. The key must be around here.", "Abgeschlossen. Der Schlüssel muss hier irgendwo sein." }, { "entity_open", "Open / close", "Öffnen / schließen" },
             { "entity_ladder", "Ladder", "Leiter" }, { "entity_climb", "Climb", "Klettern" }, { "entity_gap", "Fallen tree", "Umgestürzter Baum" },
             { "entity_pass", "Squeeze through", "Durchzwängen" }, { "entity_toy", "Wind chime", "Windspiel" }, { "entity_play", "Play", "Spielen" },
             { "entity_bush", "Berry bush", "Beerenstrauch" }, { "entity_photo", "Old photo", "Altes Foto" }, { "entity_take", "Take", "Nehmen" },
@@ -134,6 +136,7 @@ public static partial class GameData
             { "entity_salt", "Salt meat", "Fleisch pökeln" }, { "slot_meat", "Meat", "Fleisch" }, { "entity_craft", "Carve", "Schnitzen" },
             { "entity_hide", "Rabbit hide", "Kaninchenfell" }, { "item_hide_rabbit", "Rabbit hide", "Kaninchenfell" }, { "entity_open_storage", "Open", "Öffnen" },
             { "ui_hud_notification_missing_tool", "You need a cutting tool", "Du brauchst ein Schneidwerkzeug" },
+            { "ui_hud_notification_notorchstarter", "A torch needs a fire or a match", "Eine Fackel braucht ein Feuer oder ein Streichholz" },
             { "slot_storage", "Slot {0}", "Fach {0}" }, { "slot_fuel", "Fuel", "Brennstoff" }, { "slot_tinder", "Tinder", "Zunder" },
             { "slot_starter", "Starter", "Anzünder" }, { "slot_container", "Container", "Behälter" },
             { "skill_firestarting", "Fire starting", "Feuermachen" }, { "wb_toy", "Played a little", "Ein wenig gespielt" }, { "wb_sleep", "Slept well", "Gut geschlafen" },

@@ -30,6 +30,7 @@ public static partial class GameData
         ItemVisual = EngineHost.Prefab("ItemVisual");
         FoodPoisoningRisk = Kit.Data<Affliction>("risk_foodpoisoning", "id", "risk_foodpoisoning", "kind", Affliction.afflictionType.risk,
             "actionsDatabase", Actions, "difficultyToggle", PropAfflictions, "uiNameStringLocaleId", "affliction_risk_foodpoisoning",
+            "uiDescriptionStringLocaleId", "affliction_risk_foodpoisoning_description",
             "triggerBlockingAffliction", new List<Affliction>(), "treatment", new List<AfflictionTreatment>(),
             "statModifiers", new List<StatModifier>(), "riskDiscardAfflictions", new List<Affliction>(),
             "equipmentImmunityList", new List<Affliction.EquipmentImmunity>());
@@ -87,6 +88,8 @@ public static partial class GameData
             { "item_blueprint_snare", "Snare blueprint", "Bauplan: Schlinge" },
             { "item_notes_snare", "Trapper's notes", "Notizen des Fallenstellers" },
             { "affliction_risk_foodpoisoning", "Food poisoning risk", "Risiko: Lebensmittelvergiftung" },
+            { "affliction_risk_foodpoisoning_description", "Something eaten may have been bad: it can turn into food poisoning.",
+                "Etwas Gegessenes war vielleicht schlecht: daraus kann eine Lebensmittelvergiftung werden." },
             { "ui_hud_notification_consumed", "{0} consumed", "{0} verzehrt" },
             { "ui_hud_notification_used", "{0} used", "{0} benutzt" },
             { "Inventory Full", "Inventory full", "Inventar voll" },
@@ -94,6 +97,10 @@ public static partial class GameData
             { "ui_inventory_food", "Food", "Essen" },
             { "ui_inventory_firstaid", "First aid", "Erste Hilfe" },
             { "ui_inventory_craft", "Materials", "Material" },
+            { "ui_inventory_tool_hint", "Knives, hatchets and what else is held in hand", "Messer, Beile und was sonst in der Hand gehalten wird" },
+            { "ui_inventory_food_hint", "What is eaten and drunk", "Was gegessen und getrunken wird" },
+            { "ui_inventory_firstaid_hint", "Bandages and medicine", "Verbände und Arznei" },
+            { "ui_inventory_craft_hint", "What fires, crafts and mending take", "Was Feuer, Handwerk und Flicken brauchen" },
             { "ui_inventory_drop", "Drop here", "Hier ablegen" },
             { "ui_context_eat", "Consume", "Verzehren" },
             { "ui_context_harvest", "Salvage", "Zerlegen" },

@@ -26,6 +26,8 @@ public static partial class GameData
         {
             { "ui_inventory_liquids", "Liquids", "Flüssigkeiten" },
             { "ui_inventory_containers", "Containers", "Behälter" },
+            { "ui_inventory_liquids_hint", "Water and what else a container holds", "Wasser und was ein Behälter sonst fasst" },
+            { "ui_inventory_containers_hint", "Bottles and what else holds a liquid", "Flaschen und was sonst Flüssiges fasst" },
             { "item_compass", "Compass", "Kompass" },
             { "item_watch", "Watch", "Armbanduhr" },
             { "item_lightstick", "Lightstick", "Leuchtstab" },

@@ -389,5 +389,7 @@ public static partial class Gameplay
             "connections", new List<UIMap.MapConnection>(), "questTriggers", new List<string> { "map_opened" },
             "locationContainer", locations.GetComponent<RectTransform>(), "locationTemplate", template);
         OnTab("Map", map.OnSetup);
+        // The Map tab's ping counts the locations found since the map was last opened, shown as the character screen shows.
+        characterView.ShowBehavior.OnStart.Event.AddListener(map.SetupPings);
     }
 }

@@ -26,7 +26,7 @@ public static partial class Gameplay
 
         // A cot that wears with use (and a little while unused): the game saves when the survivor wakes.
         GameObject cot = Interactable("Cot", camp, new Vector3(4f, 0f, 8f), new Vector3(0.8f, 0.5f, 2f), "entity_bed", "entity_sleep");
-        Kit.Add<SleepingSpot>(cot, "savingStringLocaleId", "ui_menu_savegame_notice", "energyRestorePerHour", 0.1f, "warmthRestorePerHour", 0.05f,
+        Kit.Add<SleepingSpot>(cot, "savingStringLocaleId", "ui_menu_savegame_notice", "energyRestorePerHour", 0.1f, "warmthRestorePerHour", 0.1f,
             "hourRealtimeDuration", 0.5f, "hasDecay", true, "decayPassive", 0.01f, "decayActive", 0.05f,
             "decayDifficultyProp", GameData.PropShelterDecay, "wellbeingSleeping", GameData.GoodSleep);
         Trigger(cot);
@@ -35,17 +35,23 @@ public static partial class Gameplay
         // Birch bark for tinder lies by the lean-to; the shed's key on the path to the shed.
         WorldPickable("BirchBark", camp.transform, new Vector3(4f, 0f, 14f), GameData.Tinder, 3);
         WorldPickable("ShedKey", camp.transform, new Vector3(-5f, 0f, 11f), GameData.ShedKey, 1);
-        // What the camp's other jobs take, left about the camp: sticks, a whetstone, a tin pot, a pine torch and rabbit meat.
+        // What the camp's other jobs take, left about the camp: sticks, a whetstone, a tin pot, a pine torch, rabbit meat and teaberry
+        // leaves (which the pot over the fire makes tea of).
         WorldPickable("Sticks", camp.transform, new Vector3(0f, 0f, 14f), GameData.Sticks, 3);
         WorldPickable("Whetstone", camp.transform, new Vector3(-4f, 0f, 5f), GameData.Whetstone, 1);
         WorldPickable("Pot", camp.transform, new Vector3(4f, 0f, 11f), GameData.Pot, 1);
         WorldPickable("Torch", camp.transform, new Vector3(0f, 0f, 11f), GameData.Torch, 1);
         WorldPickable("RabbitMeat", camp.transform, new Vector3(12f, 0f, 5f), GameData.MeatRaw, 2);
+        WorldPickable("TeaberryLeaves", camp.transform, new Vector3(16f, 0f, 14f), GameData.TeaHerb, 1);
 
-        // The shed door: locked until the survivor carries its key; then it opens and closes.
+        // The shed door: locked until the survivor carries its key (the survivor says so); then it opens and closes. The door's own box is
+        // what the eye finds; the panel turning on its hinge is what stands in the way.
         GameObject door = Interactable("ShedDoor", camp, new Vector3(-8f, 0f, 14f), new Vector3(1f, 2f, 0.2f), "entity_shed_door", "entity_open");
+        door.GetComponent<BoxCollider>().isTrigger = true;
         GameObject panel = Kit.Obj("Panel", door);
-        Kit.Add<SimpleDoor>(door, "targetMesh", panel, "defaultLocked", true, "requiredKeyItem", GameData.ShedKey, "lockedDialogues", new List<DialogueClip>(),
+        panel.transform.localPosition = new Vector3(-0.5f, 0f, 0f);
+        Kit.Add<BoxCollider>(panel, "size", new Vector3(1f, 2f, 0.2f), "center", new Vector3(0.5f, 1f, 0f));
+        Kit.Add<SimpleDoor>(door, "targetMesh", panel, "defaultLocked", true, "requiredKeyItem", GameData.ShedKey, "lockedDialogues", new List<DialogueClip> { GameData.LockedLine },
             "onOpenEvent", new UnityEvent(), "onCloseEvent", new UnityEvent(), "lockedQuestTrigger", "door_locked", "unlockedQuestTrigger", "door_unlocked",
             "openEulerAngles", new Vector3(0f, 100f, 0f), "closedEulerAngles", Vector3.zero, "interactionUseCharacterPause", false);
         Trigger(door);

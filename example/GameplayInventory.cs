@@ -27,12 +27,6 @@ public static partial class Gameplay
     {
         (Category.Tool, "tool", 4, 1), (Category.Food, "food", 4, 3), (Category.FirstAid, "firstaid", 4, 2), (Category.Craft, "craft", 4, 3),
     };
-    // What the backpack panel says of each category's tab while the pointer is over it.
-    private static readonly string[] InventoryHints =
-    {
-        "Knives, hatchets and what else is held in hand", "What is eaten and drunk", "Bandages and medicine", "What fires, crafts and mending take",
-    };
-
     static partial void BuildInventoryPart(GameObject player)
     {
         // Every item has a look to lie in the world with, those the other parts add too.
@@ -247,39 +241,15 @@ public static partial class Gameplay
         page.gameObject.AddComponent<CanvasScaler>();
         GameObject tabs = Panel("Categories", page);
         GameObject grids = Panel("Backpack", page);
-        var tabButtons = new List<Button>();
         var categories = new List<UIInventory.InventoryCategoryDescriptor>();
         TMPro.TextMeshProUGUI hover = Kit.Text("Hover", tabs.transform);
         hover.gameObject.SetActive(false);
-        BackpackPanel hints = Kit.Add<BackpackPanel>(tabs, "hoverLabel", hover);
+        Kit.Add<BackpackPanel>(tabs, "hoverLabel", hover);
         foreach (var grid in InventoryGrids)
         {
-            Button tab = LabelButton(grid.category.ToString(), tabs.transform, "ui_inventory_" + grid.name);
-            // The tab's hint shows on the backpack panel while the pointer is over it, wired through an event trigger as a scene wires it.
-            BackpackButton hint = Kit.Add<BackpackButton>(tab.gameObject, "backpackPanel", hints, "description", InventoryHints[tabButtons.Count]);
-            HoverTrigger(tab.gameObject, hint.OnPointerEnter, hint.OnPointerExit);
-            tab.gameObject.SetActive(false);
-            Ping(tab.transform, "Ping");
-            tab.gameObject.SetActive(true);
-            tabButtons.Add(tab);
-            UIView root = Kit.View(grid.category.ToString(), grids.transform);
-            var slots = new List<UIInventorySlot>();
-            var images = new List<Image>();
-            for (int y = 0; y < grid.y; y++)
-            {
-                for (int x = 0; x < grid.x; x++)
-                {
-                    // The grid's cell under each slot, where a dragged item is let go.
-                    GameObject cell = Panel("Cell_" + x + "_" + y, root.transform);
-                    Kit.Set(cell.GetComponent<RectTransform>(), "pivot", new Vector2(0f, 1f), "anchoredPosition", new Vector2(x * 100f, -y * 100f));
-                    images.Add(cell.AddComponent<Image>());
-                    slots.Add(Slot("Slot_" + x + "_" + y, root.transform, new Vector2(x * 100f, -y * 100f)));
-                }
-            }
-            categories.Add(new UIInventory.InventoryCategoryDescriptor { category = grid.category, backpackCategoryRoot = root.gameObject, categoryButton = tab,
-                backpackCategorySlots = slots, backpackCategoryImages = images });
+            categories.Add(CategoryPage(tabs.transform, grids.transform, grid));
         }
-        Kit.Add<UIInventoryTabs>(tabs, "tabButtons", tabButtons);
+        Kit.Add<UIInventoryTabs>(tabs, "tabButtons", categories.ConvertAll(x => x.categoryButton));
         UIInventoryContextualMenu menu = ContextMenu(page);
         GameObject drop = Panel("Drop", page);
         Kit.Set(drop.GetComponent<RectTransform>(), "sizeDelta", new Vector2(300f, 600f), "pivot", Vector2.zero);
@@ -306,6 +276,35 @@ public static partial class Gameplay
         // The backpack's close callback (an interactable's end) runs as the character screen hides, wired on its hide event as a scene
         // wires it: the page's own hide, which UIInventory hooks itself, does not come while the page stays up under the screen.
         characterView.HideBehavior.OnStart.Event.AddListener(inventory.OnInventoryDisappear);
+    }
+
+    // A backpack category's tab and grid of slots on the inventory page. The tab's hint (in the player's language) shows on the backpack
+    // panel while the pointer is over it, wired through an event trigger as a scene wires it.
+    private static UIInventory.InventoryCategoryDescriptor CategoryPage(Transform tabs, Transform grids, (Category category, string name, int x, int y) grid)
+    {
+        Button tab = LabelButton(grid.category.ToString(), tabs, "ui_inventory_" + grid.name);
+        BackpackButton hint = Kit.Add<BackpackButton>(tab.gameObject, "backpackPanel", tabs.GetComponent<BackpackPanel>(),
+            "description", MelleLio.Engine.Localization.LocalizationManager.GetString("ui_inventory_" + grid.name + "_hint"));
+        HoverTrigger(tab.gameObject, hint.OnPointerEnter, hint.OnPointerExit);
+        tab.gameObject.SetActive(false);
+        Ping(tab.transform, "Ping");
+        tab.gameObject.SetActive(true);
+        UIView root = Kit.View(grid.category.ToString(), grids);
+        var slots = new List<UIInventorySlot>();
+        var images = new List<Image>();
+        for (int y = 0; y < grid.y; y++)
+        {
+            for (int x = 0; x < grid.x; x++)
+            {
+                // The grid's cell under each slot, where a dragged item is let go.
+                GameObject cell = Panel("Cell_" + x + "_" + y, root.transform);
+                Kit.Set(cell.GetComponent<RectTransform>(), "pivot", new Vector2(0f, 1f), "anchoredPosition", new Vector2(x * 100f, -y * 100f));
+                images.Add(cell.AddComponent<Image>());
+                slots.Add(Slot("Slot_" + x + "_" + y, root.transform, new Vector2(x * 100f, -y * 100f)));
+            }
+        }
+        return new UIInventory.InventoryCategoryDescriptor { category = grid.category, backpackCategoryRoot = root.gameObject, categoryButton = tab,
+            backpackCategorySlots = slots, backpackCategoryImages = images };
     }
 
     // An event trigger wired as a scene wires one: its pointer enter and exit entries call these.

@@ -80,7 +80,7 @@ public static partial class Gameplay
         {
             slots.Add(Kit.Set(new EquipmentSlot(), "id", id));
         }
-        Kit.Add<SurvivorEquipment>(player, "itemDatabase", GameData.Items, "maxWeight", 20f, "equipmentSlots", slots,
+        Kit.Add<SurvivorEquipment>(player, "itemDatabase", GameData.Items, "maxWeight", 20f, "overWeightAction", GameData.ActOverweight, "equipmentSlots", slots,
             "equipmentHandheldSlots", new List<string>(HandheldSlots), "categories", new List<SurvivorEquipment.CategoryDescriptor>
             {
                 Grid(Category.Tool, 4, 1, 1), Grid(Category.Food, 4, 3, 4), Grid(Category.FirstAid, 4, 2, 4), Grid(Category.Craft, 4, 3, 8),

@@ -80,29 +80,12 @@ public static partial class Gameplay
                 }
             }
             backpack.Add(descriptor);
-            // The page's tab and grid of slots, as the inventory part lays out the others.
-            Button tab = LabelButton(grid.Item1.ToString(), page.Find("Categories"), "ui_inventory_" + grid.Item2);
-            tab.gameObject.SetActive(false);
-            Ping(tab.transform, "Ping");
-            tab.gameObject.SetActive(true);
-            ((List<Button>)Kit.Get(page.GetComponentInChildren<UIInventoryTabs>(), "tabButtons")).Add(tab);
-            UIView root = Kit.View(grid.Item1.ToString(), page.Find("Backpack"));
-            var slots = new List<UIInventorySlot>();
-            var images = new List<Image>();
-            for (int y = 0; y < grid.Item4; y++)
-            {
-                for (int x = 0; x < grid.Item3; x++)
-                {
-                    images.Add(Kit.Obj("Cell_" + x + "_" + y, root.gameObject).AddComponent<Image>());
-                    UIInventorySlot slot = Slot("Slot_" + x + "_" + y, root.transform, new Vector2(x * 100f, -y * 100f));
-                    slot.GetComponent<Button>().onClick.AddListener(() => inventory.SetupContextualOverlay(slot, true));
-                    slots.Add(slot);
-                }
-            }
+            // The page's tab and grid of slots, laid out as the others.
+            UIInventory.InventoryCategoryDescriptor pageCategory = CategoryPage(page.Find("Categories"), page.Find("Backpack"), grid);
+            ((List<Button>)Kit.Get(page.GetComponentInChildren<UIInventoryTabs>(), "tabButtons")).Add(pageCategory.categoryButton);
             int category = (int)grid.Item1;
-            tab.onClick.AddListener(() => inventory.OnRefresh(category));
-            inventory.categories.Add(new UIInventory.InventoryCategoryDescriptor { category = grid.Item1, backpackCategoryRoot = root.gameObject, categoryButton = tab,
-                backpackCategorySlots = slots, backpackCategoryImages = images });
+            pageCategory.categoryButton.onClick.AddListener(() => inventory.OnRefresh(category));
+            inventory.categories.Add(pageCategory);
         }
     }
 

@@ -77,7 +77,7 @@ public static partial class Gameplay
         cabin.AddComponent<EnvironmentCoreSubscene>();
         GameObject clock = Kit.Obj("Clock", cabin);
         Kit.Add<SimpleClock>(clock, "hour", Kit.Obj("Hour", clock).transform, "minute", Kit.Obj("Minute", clock).transform);
-        Pickable shelf = WorldPickable("Shelf", cabin.transform, new Vector3(0f, 0.8f, 2f), null, 0);
+        Pickable shelf = Kit.Set(WorldPickable("Shelf", cabin.transform, new Vector3(0f, 0.8f, 2f), null, 0), "dontDestroyOnTake", true);
         LootSpawnPoint loot = Kit.Add<LootSpawnPoint>(shelf.gameObject, "itemPool", new List<LootVolumeEquipmentItem>
         {
             Kit.Set(new LootVolumeEquipmentItem(), "item", GameData.Beans, "spawnRarity", LootVolumeEquipmentItem.Rarity.Common),

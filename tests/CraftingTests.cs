@@ -147,10 +147,14 @@ public class CraftingTests : GameTest
         Assert.Equal(2, SurvivorCore.InstanceMappingModule.InterfacePings);
         Do("wait 8");
         Assert.Contains("HUD/HeadsUp/Title: Location revealed: Lighthouse", Screen);
+        // The character screen's Map tab counts them until the map is opened.
+        Do("press ui_inventory");
+        Assert.Contains("Character/Tabs/Map/Ping/Count: 2", Screen);
 
-        Do("press ui_map");
+        Do("click Character/Tabs/Map", "wait 1");
         Assert.Contains("Character/Map/Scroll/Maps/Locations/Location(Clone)/Name: Lighthouse", Screen);
         Assert.Equal(0, SurvivorCore.InstanceMappingModule.InterfacePings);
+        Assert.DoesNotContain(Screen, x => x.StartsWith("Character/Tabs/Map/Ping"));
         RectTransform maps = (RectTransform)PlayerConsole.Find("Character/Map/Scroll/Maps").transform;
         Assert.Equal(new Vector3(2f, 2f, 2f), maps.localScale);
         Vector2 player = new Vector2(SurvivorCore.Instance.transform.position.x, SurvivorCore.Instance.transform.position.z);

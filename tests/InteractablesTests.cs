@@ -65,9 +65,11 @@ public class InteractablesTests : GameTest
         Do("look " + Camp + "Cot");
         Assert.Contains("HUD/Interaction/Main/Label: Cot", Screen);
         Assert.Contains("HUD/Interaction/Main/Command: [E] Sleep", Screen);
-        // A tired survivor: the cot restores 0.1 energy an hour against the 0.04 an hour spent.
+        // A tired, chilled survivor: the cot restores 0.1 energy an hour against the 0.04 an hour spent, and warmth beyond the cold's loss.
         SurvivorCore.InstanceHealthModule.StatAddValue("energy", -0.6f);
+        SurvivorCore.InstanceHealthModule.StatAddValue("warmth", -0.3f);
         float energy = Stat("energy");
+        float warmth = Stat("warmth");
         int minutes = EnvironmentCore.Instance.GameplayMinutes;
 
         Do("press interaction_use", "wait 1");
@@ -82,6 +84,7 @@ public class InteractablesTests : GameTest
         int slept = EnvironmentCore.Instance.GameplayMinutes - minutes;
         Assert.InRange(slept, 6 * 60 - 15, 6 * 60 + 15);
         Assert.InRange(Stat("energy") - energy, 0.3f, 0.6f);
+        Assert.True(Stat("warmth") > warmth + 0.1f);
         // Easy halves the shelter decay: 0.05 an hour asleep, 0.01 an hour awake.
         float condition = (float)Get(cot, "Condition");
         Assert.InRange(condition, 1f - 0.025f * slept / 60f - 0.01f, 1f - 0.025f * slept / 60f + 0.005f);
@@ -186,13 +189,20 @@ public class InteractablesTests : GameTest
         Do("press interaction_use", "wait 1");
         Assert.True(door.LockedStatus);
         Assert.False(door.OpenStatus);
+        Assert.Contains("HUD/Subtitle: Locked. The key must be around here.", Screen);
+        // Walking straight at it (from the carving bench's side), the shut door stops the survivor.
+        string[] walk = { "look " + Camp + "CarvingBench", "look " + Camp + "ShedDoor", "axis movement_y 1", "wait 2", "axis movement_y 0" };
+        Do(walk);
+        Assert.True(SurvivorCore.Instance.transform.position.z < door.transform.position.z);
 
-        // Its key lies on the path to the shed.
+        // Its key lies on the path to the shed; open, the door lets the survivor through.
         Do("look " + Camp + "ShedKey", "press interaction_use", "wait 1", "look " + Camp + "ShedDoor", "press interaction_use", "wait 2");
         Assert.False(door.LockedStatus);
         Assert.True(door.OpenStatus);
         Assert.Equal(100f, panel.localRotation.eulerAngles.y, 0);
-        Do("press interaction_use", "wait 2");
+        Do(walk);
+        Assert.True(SurvivorCore.Instance.transform.position.z > door.transform.position.z + 0.5f);
+        Do("look " + Camp + "ShedDoor", "press interaction_use", "wait 2");
         Assert.False(door.OpenStatus);
         Assert.Equal(0f, panel.localRotation.eulerAngles.y, 0);
 
@@ -335,7 +345,8 @@ public class InteractablesTests : GameTest
     [Fact]
     public void OverTheLitFireMeatCooksAPotMeltsSnowWhichBoilsIntoTeaAndRiverWaterIsBoiledIntoTheBottle()
     {
-        EquipmentItemRuntime herb = Equipment.CreateAndAddItem(GameData.TeaHerb);
+        Do("look " + Camp + "TeaberryLeaves", "press interaction_use", "wait 1");
+        EquipmentItemRuntime herb = Equipment.FindItem(GameData.TeaHerb);
         LightTheCampfire();
         var fire = Logic<Fire>("LeanTo/Campfire");
         Assert.Equal(FireState.BURNING, fire.State);
@@ -574,7 +585,12 @@ public class InteractablesTests : GameTest
         Do("press interaction_item_slot_2", "wait 1");
         Assert.Same(torch, Equipment.EquipmentHandheldInstance.ItemInstance);
         var logic = Equipment.EquipmentHandheldInstance.ObjectContainer.CurrentSlotObject.GetComponent<MelleLio.Game.Mechanics.Equipables.ItemTorch>();
+        // Away from the fire the last match lights it; put out, with no match left, it does not light again.
+        Do("look " + Camp + "Cot", "press interaction_item_action_1", "wait 1");
+        Assert.True(logic.StatusLighted);
+        Do("press interaction_item_action_2", "wait 1", "press interaction_item_action_1", "wait 1");
         Assert.False(logic.StatusLighted);
+        Assert.Contains("HUD/NoticeArea/Notices/Notice(Clone)/Label: A torch needs a fire or a match", Screen);
         Do("look " + Camp + "LeanTo/Campfire", "press interaction_item_action_1", "wait 1");
         Assert.True(logic.StatusLighted);
         Assert.True(logic.LightComponent.enabled);

@@ -72,6 +72,10 @@ public class InventoryTests : GameTest
         Assert.True(Stat("hunger") > hunger);
         Assert.Contains(SurvivorCore.InstanceHealthModule.EnabledAfflictions(), x => x.Data == GameData.FoodPoisoningRisk);
         Assert.False(SurvivorCore.Instance.Paused);
+        // The journal describes it.
+        Do("press ui_journal", "click Character/Journal/Sections/Afflictions", "wait 1");
+        Assert.Contains(Screen, x => x.EndsWith("risk_foodpoisoning/Description: Effects: | Something eaten may have been bad: it can turn into food poisoning. |  | Treatments: | None. | "));
+        Do("press ui_journal", "wait 1");
 
         // Destroy leaves the spot empty; Take then the hatchet, which goes to the next handheld slot.
         Do("look Loot/Soda", "press ui_more", "click HUD/Interaction/Expanded/Destroy", "wait 1");
@@ -407,12 +411,15 @@ public class InventoryTests : GameTest
     public void CarryingMoreThanTheMaximumWeightIsOverWeightUntilTheLoadIsLightened()
     {
         NewGame();
+        float energy = Stat("energy");
         Do("look Loot/Rock", "press interaction_use", "wait 1");
         EquipmentItemRuntime rock = Find(GameData.HeavyRock);
         Assert.True(Equipment.ItemsGetWeight() > Equipment.MaxWeight);
         Assert.True(Equipment.OverWeight);
         Do("wait 3");
         Assert.True(Equipment.MinutesOverWeight > 0);
+        // Its first minute, and each hour after, tires the survivor.
+        Assert.True(energy - Stat("energy") > 0.05f);
 
         // The two-by-two rock goes beside the jacket worn and the matches in the materials grid; the weight shows over.
         Do("press ui_inventory", "click Character/Inventory/Categories/Craft", "wait 1");

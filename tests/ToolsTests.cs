@@ -26,9 +26,15 @@ public class ToolsTests : GameTest
         Assert.Contains("Character/Inventory/Categories/Containers [button, disabled]", Screen);
         Assert.Contains("Character/Inventory/Backpack/Containers/Slot_0_0 [button]", Screen);
         Assert.Contains("Character/Inventory/Outputs/OutputSlot(Clone)/Label: Container", Screen);
+        // Laid out as the other grids: the tab's hint under the pointer, a left click opens no context menu, and a cell to move the bottle to.
+        Do("click Character/Inventory/Backpack/Containers/Slot_0_0", "hover Character/Inventory/Categories/Containers");
+        Assert.Contains("Character/Inventory/Categories/Hover: Bottles and what else holds a liquid", Screen);
+        Assert.DoesNotContain("Character/Inventory/Context/Expanded/Cancel [button]", Screen);
+        Do("drag Character/Inventory/Backpack/Containers/Slot_0_0 Character/Inventory/Backpack/Containers/Cell_2_0");
+        Assert.Contains("Character/Inventory/Backpack/Containers/Slot_2_0 [button]", Screen);
         // The bottle dragged onto the river's slot: it fills in three seconds.
         EquipmentItemRuntime bottle = Equipment.FindItem(GameData.Bottle);
-        Do("drag Character/Inventory/Backpack/Containers/Slot_0_0 Character/Inventory/Outputs/OutputSlot(Clone)");
+        Do("drag Character/Inventory/Backpack/Containers/Slot_2_0 Character/Inventory/Outputs/OutputSlot(Clone)");
         Assert.False(Equipment.ContainsItem(bottle));
         Do("wait 4");
         EquipmentItemRuntime water = Equipment.FindItem(GameData.Water);

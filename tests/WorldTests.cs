@@ -302,7 +302,7 @@ public class WorldTests : GameTest
         int beans = SurvivorCore.InstanceEquipmentModule.ItemContainer.Count(x => x.ReferenceId == "food_beans");
         Do("look Cabin/Shelf", "press interaction_use", "wait 1");
         Assert.Equal(beans + 1, SurvivorCore.InstanceEquipmentModule.ItemContainer.Count(x => x.ReferenceId == "food_beans"));
-        Assert.Null(PlayerConsole.Find("Cabin/Shelf", false));
+        Assert.False(CabinShelf.ItemAvailable);
 
         // Loading the save streams the cabin in anew: its shelf has the saved can back, and the spawn point does not spawn again.
         SaveSceneHandler before = UnityEngine.Object.FindObjectOfType<SaveSceneHandler>();
@@ -311,6 +311,10 @@ public class WorldTests : GameTest
         Assert.True(CabinShelf.ItemAvailable);
         Assert.Equal("food_beans", CabinShelf.ItemRuntimeOverride.ReferenceId);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<SaveSceneHandler>());
+        // Taken after the load, and saved so, the can is not there again at the next load.
+        Do("look Cabin/Shelf", "press interaction_use", "wait 1", "look Island/Shelter/Bedroll", "press interaction_use", "wait 6",
+            "press ui_escape", "wait 1", "click Pause/Buttons/LoadLatest", "wait 1");
+        Assert.False(CabinShelf.ItemAvailable);
         AssertClean();
     }
 
