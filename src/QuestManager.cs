@@ -344,6 +344,7 @@ public class QuestManager : MonoBehaviour, IEnvironmentTimeListener, ISaveable
         {
             QuestTrack(RuntimeQuests.Find(x => x.Data.questId == trackedId), true);
         }
+        RuntimeQuests.FindAll(x => x.IsComplete).ForEach(x => QuestQuerryQuestsDependencies(x.Data));
     }
 
     void ISaveable.OnGameSaving()

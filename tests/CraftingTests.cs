@@ -98,7 +98,7 @@ public class CraftingTests : GameTest
     }
 
     [Fact]
-    public void TheCampQuestProgressesByPickupCraftLootLocationAndTimeThenItsFollowUpEndsTheGameWithTheCredits()
+    public void TheCampQuestProgressesByPickupCraftLootLocationAndSleepThenItsFollowUpAlsoAfterALoadEndsTheGameWithTheCredits()
     {
         StartCampAndTakeSupplies();
         Assert.Contains("HUD/Quest/Objective: Craft a rope", Screen);
@@ -114,13 +114,16 @@ public class CraftingTests : GameTest
         Do("look Lighthouse", "wait 4");
         Assert.Contains("HUD/Quest/Objective: Rest for an hour", Screen);
         Assert.Equal(SurvivorMappingLocation.LocationState.Revealed, Lighthouse.ActualLocationStatus);
-        Do("wait 90");
+        Do("look Island/Shelter/Bedroll", "press interaction_use", "wait 8");
         Assert.True(Runtime(GameData.QuestCamp).IsComplete);
         Assert.True(Runtime(GameData.QuestSignal).IsActive);
         Assert.Contains("HUD/Quest/Objective: Light the beacon", Screen);
         // The signal objective's start event sent the flare up, 30 m over the ground 50 m east of the lighthouse.
         GameObject flare = UnityEngine.Object.FindObjectsOfType<Light>().Single(x => x.name == "Flare(Clone)").gameObject;
         Assert.InRange(Vector3.Distance(new Vector3(110f, 30f, 60f), flare.transform.position), 0f, 0.01f);
+        // The save on waking was written before the signal quest started: Continue starts it again.
+        Do("press ui_escape", "wait 1", "click Pause/Buttons/QuitToMenu", "click Globals/Modal/Buttons/Ok", "wait 1", "click Canvas/MainMenu/Buttons/Continue", "wait 1");
+        Assert.Contains("HUD/Quest/Objective: Light the beacon", Screen);
 
         Do("look Lighthouse/Beacon", "press interaction_use", "wait 1");
         Assert.True(Runtime(GameData.QuestSignal).IsComplete);

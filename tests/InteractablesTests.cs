@@ -548,7 +548,7 @@ public class InteractablesTests : GameTest
     }
 
     [Fact]
-    public void OnTheSaltingBoardMeatIsSaltedAfterItsSecondsAndOnceSaltedIsNotTakenAgain()
+    public void OnTheSaltingBoardMeatIsSaltedAfterItsSecondsKeptByTheLoadAndOnceSaltedIsNotTakenAgain()
     {
         EquipmentItemRuntime meat = Equipment.CreateAndAddItem(GameData.MeatRaw);
         Do("look " + Camp + "SaltingBoard", "press interaction_use", "wait 1");
@@ -560,8 +560,13 @@ public class InteractablesTests : GameTest
         Assert.False(meat.FoodStatSalted);
         Do("wait 2.5");
         Assert.True(meat.FoodStatSalted);
+        // Asleep on the cot (which saves) and loaded: the board keeps its meat, closed, without an exception.
+        Do("press ui_escape", "wait 1", "look " + Camp + "Cot", "press interaction_use", "wait 7");
+        LoadLatest();
+        Do("look " + Camp + "SaltingBoard", "press interaction_use", "wait 1");
         TakeOut("");
-        Assert.True(Equipment.ContainsItem(meat));
+        meat = Equipment.FindItem(GameData.MeatRaw);
+        Assert.True(meat.FoodStatSalted);
         Assert.False(Put("", meat));
         AssertClean();
     }

@@ -50,7 +50,8 @@ namespace MelleLio.Game.Mechanics.Interactables
                 if(SaltProgress >= 1f)
                     Slot.AddSalt();
 
-                this.SlotHudDescriptor.progressor = SaltProgress;
+                if(this.SlotHudDescriptor != null)
+                    this.SlotHudDescriptor.progressor = SaltProgress;
                 Debug.Log(SaltProgress);
             }
         }
