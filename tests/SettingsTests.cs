@@ -240,6 +240,12 @@ public class SettingsTests : IDisposable
         Assert.Equal(1600, Screen.width);
         Assert.Equal(900, Screen.height);
         Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
+
+        // The next start on this folder keeps them, as Unity's player does.
+        GameStart.Boot(dataRoot);
+        Do("click Canvas/MainMenu/Buttons/Settings", "click Canvas/Settings/Tabs/Graphics");
+        Assert.True(Shows("Canvas/Settings/Graphics/Display/Resolution/Value: 1600 x 900 | 60Hz"));
+        Assert.True(Shows("Canvas/Settings/Graphics/Display/Mode/Value: Windowed"));
         Assert.Empty(EngineHost.Exceptions);
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Screen, Resolution and FullScreenMode: a 1920x1080 display whose window size and mode are stored as set.
+// Stand-in for Unity's Screen, Resolution and FullScreenMode: a 1920x1080 display whose window size and mode are stored as set and kept in PlayerPrefs between starts, as Unity's player keeps them.
 namespace UnityEngine
 {
     public enum FullScreenMode
@@ -31,15 +31,31 @@ namespace UnityEngine
             Mode(1920, 1080)
         };
 
+        private const string WidthKey = "Screenmanager Resolution Width", HeightKey = "Screenmanager Resolution Height", ModeKey = "Screenmanager Fullscreen mode";
+        private static int keptWidth, keptHeight;
+        private static FullScreenMode keptMode;
+        private static bool read;
+
         static Screen()
         {
-            ResetState();
             EngineHost.Resetting += ResetState;
         }
 
-        public static int width { get; private set; }
-        public static int height { get; private set; }
-        public static FullScreenMode fullScreenMode { get; set; }
+        public static int width
+        {
+            get { Read(); return keptWidth; }
+        }
+
+        public static int height
+        {
+            get { Read(); return keptHeight; }
+        }
+
+        public static FullScreenMode fullScreenMode
+        {
+            get { Read(); return keptMode; }
+            set { SetResolution(width, height, value, currentResolution.refreshRate); }
+        }
 
         public static Resolution currentResolution
         {
@@ -53,14 +69,30 @@ namespace UnityEngine
 
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate)
         {
-            Screen.width = width;
-            Screen.height = height;
-            fullScreenMode = fullscreenMode;
+            keptWidth = width;
+            keptHeight = height;
+            keptMode = fullscreenMode;
+            read = true;
+            PlayerPrefs.SetInt(WidthKey, width);
+            PlayerPrefs.SetInt(HeightKey, height);
+            PlayerPrefs.SetInt(ModeKey, (int)fullscreenMode);
         }
 
+        // A new start reads the kept values at their first use, once the start has set the data folder (none kept: 1920x1080 borderless).
         private static void ResetState()
         {
-            SetResolution(currentResolution.width, currentResolution.height, FullScreenMode.FullScreenWindow, currentResolution.refreshRate);
+            read = false;
+        }
+
+        private static void Read()
+        {
+            if (!read)
+            {
+                read = true;
+                keptWidth = PlayerPrefs.HasKey(WidthKey) ? PlayerPrefs.GetInt(WidthKey) : currentResolution.width;
+                keptHeight = PlayerPrefs.HasKey(HeightKey) ? PlayerPrefs.GetInt(HeightKey) : currentResolution.height;
+                keptMode = PlayerPrefs.HasKey(ModeKey) ? (FullScreenMode)PlayerPrefs.GetInt(ModeKey) : FullScreenMode.FullScreenWindow;
+            }
         }
 
         private static Resolution Mode(int width, int height)
