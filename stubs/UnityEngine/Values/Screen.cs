@@ -32,28 +32,20 @@ namespace UnityEngine
         };
 
         private const string WidthKey = "Screenmanager Resolution Width", HeightKey = "Screenmanager Resolution Height", ModeKey = "Screenmanager Fullscreen mode";
-        private static int keptWidth, keptHeight;
-        private static FullScreenMode keptMode;
-        private static bool read;
-
-        static Screen()
-        {
-            EngineHost.Resetting += ResetState;
-        }
 
         public static int width
         {
-            get { Read(); return keptWidth; }
+            get { return Kept(WidthKey, currentResolution.width); }
         }
 
         public static int height
         {
-            get { Read(); return keptHeight; }
+            get { return Kept(HeightKey, currentResolution.height); }
         }
 
         public static FullScreenMode fullScreenMode
         {
-            get { Read(); return keptMode; }
+            get { return (FullScreenMode)Kept(ModeKey, (int)FullScreenMode.FullScreenWindow); }
             set { SetResolution(width, height, value, currentResolution.refreshRate); }
         }
 
@@ -69,30 +61,15 @@ namespace UnityEngine
 
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate)
         {
-            keptWidth = width;
-            keptHeight = height;
-            keptMode = fullscreenMode;
-            read = true;
             PlayerPrefs.SetInt(WidthKey, width);
             PlayerPrefs.SetInt(HeightKey, height);
             PlayerPrefs.SetInt(ModeKey, (int)fullscreenMode);
         }
 
-        // A new start reads the kept values at their first use, once the start has set the data folder (none kept: 1920x1080 borderless).
-        private static void ResetState()
+        // What the player keeps in PlayerPrefs, which a new start reads anew (none kept: 1920x1080 borderless).
+        private static int Kept(string key, int fallback)
         {
-            read = false;
-        }
-
-        private static void Read()
-        {
-            if (!read)
-            {
-                read = true;
-                keptWidth = PlayerPrefs.HasKey(WidthKey) ? PlayerPrefs.GetInt(WidthKey) : currentResolution.width;
-                keptHeight = PlayerPrefs.HasKey(HeightKey) ? PlayerPrefs.GetInt(HeightKey) : currentResolution.height;
-                keptMode = PlayerPrefs.HasKey(ModeKey) ? (FullScreenMode)PlayerPrefs.GetInt(ModeKey) : FullScreenMode.FullScreenWindow;
-            }
+            return PlayerPrefs.HasKey(key) ? PlayerPrefs.GetInt(key) : fallback;
         }
 
         private static Resolution Mode(int width, int height)
