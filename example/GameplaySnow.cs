@@ -15,7 +15,7 @@ public static partial class Gameplay
             var settings = new DeformableChunkSettings
             {
                 snowReceiveShader = Shader.Find("DynamicTerrain/ReceiveTerrain"), showDepthShader = Shader.Find("DynamicTerrain/RenderDepth"),
-                rescaleShader = Shader.Find("DynamicTerrain/RescaleInputShader"), initHeight = new Texture { name = "snow_height" }, snowThickness = 0.5f,
+                rescaleShader = Shader.Find("DynamicTerrain/RescaleInputShader"), initHeight = new Texture2D(64, 64) { name = "snow_height" }, snowThickness = 0.5f,
                 snowFarPlane = 50f, renderTextureSize = 64, frameRate = 10f,
             };
             DeformableMaster master = Kit.Add<DeformableMaster>(go, "generatorContainer", Kit.Obj("Chunks", go).transform, "generatorGridResolution", 2,

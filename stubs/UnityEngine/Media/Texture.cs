@@ -1,4 +1,4 @@
-// Stand-in for Unity's Texture, RenderTexture, Sprite and Graphics: hold what is set; nothing is drawn.
+// Stand-in for Unity's Texture, Texture2D, RenderTexture, Sprite and Graphics: hold what is set; nothing is drawn.
 namespace UnityEngine
 {
     public enum RenderTextureFormat
@@ -8,6 +8,16 @@ namespace UnityEngine
 
     public class Texture : Object
     {
+        protected Texture()
+        {
+        }
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height)
+        {
+        }
     }
 
     public class RenderTexture : Texture
