@@ -682,7 +682,7 @@ public class AIAgent : MonoBehaviour
                 {
                     int randomDecal = UnityEngine.Random.Range(0, BleedingDecals.Count);
                     GameObject newDecal = Instantiate(BleedingDecals[randomDecal], decalRaycastResult.point, Quaternion.identity);
-                    newDecal.transform.LookAt(decalRaycastResult.normal);
+                    newDecal.transform.LookAt(decalRaycastResult.point + decalRaycastResult.normal);
                 }
             }
 
@@ -717,6 +717,10 @@ public class AIAgent : MonoBehaviour
         GetComponent<HarvestableCarcassSpawner>().OnAIDeath(!KilledOnSpawn);
 
         DyingCoroutine = null;
+        BleedingCoroutine = null;
+        FleeingCoroutine = null;
+        RevertAlertedCoroutine = null;
+        IsAlerted = false;
 
         OnToggleAi(false);
         gameObject.SetActive(false);
@@ -848,6 +852,8 @@ public class AIAgent : MonoBehaviour
                 HerdingGroupMates.Add(agent);
                 agent.HerdingGroupMates.Add(this);
             }
+
+            IsHerdFollower = nearbyAgents.Count > 0;
 
             return;
         }
