@@ -84,14 +84,20 @@ public class AIManager : MonoBehaviour
             yield return new WaitForSeconds(1);
 
             GetSurvivors();
-            for (int i = 0; i < RegisteredVolumes.Count; i++)
+            List<AIVolume> volumes = new List<AIVolume>(RegisteredVolumes);
+            for (int i = 0; i < volumes.Count; i++)
             {
                 if (i % 2 == 0)
                 {
                     yield return new WaitForEndOfFrame();
                 }
 
-                RegisteredVolumes[i].OnUpdate();
+                if (!RegisteredVolumes.Contains(volumes[i]))
+                {
+                    continue;
+                }
+
+                volumes[i].OnUpdate();
             }
         }
     }
