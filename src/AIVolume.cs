@@ -70,6 +70,11 @@ public class AIVolume : SerializedMonoBehaviour
     {
         for (int i = 0; i < VolumeAiAgents.Count; i++)
         {
+            if (VolumeAiAgents[i].RuntimeInstanceAgent == null)
+            {
+                VolumeAiAgents[i].RuntimeInstanceAgent = new List<AIAgent>();
+            }
+
             for (int j = 0; j < VolumeAiAgents[i].PrefabRuntimeMaxInstances; j++)
             {
                 GameObject instance = Instantiate(VolumeAiAgents[i].PrefabInstance, ParentManager.PoolPosition.position, Quaternion.identity);
@@ -143,7 +148,9 @@ public class AIVolume : SerializedMonoBehaviour
         }
         
         int foundAgentDescriptorIndex = VolumeAiAgents.IndexOf(foundAgentDescriptor);
-        int foundAgentInstanceIndex = foundAgentDescriptor.RuntimeInstanceAgent.FindIndex(o => !o.IsSpawned);
+        int foundAgentInstanceIndex = foundAgentDescriptor.RuntimeInstanceAgent.FindIndex(o =>
+            !o.IsSpawned &&
+            o.TimeSinceDespawn >= (foundAgentDescriptor.PrefabRuntimeSpawnCooldown * ParentManager.DifficultyDepletionRatio));
         bool forceCarcass = foundAgentDescriptor.IsPredator && !ParentManager.DifficultyPredatorsSpawn;
 
         Spawn(foundAgentDescriptorIndex, foundAgentInstanceIndex, false, forceCarcass);
