@@ -189,6 +189,15 @@ public class Buildable : InteractionLogic, ISaveable, IFirstPersonInteractionLis
             AddedItems.Add(unpackedItem);
         }
 
+        foreach (var required in recipe.RequiredItems)
+        {
+            if (GetCountFor(required.ItemReference) < required.Count)
+            {
+                NextItem = required.ItemReference;
+                break;
+            }
+        }
+
         RefreshVisuals();
     }
 
