@@ -164,7 +164,8 @@ public class Control : MonoBehaviour
 
     public static string GetControlName(string id)
     {
-        bool isController = GetLatestController().type == ControllerType.Joystick;
+        Controller latestController = GetLatestController();
+        bool isController = latestController != null && latestController.type == ControllerType.Joystick;
         
         ActionElementMap mapKeyboard = Instance.PInstance.controllers.maps.GetFirstElementMapWithAction(ControllerType.Keyboard, id, true);
         if (mapKeyboard == null)
