@@ -216,6 +216,8 @@ public class DeformableChunk : MonoBehaviour
 
 	private bool RtFlag = true;
 
+	private Coroutine renderRoutine;
+
 	private bool FirstFrame = true;
 
 	void OnEnable() 
@@ -298,12 +300,16 @@ public class DeformableChunk : MonoBehaviour
 		}
 
 		ActiveChunk = true;
-		StartCoroutine(CameraRenderer(Camera));
+		renderRoutine = StartCoroutine(CameraRenderer(Camera));
 	}
 
 	public void OnDeactivateChunk()
 	{
 		ActiveChunk = false;
+		if (renderRoutine != null) {
+			StopCoroutine(renderRoutine);
+			renderRoutine = null;
+		}
 	}
 
 	public void OnClearChunk()
