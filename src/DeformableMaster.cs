@@ -123,7 +123,7 @@ public class DeformableMaster : MonoBehaviour
 				c.ChunkSettings = chunkSettings;
 
 				camGO.transform.SetParent(generatorContainer);
-				camGO.transform.localPosition = transform.position + new Vector3(0.5f * primitiveScale * chunkScale, -3, 0.5f * primitiveScale * chunkScale) + new Vector3(i * chunkScale, 0, j * chunkScale);
+				camGO.transform.position = transform.position + new Vector3(0.5f * primitiveScale * chunkScale, -3, 0.5f * primitiveScale * chunkScale) + new Vector3(i * chunkScale, 0, j * chunkScale);
 				camGO.transform.rotation = Quaternion.Euler(-90, 0, -180);
 
 				GameObject obj;
@@ -167,6 +167,11 @@ public class DeformableMaster : MonoBehaviour
 
 	public void ClearGrid()
 	{
+		if (generatorContainer == null) {
+			generatorContainer = new GameObject("SnowChunks_Container").transform;
+			generatorContainer.SetParent(transform, false);
+		}
+
 		for (int i = generatorContainer.childCount - 1; i >= 0; i--) {
 			DestroyImmediate(generatorContainer.GetChild(i).gameObject);
 		}
