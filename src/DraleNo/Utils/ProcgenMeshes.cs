@@ -34,6 +34,8 @@ namespace DraleNo.Utils
 
             var mesh = new Mesh();
             mesh.name = "Procgen Plane";
+            if (vertices.Count > 65535)
+                mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
             mesh.SetVertices(vertices);
             mesh.SetNormals(normals);
             mesh.SetColors(colors);

@@ -12,6 +12,8 @@ namespace UnityEngine
 
         public Bounds bounds { get; private set; }
 
+        public Rendering.IndexFormat indexFormat { get; set; }
+
         public Vector3[] vertices
         {
             get { return (Vector3[])verticesValue.Clone(); }

@@ -12,6 +12,12 @@ namespace UnityEngine.Rendering
         CameraTarget = 2
     }
 
+    public enum IndexFormat
+    {
+        UInt16 = 0,
+        UInt32 = 1
+    }
+
     public enum ShadowCastingMode
     {
         Off = 0,
