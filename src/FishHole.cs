@@ -158,7 +158,7 @@ public class FishHole : InteractionLogic, IEnvironmentTimeListener, ISaveable, I
                 LineTension = Mathf.Clamp01(LineTension - (lineTensionUpdate * Time.deltaTime * 1.5f));
             }
             
-            if (LineTension >= 1)
+            if (LineTension >= 1 && IsCasted)
             {
                 OnTakingBack();
             }
