@@ -72,6 +72,7 @@ public class InteriorVolume : MonoBehaviour, IEnvironmentTimeListener
         if(CurrentTimeInside > 30)
         {
             CurrentSurvivorHealthInstance.TriggerHealthAction(OnHourAction);
+            CurrentTimeInside = 0;
         }
     }
 }
