@@ -78,7 +78,7 @@ namespace MelleLio.Audio
                     }
                     else if (loop == true)
                     {
-                        if(useRandomSounds && randomSounds.Length != 0)
+                        if(useRandomSounds && randomSounds.Length != 0 && Instance.isPlaying == false)
                         {
                             Instance.clip = randomSounds[Random.Range(0, randomSounds.Length)];
                         }
