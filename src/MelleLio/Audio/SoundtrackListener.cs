@@ -24,6 +24,7 @@ namespace MelleLio.Audio
 
         private Coroutine FadeOutRoutine { get; set; }
         private Coroutine FadeInRoutine { get; set; }
+        private AudioClip TargetClip { get; set; }
 
         public void TriggerEnetered(SoundtrackTrigger trigger)
         {
@@ -35,17 +36,17 @@ namespace MelleLio.Audio
                 .OrderByDescending(x => x.priority)
                 .ToList();
 
-            Play(trigger.targetClip, trigger.loop);
+            Play(soundtrackQueue[0].targetClip, soundtrackQueue[0].loop);
         }
         public void TriggerLeaved(SoundtrackTrigger trigger)
         {
             soundtrackQueue.Remove(trigger);
             if (soundtrackQueue.Count > 0)
                 Play(soundtrackQueue
-                    [soundtrackQueue.Count - 1]
+                    [0]
                     .targetClip,
                     soundtrackQueue
-                    [soundtrackQueue.Count - 1]
+                    [0]
                     .loop);
             else
                 Stop();
@@ -53,8 +54,15 @@ namespace MelleLio.Audio
 
         public void Play(AudioClip clip, bool loop)
         {
-            if (soundtrackSource.clip == clip)
+            if (TargetClip == clip)
                 return;
+            TargetClip = clip;
+
+            if (FadeOutRoutine != null)
+            {
+                StopCoroutine(FadeOutRoutine);
+                FadeOutRoutine = null;
+            }
 
             if (FadeInRoutine != null)
                 StopCoroutine(FadeInRoutine);
@@ -62,6 +70,12 @@ namespace MelleLio.Audio
         }
         public void Stop()
         {
+            TargetClip = null;
+            if (FadeInRoutine != null)
+            {
+                StopCoroutine(FadeInRoutine);
+                FadeInRoutine = null;
+            }
             if (FadeOutRoutine != null)
                 StopCoroutine(FadeOutRoutine);
             FadeOutRoutine = StartCoroutine(FadeOut());
