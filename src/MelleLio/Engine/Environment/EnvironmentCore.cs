@@ -188,10 +188,10 @@ namespace MelleLio.Engine.Environment
 
         private IEnumerator TimeTickRoutine()
         {
-            while (enabled)
+            while (true)
             {
                 // If we're paused, just simply eat the loop until the moment the player resumes
-                if (paused || FastForwardCoroutine != null)
+                if (!enabled || paused || FastForwardCoroutine != null)
                 {
                     yield return new WaitForSeconds(UpdateInterval / TimeMultiplier);
                 }
