@@ -63,8 +63,11 @@ namespace MelleLio.Engine.Environment
                 var spawnAurora = UnityEngine.Random.Range(0f, 1f) < auroraApparitionChance && AuroraAvailable;
 
                 targetEnviroSky.auroraIntensity = spawnAurora ? auroraTargetEmission : 0f;
-                DaysSinceAurora = 0;
-                AuroraAvailable = false;
+                if (spawnAurora)
+                {
+                    DaysSinceAurora = 0;
+                    AuroraAvailable = false;
+                }
             }
         }
         void IEnvironmentTimeListener.OnEnvironmentDayPassed(EnvironmentCore enviCoreInstance)
