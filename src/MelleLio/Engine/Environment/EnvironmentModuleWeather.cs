@@ -172,7 +172,7 @@ namespace MelleLio.Engine.Environment {
             float chanceResult = UnityEngine.Random.Range(0f, 0.99f);
             EnviWeatherConditionDescriptor chanceCondition = CurrentWeatherClimate.WeatherConditionProfiles.Find(x => x.chance.x <= chanceResult && chanceResult < x.chance.y);
             if (chanceCondition == null) {
-                return null;
+                return ComputeNextWeather(++tries);
             }
 
             if (CooldownConditions.Any(x => x.ProfileReference == chanceCondition.Profile)) {
