@@ -26,6 +26,7 @@ namespace MelleLio.Engine.Environment
         [SerializeField, ReadOnly] 
         private float actualWeight = 1f;
         private float WeightVelocity;
+        private readonly List<Fire> instantHeaterInstances = new List<Fire>();
         
         
         // ---
@@ -96,6 +97,7 @@ namespace MelleLio.Engine.Environment
 
             // Adding instant heat
             HeatsInstantly = heatsInstantly ? HeatsInstantly + 1 : HeatsInstantly;
+            if (heatsInstantly) instantHeaterInstances.Add(heaterInstance);
         }
 
         public void OnDeregisterHeater(Fire heaterInstance)
@@ -107,7 +109,7 @@ namespace MelleLio.Engine.Environment
             HeaterInstances.Remove(heaterInstance);
 
             // Removing instant heat
-            HeatsInstantly -=1;
+            if (instantHeaterInstances.Remove(heaterInstance)) HeatsInstantly -=1;
         }
 
         private void Tick()
