@@ -83,7 +83,10 @@ namespace MelleLio.Engine.Localization
             else
             {
                 Debug.LogError("Trying to switch locale to invalid locale id: " + localeId);
-                SetLocale(DefaultLocale);
+                if (localeId != DefaultLocale)
+                {
+                    SetLocale(DefaultLocale);
+                }
             }
         }
 
