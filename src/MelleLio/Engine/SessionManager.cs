@@ -289,7 +289,10 @@ namespace MelleLio.Engine
                     return;
                 }
 
-                statToHandleTarget.AddStatValue(1);
+                if (statTarget.GetStatValue() >= statTarget.TargetValue)
+                {
+                    statToHandleTarget.AddStatValue(1);
+                }
             }
         }
 
