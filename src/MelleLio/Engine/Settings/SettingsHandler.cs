@@ -23,7 +23,7 @@ namespace MelleLio.Engine.Settings
             {
                 if (manager == null)
                 {
-                    manager = SettingsManager.ManagerInstances.Find(x => x.SettingsManagerId == SettingManagerId);
+                    manager = SettingsManager.ManagerInstances?.Find(x => x.SettingsManagerId == SettingManagerId);
                 }
                 return manager;
             }
