@@ -217,6 +217,7 @@ namespace MelleLio.Engine.Settings
             for (int i = 0; i < SettingsList.settings.Count; i++)
             {
                 CurrentSettings.Add(SettingsList.settings[i].settingId, SettingsList.settings[i].defaultValue);
+                OnNotifyHandlers(SettingsList.settings[i].settingId, SettingsList.settings[i].defaultValue);
             }
         }
 
