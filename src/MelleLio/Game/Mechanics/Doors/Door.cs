@@ -45,6 +45,8 @@ namespace MelleLio.Game.Mechanics.Doors
 
         public bool LockedStatus { get; private set; } = false;
 
+        private bool lockInitialized = false;
+
         [SerializeField]
         private UnityEvent onOpenEvent;
 
@@ -95,7 +97,7 @@ namespace MelleLio.Game.Mechanics.Doors
 
         protected void OnEnable()
         {
-            LockedStatus = defaultLocked;
+            if (!lockInitialized) { LockedStatus = defaultLocked; lockInitialized = true; }
             if (OpenStatus) { onOpenEvent.Invoke(); }
             else { onCloseEvent.Invoke(); }
         }
@@ -139,7 +141,7 @@ namespace MelleLio.Game.Mechanics.Doors
                 PlayUnlockedDoorActions();
 
                 // Remove consumable item
-                SurvivorEquipmentInstance.UseNotifyHud(SurvivorEquipmentInstance.FindItem(requiredItems[0]));
+                if (requiredItems.Count > 0) { SurvivorEquipmentInstance.UseNotifyHud(SurvivorEquipmentInstance.FindItem(requiredItems[0])); }
             }
 
             OpenStatus = true;
@@ -188,6 +190,7 @@ namespace MelleLio.Game.Mechanics.Doors
             if (door == null) return;
 
             LockedStatus = door.GetEntry<bool>("locked");
+            lockInitialized = true;
 
             // Set init state
             if (OpenStatus) { onOpenEvent.Invoke(); }
