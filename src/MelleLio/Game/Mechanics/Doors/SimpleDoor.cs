@@ -41,7 +41,9 @@ namespace MelleLio.Game.Mechanics.Doors
 
         private void Update()
         {
-            CurrentEulerAngle = Vector3.SmoothDamp(CurrentEulerAngle, OpenStatus ? openEulerAngles : closedEulerAngles, ref dampVelocity, DoorDampSmooth, DoorDampSpeed, Time.deltaTime);
+            Vector3 targetEulerAngle = OpenStatus ? openEulerAngles : closedEulerAngles;
+            targetEulerAngle = CurrentEulerAngle + new Vector3(Mathf.DeltaAngle(CurrentEulerAngle.x, targetEulerAngle.x), Mathf.DeltaAngle(CurrentEulerAngle.y, targetEulerAngle.y), Mathf.DeltaAngle(CurrentEulerAngle.z, targetEulerAngle.z));
+            CurrentEulerAngle = Vector3.SmoothDamp(CurrentEulerAngle, targetEulerAngle, ref dampVelocity, DoorDampSmooth, DoorDampSpeed, Time.deltaTime);
             TargetMesh.transform.localRotation = Quaternion.Euler(CurrentEulerAngle);
         }
     }
