@@ -171,7 +171,7 @@ namespace MelleLio.Game.Mechanics.Equipables
 		
 		protected override void OnEnable()
 		{
-			base.Update();
+			base.OnEnable();
 			EnvironmentCore.Instance.RegisterTimeListener(this, gameObject);
 		}
 
@@ -479,7 +479,7 @@ namespace MelleLio.Game.Mechanics.Equipables
 					float randomVal = Random.Range(0f, 1f);
 
 					Fish fish = FishManagerCurrentFishGroup.volumeFishGroups.Find((x) => x.Chance.x <= randomVal && randomVal <= x.Chance.y);
-					if (fish.Count <= 0)
+					if (fish == null || fish.Count <= 0)
 					{
 						fish = FishManagerCurrentFishGroup.volumeFishGroups.Find((x) => x.Count > 0);
 					}
@@ -629,6 +629,8 @@ namespace MelleLio.Game.Mechanics.Equipables
 		void IInventorySlotIOHandler.OnSlotInput(string slotIdentifier, EquipmentItemRuntime itemInstance)
 		{
 			SurvivorEquipmentInstance.RemoveItem(itemInstance);
+			if (LureInstance != null && LureInstance != itemInstance)
+				SurvivorEquipmentInstance.AddItem(LureInstance, false, false);
 			LureInstance = itemInstance;
 			RefreshSlots(false);
 		}
