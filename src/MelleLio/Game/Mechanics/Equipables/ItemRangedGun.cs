@@ -293,7 +293,10 @@ namespace MelleLio.Game.Mechanics.Equipables
             {
                 if (IsBow)
                 {
-                    bowArrowGraphics.enabled = false;
+                    if (bowArrowGraphics)
+                    {
+                        bowArrowGraphics.enabled = false;
+                    }
 
                     float activeCost = 1.0f;
 
