@@ -590,8 +590,13 @@ public class InteractablesTests : GameTest
         Do("press interaction_item_slot_2", "wait 1");
         Assert.Same(torch, Equipment.EquipmentHandheldInstance.ItemInstance);
         var logic = Equipment.EquipmentHandheldInstance.ObjectContainer.CurrentSlotObject.GetComponent<MelleLio.Game.Mechanics.Equipables.ItemTorch>();
-        // Away from the fire the last match lights it; put out, with no match left, it does not light again.
-        Do("look " + Camp + "Cot", "press interaction_item_action_1", "wait 1");
+        // Away from the fire a match lights it, one match for two quick presses; put out, the last match lights it again; put out, with no
+        // match left, it does not light again.
+        Equipment.CreateAndAddItem(GameData.Matches);
+        Do("look " + Camp + "Cot", "press interaction_item_action_1", "press interaction_item_action_1", "wait 1");
+        Assert.True(logic.StatusLighted);
+        Assert.Equal(1, Count(GameData.Matches));
+        Do("press interaction_item_action_2", "wait 1", "press interaction_item_action_1", "wait 1");
         Assert.True(logic.StatusLighted);
         Do("press interaction_item_action_2", "wait 1", "press interaction_item_action_1", "wait 1");
         Assert.False(logic.StatusLighted);

@@ -70,6 +70,7 @@ namespace MelleLio.Game.Mechanics.Equipables
 		protected override void OnDisable()
 		{
 			base.OnDisable();
+			LightUpCoroutine = null;
 
 			if (EnvironmentCore.Instance)
 				EnvironmentCore.Instance.DeregisterTimeListener(this);
@@ -83,7 +84,7 @@ namespace MelleLio.Game.Mechanics.Equipables
 			if (SurvivorCoreInstance.Paused)
 				return;
 			// Lightup
-			if (!StatusLighted)
+			if (!StatusLighted && LightUpCoroutine == null)
 			{
 				if (Control.ListenActionStart("interaction_item_action_1"))
 				{
