@@ -73,6 +73,10 @@ namespace MelleLio.Game.Mechanics.Hazards
 
         public virtual void HazardReset()
         {
+            if (!Enabled)
+            {
+                return;
+            }
             this.ActualChance = this.ChanceDefault;
             this.ActualDaysLogged.Clear();
             this.ActualDaysLogged.Add(0);
