@@ -37,6 +37,9 @@ namespace MelleLio.Game.Mechanics.Hazards
         {
             base.HandleHazardMinutes();
 
+            if (this.ActualDaysLogged == null)
+                return;
+
             if (BlizzardHazardTargetStat.All(x =>
                 SurvivorHealthInstance.StatGetValue(x.Id) > BlizzardHazardTargetStatTreshold))
             {
