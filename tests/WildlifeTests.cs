@@ -219,7 +219,8 @@ public class WildlifeTests : GameTest
         Assert.Equal(0.4f, hazards.HazardSlipping.ActualChance);
         Assert.Equal(0.4f, hazards.HazardAvalanche.ActualChance);
         Assert.Equal(0.05f, hazards.HazardBrokenWindow.ActualChance);
-        Assert.Equal(0.4f, hazards.HazardMeatStealing.ActualChance);
+        // Fed above half for forty minutes is not yet half of the logged day.
+        Assert.Equal(0.05f, hazards.HazardMeatStealing.ActualChance);
         Assert.Equal(0.05f, hazards.HazardBlizzard.ActualChance);
         Assert.Equal(0.05f, hazards.HazardUnluckyHunter.ActualChance);
         AssertClean();

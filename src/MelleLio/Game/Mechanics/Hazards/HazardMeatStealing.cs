@@ -48,7 +48,7 @@ namespace MelleLio.Game.Mechanics.Hazards
             {
                 actualDaysLoggedSum += item;
             }
-            float minutesPassed = (float)(((float)(actualDaysLoggedSum) / (float)DaysToLog) * 24 * 60);
+            float minutesPassed = (float)(((float)(actualDaysLoggedSum) / (float)DaysToLog) / (24 * 60));
 
 
 
