@@ -31,6 +31,10 @@ namespace MelleLio.Game.Mechanics.Hazards
         internal override void HandleHazardMinutes()
         {
             base.HandleHazardMinutes();
+            if (ActualDaysLogged == null)
+            {
+                return;
+            }
 
             float distanceBetweenPoints = Vector3.Distance(LastPosition, SurvivorCoreInstance.transform.position);
             if (distanceBetweenPoints >= 1)
