@@ -32,6 +32,11 @@ namespace MelleLio.Game.Mechanics.Hazards
         {
             base.HandleHazardMinutes();
 
+            if (ActualDaysLogged == null)
+            {
+                return;
+            }
+
             int currentStatValue = SessionManager.Instance.StatsGetValue(SessionTrackingHuntedAnimals);
             if (currentStatValue > LastValue)
             {
