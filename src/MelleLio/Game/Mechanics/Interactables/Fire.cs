@@ -314,10 +314,6 @@ namespace MelleLio.Game.Mechanics.Interactables
                 {
                     PlayInteractableAnimation(starter.targetAnimation, starter.targetAnimationDuration, true);
                 }
-                else
-                {
-                    OnAnimationsOver();
-                }
                 if (starter.targetAudio != null)
                 {
                     PlayInteractableSound(starter.targetAudio, starter.targetAudioDelay);
@@ -356,6 +352,11 @@ namespace MelleLio.Game.Mechanics.Interactables
                 SurvivorEquipmentInstance.AddItem(RequirementTinder, false, false);
             }
             RequirementTinder = null;
+
+            if (starter != null && starter.targetAnimation.Equals(string.Empty))
+            {
+                OnAnimationsOver();
+            }
         }
 
         private bool GetStartingSuccess(FireStarter starter)
