@@ -288,8 +288,7 @@ namespace MelleLio.Game.Mechanics.Interactables
                 CarcasIsFrozen = savedCarcass.GetEntry<bool>("fr");
                 if (CarcasIsFrozen) CarcassFreeze();
                 
-                CarcasIsRavaged = savedCarcass.GetEntry<bool>("r");
-                if (CarcasIsRavaged) CarcassRavage();
+                if (savedCarcass.GetEntry<bool>("r")) CarcassRavage();
             }
         }
         
