@@ -197,7 +197,8 @@ namespace MelleLio.Game.Mechanics.Interactables
 				Destroy(collider);
 			}
 
-			trigger.isTrigger = true;
+			if (trigger != null)
+				trigger.isTrigger = true;
 			this.InteractionEntity.IsInteractable = !PickupLocked;
 			if (registerTime)
 				EnvironmentCore.Instance.RegisterTimeListener(this, gameObject);
