@@ -520,7 +520,11 @@ public class InteractablesTests : GameTest
         Do("press interaction_use", "wait 1");
         Assert.Equal(new[] { "tool" }, Slots);
         Assert.False(Put("tool", Equipment.FindItem(GameData.Beans)));
-        Assert.True(Put("tool", knife));
+        // A knife put on another in the slot gives that one back.
+        EquipmentItemRuntime spare = Equipment.CreateAndAddItem(GameData.Knife);
+        Assert.True(Put("tool", spare));
+        Put("tool", knife);
+        Assert.True(Equipment.ContainsItem(spare));
         Assert.False(Equipment.ContainsItem(knife));
         Assert.Equal(new[] { "tool", "requirement_0" }, Slots);
         Assert.False(Put("requirement_0", Equipment.FindItem(GameData.Beans)));

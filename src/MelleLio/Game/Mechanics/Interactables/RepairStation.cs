@@ -142,6 +142,8 @@ namespace MelleLio.Game.Mechanics.Interactables
 		{
 			if (slotIdentifier == "tool")
 			{
+				if (ToolSlot != null && ToolSlot != itemInstance)
+					SurvivorEquipmentInstance.AddItem(ToolSlot, false, false);
 				ToolSlot = itemInstance;
 				SurvivorEquipmentInstance.RemoveItem(itemInstance);
 				RequirementSlot.ForEach(x => { if (x != null) SurvivorEquipmentInstance.AddItem(x, false, false); });
@@ -150,6 +152,8 @@ namespace MelleLio.Game.Mechanics.Interactables
 			else if (slotIdentifier.StartsWith("requirement"))
 			{
 				int reqId = int.Parse(slotIdentifier.Split('_')[1]);
+				if (RequirementSlot[reqId] != null && RequirementSlot[reqId] != itemInstance)
+					SurvivorEquipmentInstance.AddItem(RequirementSlot[reqId], false, false);
 				RequirementSlot[reqId] = itemInstance;
 				SurvivorEquipmentInstance.RemoveItem(itemInstance);
 
