@@ -23,6 +23,11 @@ public class ToolsTests : GameTest
     public void TheRiverOpensTheContainersTabFillsTheBottleDraggedOntoItsSlotAndTheWaterIsDrunkGivingTheBottleBack()
     {
         Do("look Tools/Bottle", "press interaction_use", "wait 1", "look Island/Camp/River", "press interaction_use", "wait 1");
+        // Left before it is full, the river gives the bottle back.
+        Do("drag Character/Inventory/Backpack/Containers/Slot_0_0 Character/Inventory/Outputs/OutputSlot(Clone)", "wait 1.5", "press ui_escape", "wait 3");
+        Assert.NotNull(Equipment.FindItem(GameData.Bottle));
+        Assert.Null(Equipment.FindItem(GameData.Water));
+        Do("look Island/Camp/River", "press interaction_use", "wait 1");
         Assert.Contains("Character/Inventory/Categories/Containers [button, disabled]", Screen);
         Assert.Contains("Character/Inventory/Backpack/Containers/Slot_0_0 [button]", Screen);
         Assert.Contains("Character/Inventory/Outputs/OutputSlot(Clone)/Label: Container", Screen);

@@ -105,6 +105,15 @@ namespace MelleLio.Game.Mechanics
 
         public virtual void Deinitialize()
         {
+            if (AnimationRoutine != null)
+            {
+                StopCoroutine(AnimationRoutine);
+                AnimationRoutine = null;
+                AnimationQueue = 0;
+                if (SurvivorCoreInstance != null)
+                    SurvivorCoreInstance.StateIsCrouch = false;
+            }
+
             if (SurvivorCoreInstance != null && interactionUseCharacterPause)
                 SurvivorCoreInstance.UnPause();
 

@@ -82,14 +82,14 @@ namespace MelleLio.Game.Mechanics.Interactables
                 FillProgress = Mathf.Clamp01(FillProgress + Time.unscaledDeltaTime * (1.0f / secondsToFill));
                 SlotHudDescriptor.progressor = FillProgress;
 
-                if (AnimationQueue == 0)
-                {
-                    PlayInteractableAnimation("a_grab");
-                }
-
                 if (ContainerInstance == null)
                 {
                     yield break;
+                }
+
+                if (AnimationQueue == 0)
+                {
+                    PlayInteractableAnimation("a_grab");
                 }
             }
             
