@@ -148,7 +148,7 @@ public static partial class Gameplay
             children.Add(child);
         }
         Kit.Add<LootVolume>(hut, "radius", 5f, "targetChilds", children, "persistentItems", new List<EquipmentItemStack> { new EquipmentItemStack(GameData.WildHide, 1) },
-            "randomItems", new List<LootVolume.LootVolumeSpawnDescriptor> { new LootVolume.LootVolumeSpawnDescriptor { itemReference = GameData.WildMeat, itemCount = 1 } },
+            "randomItems", new List<LootVolume.LootVolumeSpawnDescriptor> { new LootVolume.LootVolumeSpawnDescriptor { itemReference = GameData.WildMeat, itemCount = 2 } },
             "randomItemsSpawnRatio", 1f, "difficultyPropMaxSpawningMultiplier", "");
         return hut;
     }

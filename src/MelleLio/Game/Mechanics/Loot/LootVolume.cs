@@ -82,7 +82,7 @@ namespace MelleLio.Game.Mechanics.Loot
                 }
 
                 yield return new WaitForEndOfFrame();
-                for (int z = 0; z < randomItems[i].itemCount + 3; z++)
+                for (int z = 0; z < randomItems[i].itemCount; z++)
                 {
                     if (targetChilds.Count == 0)
                     {
@@ -111,8 +111,8 @@ namespace MelleLio.Game.Mechanics.Loot
 
             List<LootVolumeChild> targetChildsParsed = new List<LootVolumeChild>();
             targetChildsParsed = targetChilds.FindAll(x =>
-                x.AllowFood == foodPlaces || x.AllowFirstAid == firstAidPlaces || x.AllowGenerics == genericPlaces ||
-                x.AllowTools == toolPlaces);
+                (x.AllowFood && foodPlaces) || (x.AllowFirstAid && firstAidPlaces) || (x.AllowGenerics && genericPlaces) ||
+                (x.AllowTools && toolPlaces));
             if (targetChildsParsed.Count == 0)
             {
                 targetChildsParsed = targetChilds;
