@@ -167,7 +167,7 @@ namespace MelleLio.Game.Mechanics.Equipables
                     if (hallucinationsActor)
                         hallucinationsActor.OnHit();
 
-                    if (hardSurface != null)
+                    if (hardSurface != null && hardSurface.GetDescriptorAt(hit.point) != null)
                     {
                         HardSurfaceDescriptor descriptor = hardSurface.GetDescriptorAt(hit.point);
 

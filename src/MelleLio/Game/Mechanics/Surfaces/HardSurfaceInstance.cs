@@ -35,7 +35,7 @@ namespace MelleLio.Game.Mechanics.Surfaces
                     return null;
                 
                 int i = Random.Range(0, clips.Count);
-                if (clips.Count > 1 && clips[i] == LastClip)
+                if (clips.Count > 1 && clips[i] == LastClip && clips.Exists(c => c != LastClip))
                     return GetAudioFootstepClip(worldPosition, running);
 
                 return LastClip = clips[i];
@@ -53,7 +53,7 @@ namespace MelleLio.Game.Mechanics.Surfaces
 
                 int i = Random.Range(0, clips.Count);
 
-                if (clips.Count > 1 && clips[i] == LastClip)
+                if (clips.Count > 1 && clips[i] == LastClip && clips.Exists(c => c != LastClip))
                     return GetAudioFootstepClip(worldPosition, running);
 
                 return LastClip = clips[i];
@@ -68,6 +68,8 @@ namespace MelleLio.Game.Mechanics.Surfaces
             else
             {
                 int index = GetDominantTexture(worldPosition);
+                if (index >= SplatSurfaceDescriptors.Count)
+                    return null;
                 return SplatSurfaceDescriptors[index];
             }
         }

@@ -178,7 +178,7 @@ namespace MelleLio.Game.Survivor.Projectiles
                 if (_hActor)
                     _hActor.OnHit();
 
-                if (target.transform.GetComponent<HardSurfaceInstance>() != null)
+                if (target.transform.GetComponent<HardSurfaceInstance>() != null && target.transform.GetComponent<HardSurfaceInstance>().GetDescriptorAt(target.point) != null)
                 {
                     HardSurfaceDescriptor _descriptor = target.transform.GetComponent<HardSurfaceInstance>().GetDescriptorAt(target.point);
 
