@@ -83,6 +83,10 @@ namespace MelleLio.Game.Survivor.Crafting
 
             float durabilityCoefficient = SurvivorSkillsInstance.GetValue(SkillCrafting, SkillEffectorDurability) * SurvivorSkillsInstance.GetLevel(SkillCrafting);
             resultStack.AddFixedDecay(-durabilityCoefficient);
+            for (int i = 1; i < craftRecipe.ResultItem.Count; i++)
+            {
+                SurvivorEquipmentInstance.CreateAndAddItem(craftRecipe.ResultItem.ItemReference, false, false).AddFixedDecay(-durabilityCoefficient);
+            }
 
             Engine.SessionManager.Instance.StatsAddValue(SessionTrackingOnCraft, 1);
             SurvivorHealthInstance.OnWellbeingEffect(WellbeingOnCraftSuccess);
