@@ -27,6 +27,7 @@ namespace MelleLio.Game.Survivor.Effects
         private void OnEnable()
         {
             SurvivorCoreInstance = GetComponentInParent<SurvivorCore>();
+            EffectRoutine = null;
         }
 
         [Button]
