@@ -1685,12 +1685,15 @@ namespace MelleLio.Game.Survivor.Equipment
 					}
 				}
 			}
+			List<EquipmentItemRuntime> loadedItems = new List<EquipmentItemRuntime>();
 			foreach (EquipmentItemRuntime.Saveable item in savedData.GetEntry<List<EquipmentItemRuntime.Saveable>>("equipment_contents")) {
 				EquipmentItem itemReference = ItemDatabase.Items.Find(x => x.Id.Equals(item.referenceId));
 				if (itemReference == null) {
+					loadedItems.Add(null);
 					continue;
 				}
 				EquipmentItemRuntime runtimeInstance = CreateAndAddItem(itemReference, false, true);
+				loadedItems.Add(runtimeInstance);
 				runtimeInstance.SetupFromSave(item, ItemDatabase);
 				
 				// Restore Position Correctly if backpack ready
@@ -1706,7 +1709,7 @@ namespace MelleLio.Game.Survivor.Equipment
 			foreach (EquipmentSlot slot in EquipmentSlots) {
 				int oldSlotContentId = savedData.GetEntry<int>(slot.Id);
 				if (oldSlotContentId >= 0) {
-					Equip(ItemContainer[oldSlotContentId], slot.Id);
+					Equip(loadedItems[oldSlotContentId], slot.Id);
 				}
 			}
 			for(int i=ItemContainer.Count - 1; i >= 0; i--) {
