@@ -342,7 +342,7 @@ namespace MelleLio.Game.Survivor.Health
                 {
                     if (entry.behaviourType == StatModifier.modifierBehaviourType.Passive)
                     {
-                        int update = 1;
+                        float update = 1.0f;
                         if (entry.UpdateType == StatModifier.modifierUpdateType.onMinute)
                         {
                             update *= 60;
