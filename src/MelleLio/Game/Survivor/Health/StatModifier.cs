@@ -76,6 +76,13 @@ namespace MelleLio.Game.Survivor.Health
 			TargetStatReference = source.TargetStatReference;
 			behaviourType = source.behaviourType;
 			UpdateType = source.UpdateType;		
+			if (cloneValues) {
+				AddMinCap = source.AddMinCap;
+				AddMaxCap = source.AddMaxCap;
+				AddGain = source.AddGain;
+				AddGainMultiplier = source.AddGainMultiplier;
+				AddLossMultiplier = source.AddLossMultiplier;
+			}
 		}
 	}
 
