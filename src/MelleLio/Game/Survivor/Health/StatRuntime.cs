@@ -194,7 +194,7 @@ namespace MelleLio.Game.Survivor.Health
 
                 if (minRange <= CurrentValue && CurrentValue < maxRange)
                 {
-                    if (StatStateInstances[i] == CurrentState) return;
+                    if (StatStateInstances[i] == CurrentState && StatStateInstances[i].Active) return;
 
                     CurrentState = StatStateInstances[i];
                     StatStateInstances[i].OnActivate();
