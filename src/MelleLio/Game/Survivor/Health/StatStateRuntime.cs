@@ -76,6 +76,8 @@ namespace MelleLio.Game.Survivor.Health
             {
                 var sm = Data.StatModifierBundle.BundleContents[i];
 
+                if (sm.TargetStatReference == null) continue;
+
                 var smInstance = ScriptableObject.CreateInstance<StatModifier>();
                 smInstance.SetupFrom(sm);
                 smInstance.Reset();
@@ -128,7 +130,7 @@ namespace MelleLio.Game.Survivor.Health
                 {
                     case StatModifier.modifierBehaviourType.ActiveDefault:
                         {
-                            var numberOfTimesTocall = 1;
+                            var numberOfTimesTocall = 1f;
 
                             if (sm.UpdateType == StatModifier.modifierUpdateType.onMinute)
                                 numberOfTimesTocall *= 60;
@@ -155,7 +157,7 @@ namespace MelleLio.Game.Survivor.Health
 
             MinutesPassed++;
 
-            if (Data.UseDelayedActions && MinutesPassed > Data.ActionOnActivateDelayedTime)
+            if (Data.UseDelayedActions && MinutesPassed > Data.ActionOnActivateDelayedTime && MinutesPassed - 1 <= Data.ActionOnActivateDelayedTime)
                 Data.ActionsOnActivateDelayed?.ForEach(x => x.ApplyTo(this.SurvivorHealth));
 
             if (MinutesPassed % 60 == 0)
