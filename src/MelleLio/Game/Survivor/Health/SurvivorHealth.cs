@@ -1228,7 +1228,7 @@ namespace MelleLio.Game.Survivor.Health
                 MinutesOutside = MinutesOutside + 1;
                 MinutesInside = 0;
 
-                if (isNightTime)
+                if (!isNightTime)
                 {
                     MinutesPassedOutsideDay = MinutesPassedOutsideDay + 1;
 
@@ -1288,7 +1288,7 @@ namespace MelleLio.Game.Survivor.Health
                 MinutesInside = MinutesInside + 1;
                 MinutesOutside = 0;
 
-                if (isNightTime)
+                if (!isNightTime)
                 {
                     MinutesPassedInsideDay = MinutesPassedInsideDay + 1;
 
@@ -1464,17 +1464,9 @@ namespace MelleLio.Game.Survivor.Health
                 stat.SetValue(saveFile.GetEntry<float>(stat.Data.Id));
             }
 
-            foreach (string contacted in saveFile.GetEntry<List<string>>("contacted"))
-            {
-                Affliction affliction = healthAfflictions.Contents.Find(delegate(Affliction x) { return x.Id == contacted; });
-
-                if (affliction)
-                {
-                    ContactedAfflictions.Add(affliction);
-                }
-            }
-
             ContactedAfflictionsTreatmets = saveFile.GetEntry<List<string>>("treatmentlog");
+
+            int newPings = AfflictionNewPings;
 
             foreach (AfflictionRuntime.Saveable affliction in saveFile.GetEntry<List<AfflictionRuntime.Saveable>>("afflictions")
             )
@@ -1489,6 +1481,19 @@ namespace MelleLio.Game.Survivor.Health
                 if (afflictionRuntime != null)
                 {
                     afflictionRuntime.SetupFromSave(affliction);
+                }
+            }
+
+            AfflictionNewPings = newPings;
+
+            foreach (string contacted in saveFile.GetEntry<List<string>>("contacted"))
+            {
+                Affliction affliction = healthAfflictions.Contents.Find(delegate(Affliction x) { return x.Id == contacted; });
+
+                if (affliction)
+                {
+                    ContactedAfflictions.Remove(affliction);
+                    ContactedAfflictions.Add(affliction);
                 }
             }
 
