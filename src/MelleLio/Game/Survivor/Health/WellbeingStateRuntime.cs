@@ -91,10 +91,10 @@ namespace MelleLio.Game.Survivor.Health
             for (int i = 0; i < Data.StatModifierBundle.Count; i++)
             {
                 var sm = Data.StatModifierBundle[i];
-                if (sm.UpdateType != updateEvent && sm.behaviourType != StatModifier.modifierBehaviourType.ActiveDefault)
+                if (sm.UpdateType != updateEvent)
                     continue;
 
-                var numberOfTimesTocall = 1;
+                var numberOfTimesTocall = 1f;
 
                 if (sm.UpdateType == StatModifier.modifierUpdateType.onMinute)
                     numberOfTimesTocall *= 60;
