@@ -95,13 +95,14 @@ namespace MelleLio.Game.Survivor.Journal
         {
             foreach (SurvivorJournalCollectible collectible in Collectibles)
             {
+                int previousCollected = collectible.Collected;
                 collectible.Collected = 0;
                 foreach (EquipmentItem item in collectible.Items)
                 {
                     if (SurvivorEquipmentInstance.ContainsItem(item, 1f))
                     {
                         collectible.Collected++;
-                        if (collectible.OnCollectedAllTrackingStat != string.Empty && collectible.Collected >= collectible.Total)
+                        if (collectible.OnCollectedAllTrackingStat != string.Empty && collectible.Collected >= collectible.Total && previousCollected < collectible.Total)
                         {
                             SessionManager.Instance.StatsAddValue(collectible.OnCollectedAllTrackingStat, 1);
                         }
