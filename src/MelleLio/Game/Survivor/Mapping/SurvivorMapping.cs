@@ -281,9 +281,13 @@ namespace MelleLio.Game.Survivor.Mapping
         {
             while (enabled)
             {
-                foreach (SurvivorMappingLocation location in LocationInstances)
+                foreach (SurvivorMappingLocation location in LocationInstances.ToList())
                 {
                     yield return new WaitForSeconds((float)(3 / ((LocationInstances.Count > 0) ? LocationInstances.Count : 1)));
+                    if (!LocationInstances.Contains(location))
+                    {
+                        continue;
+                    }
                     float num = Vector3.Distance(transform.position, location.transform.position);
                     if (num < location.LocationDiscoverRadius + 25f && location.ActualLocationStatus == SurvivorMappingLocation.LocationState.Undiscovered)
                     {
