@@ -57,6 +57,8 @@ namespace MelleLio.Game.Survivor.Projectiles
         public AudioSource AudioSourceInstance {get; set;}
         public List<Collider> HitColliders { get; set; }
 
+        private bool _penetrated;
+
         private void Update()
         {
             Vector3 projectileCurrentposition = transform.position;
@@ -90,7 +92,8 @@ namespace MelleLio.Game.Survivor.Projectiles
                         (_newVelocity - projectileCurrentposition).magnitude, Spawner.BulletHitMask, QueryTriggerInteraction.Ignore))
                     {
                         OnHit(hit, 1-distanceTraveledNormalized);
-                        break;
+                        if (!_penetrated)
+                            break;
                     }
                 }
                 
@@ -147,6 +150,7 @@ namespace MelleLio.Game.Survivor.Projectiles
 
         private void OnHit(RaycastHit target, float damageWeight = 1f)
         {
+            _penetrated = false;
             AIAgentHitbox hitAgent = target.collider.GetComponent<AIAgentHitbox>();
 
             if (hitAgent != null)
@@ -155,7 +159,7 @@ namespace MelleLio.Game.Survivor.Projectiles
 
                 if (Spawner.FleshFallbackDescriptor.ProjectileHitParticle)
                 {
-                    Instantiate(Spawner.FleshFallbackDescriptor.ProjectileHitParticle, target.point,Quaternion.identity).transform.LookAt(target.normal);
+                    Instantiate(Spawner.FleshFallbackDescriptor.ProjectileHitParticle, target.point,Quaternion.identity).transform.LookAt(target.point + target.normal);
                 }
                 else
                 {
@@ -183,18 +187,21 @@ namespace MelleLio.Game.Survivor.Projectiles
                     HardSurfaceDescriptor _descriptor = target.transform.GetComponent<HardSurfaceInstance>().GetDescriptorAt(target.point);
 
                     if (_descriptor.ProjectileHitParticle)
-                        Instantiate(_descriptor.ProjectileHitParticle, target.point, Quaternion.identity).transform.LookAt(target.normal);
+                        Instantiate(_descriptor.ProjectileHitParticle, target.point, Quaternion.identity).transform.LookAt(target.point + target.normal);
 
                     AudioSource.PlayClipAtPoint(_descriptor.ProjectileHitAudioclip, target.point, AudioManager.GetMixerVolumeFor(AudioManager.PropertyEnvironment));
 
                     if (_descriptor.ProjectilePenetration)
+                    {
+                        _penetrated = true;
                         return;
+                    }
                 }
                 else
                 {
                     if (Spawner.SurfaceFallbackDescriptor.ProjectileHitParticle)
                     {
-                        Instantiate(Spawner.SurfaceFallbackDescriptor.ProjectileHitParticle, target.point, Quaternion.identity).transform.LookAt(target.normal);
+                        Instantiate(Spawner.SurfaceFallbackDescriptor.ProjectileHitParticle, target.point, Quaternion.identity).transform.LookAt(target.point + target.normal);
                     }
                     else
                     {
@@ -216,7 +223,7 @@ namespace MelleLio.Game.Survivor.Projectiles
             if (GunReference.GunProjectileEndOfLifeParticles)
             {
                 ParticleSystem ps = Instantiate(GunReference.GunProjectileEndOfLifeParticles, target.point, Quaternion.identity).GetComponent<ParticleSystem>();
-                ps.transform.LookAt(target.normal);
+                ps.transform.LookAt(target.point + target.normal);
                 ps.Play();
             }
 
