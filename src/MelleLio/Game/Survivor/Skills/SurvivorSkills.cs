@@ -36,8 +36,8 @@ namespace MelleLio.Game.Survivor.Skills
 
 		public float GetValue(Skill skillReference, string effectId){
 			SkillRuntime skillRuntime = ActualSkillCollection.Find(x => x.SkillData.SkillId == skillReference.SkillId);
-			SkillEffect skillEffect = skillRuntime.GetCurrentSkillRange().SkillLevelEffects.Find(x => x.EffectId == effectId);
-			if (PausedByAfflictions()){
+			SkillEffect skillEffect = (skillRuntime != null && skillRuntime.GetCurrentSkillRange() != null) ? skillRuntime.GetCurrentSkillRange().SkillLevelEffects.Find(x => x.EffectId == effectId) : null;
+			if (skillRuntime != null && PausedByAfflictions()){
 				skillEffect = skillRuntime.SkillData.SkillLevelsList[0].SkillLevelEffects.Find(x => x.EffectId == effectId);
 			}
 			if (skillEffect != null){
