@@ -167,6 +167,11 @@ namespace UnityEngine
             get { return new Vector3(0f, -9.81f, 0f); }
         }
 
+        // The stand-in's colliders read their transforms as they are, so there is nothing to sync.
+        public static void SyncTransforms()
+        {
+        }
+
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
         {
             return Cast(origin, direction, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal, out _);

@@ -275,6 +275,7 @@ namespace MelleLio.Game.Survivor
             }
             transform.position = saveContainer.GetEntry<SaveableVector3>("position").ToVector3();
             transform.rotation = Quaternion.Euler(saveContainer.GetEntry<SaveableVector3>("rotation").ToVector3());
+            Physics.SyncTransforms();
         }
 
         void ISaveable.OnGameSaving()
