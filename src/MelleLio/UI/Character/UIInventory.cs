@@ -436,8 +436,8 @@ namespace MelleLio.UI.Character
             var scale = currentContext.defaultSizes / rect.sizeDelta;
             
             var rt = RectTransformToScreenSpace(rect, scale);
-            return rect.position.x < position.x && position.x < rect.position.x + rt.width * scale.x &&
-                   rect.position.y - rt.height * scale.y < position.y && position.y < rect.position.y;
+            return rect.position.x < position.x && position.x < rect.position.x + rt.width &&
+                   rect.position.y - rt.height < position.y && position.y < rect.position.y;
         }
         
         private bool InDropBounds(Vector3 position)
