@@ -21,14 +21,8 @@ namespace MelleLio.UI.Core.Canvas
             UIView component = GetComponent<UIView>();
             if (component != null)
             {
-                component.ShowBehavior.OnStart.Event.RemoveListener(delegate
-                {
-                    OnCanvasShow();
-                });
-                component.ShowBehavior.OnStart.Event.AddListener(delegate
-                {
-                    OnCanvasShow();
-                });
+                component.ShowBehavior.OnStart.Event.RemoveListener(OnCanvasShow);
+                component.ShowBehavior.OnStart.Event.AddListener(OnCanvasShow);
             }
             else
             {
