@@ -62,6 +62,7 @@ namespace MelleLio.UI.Globals
         {
             instance = this;
             NotificationQueue = new List<Notification>();
+            QueueRoutine = null;
         }
 
         private void Start()
