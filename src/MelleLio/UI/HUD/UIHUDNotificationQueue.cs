@@ -98,6 +98,16 @@ namespace MelleLio.UI.HUD
             {
                 RectTransformInstance = GetComponent<RectTransform>();
             }
+            if (NotificationPool != null)
+            {
+                foreach (UIHUDNotificationInstance pooled in NotificationPool)
+                {
+                    if (pooled != null)
+                    {
+                        UnityEngine.Object.Destroy(pooled.gameObject);
+                    }
+                }
+            }
             NotificationPool = new List<UIHUDNotificationInstance>();
             TransformUtil.DestroyAllChildren(base.transform);
             for (int i = 0; i < 16; i++)
