@@ -47,7 +47,12 @@ public class SaveUpgrader : MonoBehaviour, ISaveable
             return;
 
         if (upgradeData == null)
+        {
+            // No upgrader data yet: the save predates the upgrader
+            if (metaData.GetEntry<bool>("ng_started"))
+                StartCoroutine(UpgradeSave());
             return;
+        }
 
         // Check
         if (upgradeData.GetEntry<int>("id") < upgradeId && metaData.GetEntry<bool>("ng_started"))
