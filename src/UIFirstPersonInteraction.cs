@@ -151,16 +151,16 @@ public class UIFirstPersonInteraction : MonoBehaviour {
 
         if (!panelExpanded.activeSelf) return;
 
-        if (Control.ListenActionStart("ui_context_a"))
+        if (buttonExpandedPick.gameObject.activeSelf && Control.ListenActionStart("ui_context_a"))
             buttonExpandedPick.onClick.Invoke();
 
-        if (Control.ListenActionStart("ui_context_x"))
+        if (buttonExpandedEat.gameObject.activeSelf && Control.ListenActionStart("ui_context_x"))
             buttonExpandedEat.onClick.Invoke();
 
-        if (Control.ListenActionStart("ui_context_x"))
+        else if (buttonExpandedHarvest.gameObject.activeSelf && Control.ListenActionStart("ui_context_x"))
             buttonExpandedHarvest.onClick.Invoke();
 
-        if (Control.ListenActionStart("ui_context_y"))
+        if (buttonExpandedDestroy.gameObject.activeSelf && Control.ListenActionStart("ui_context_y"))
             buttonExpandedDestroy.onClick.Invoke();
 
     }
