@@ -26,6 +26,8 @@ public class UIHUDAffliction : MonoBehaviour
 
     List<AfflictionRuntime> Afflictions { get; set; }
 
+    private bool isRefreshing;
+
     private void Start()
     {
         CurrentView = GetComponent<UIView>();
@@ -58,8 +60,8 @@ public class UIHUDAffliction : MonoBehaviour
     
     private void ShowPanel()
     {
-        if (CurrentView.Visibility == VisibilityState.Visible ||
-            CurrentView.Visibility == VisibilityState.Showing)
+        if (!isRefreshing && (CurrentView.Visibility == VisibilityState.Visible ||
+            CurrentView.Visibility == VisibilityState.Showing))
         {
             return;
         }
@@ -118,7 +120,10 @@ public class UIHUDAffliction : MonoBehaviour
             hideView.Hide(true);
         }
 
-        StartCoroutine(Refresh());
+        if (!isRefreshing)
+        {
+            StartCoroutine(Refresh());
+        }
     }
 
     private void HidePanel()
@@ -146,7 +151,10 @@ public class UIHUDAffliction : MonoBehaviour
             // refresh
             if (CurrentView.IsVisible)
             {
+                AfflictionPool.ForEach(x => x.gameObject.SetActive(false));
+                isRefreshing = true;
                 ShowPanel();
+                isRefreshing = false;
             }
         }
     }
