@@ -98,6 +98,15 @@ public class UIHUDNotificationBig : MonoBehaviour
         {
             instance = this;
         }
+        if (QueueRoutine == null && Queue != null && Queue.Count > 0)
+        {
+            QueueRoutine = StartCoroutine(NotificationRoutine());
+        }
+    }
+
+    protected void OnDisable()
+    {
+        QueueRoutine = null;
     }
 
     public class NotifyDescriptor
