@@ -24,11 +24,11 @@ public class UIInventoryClothingDetails : MonoBehaviour {
 	private void Update() {
 		if(Control.GetLatestController().type == ControllerType.Joystick && GetComponent<Doozy.Engine.UI.UIView>().Visibility == Doozy.Engine.UI.UIView.VisibilityState.Visible) {
 
-			if(Control.ListenActionStart("ui_context_a")) {
+			if(Control.ListenActionStart("ui_context_a") && buttonDrop.gameObject.activeSelf) {
 				buttonDrop.onClick.Invoke();
 			}
 
-			if(Control.ListenActionStart("ui_context_x")) {
+			if(Control.ListenActionStart("ui_context_x") && buttonShred.gameObject.activeSelf) {
 				buttonShred.onClick.Invoke();
 			}
 			
