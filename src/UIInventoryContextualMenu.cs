@@ -24,15 +24,15 @@ public class UIInventoryContextualMenu : MonoBehaviour
 			Controller latestController = Control.GetLatestController();
 			if (latestController.type == ControllerType.Joystick)
 			{
-				if (Control.ListenActionStart("ui_context_x"))
+				if (buttonEat.gameObject.activeSelf && Control.ListenActionStart("ui_context_x"))
 				{
 					buttonEat.onClick.Invoke();
 				}
-				if (Control.ListenActionStart("ui_context_x"))
+				else if (buttonHarvest.gameObject.activeSelf && Control.ListenActionStart("ui_context_x"))
 				{
 					buttonHarvest.onClick.Invoke();
 				}
-				if (Control.ListenActionStart("ui_context_y"))
+				if (buttonDestroy.gameObject.activeSelf && Control.ListenActionStart("ui_context_y"))
 				{
 					buttonDestroy.onClick.Invoke();
 				}
