@@ -168,8 +168,8 @@ public class UIProgressBar : MonoBehaviour
             progressBarOrientation = value;
 
             RectTransform rectValue = ValueTarget.GetComponent<RectTransform>();
-            RectTransform rectMin   = MinCapTarget.GetComponent<RectTransform>();
-            RectTransform rectMax = MaxCapTarget.GetComponent<RectTransform>();
+            RectTransform rectMin   = MinCapTarget != null ? MinCapTarget.GetComponent<RectTransform>() : null;
+            RectTransform rectMax = MaxCapTarget != null ? MaxCapTarget.GetComponent<RectTransform>() : null;
 
             if (progressBarOrientation == ProgressBarDirection.Horizontal)
             {
@@ -178,15 +178,21 @@ public class UIProgressBar : MonoBehaviour
                 rectValue.pivot = new Vector2(0.0f, 0.5f);
                 rectValue.anchoredPosition = new Vector2(rectValue.anchoredPosition.x, 0.0f);
 
-                rectMin.anchorMax = new Vector2(0.0f,0.5f);
-                rectMin.anchorMin = new Vector2(0.0f,0.5f);
-                rectMin.pivot = new Vector2(0.0f, 0.5f);
-                rectMin.anchoredPosition = new Vector2(rectValue.anchoredPosition.x, 0.0f);
+                if (rectMin != null)
+                {
+                    rectMin.anchorMax = new Vector2(0.0f,0.5f);
+                    rectMin.anchorMin = new Vector2(0.0f,0.5f);
+                    rectMin.pivot = new Vector2(0.0f, 0.5f);
+                    rectMin.anchoredPosition = new Vector2(rectValue.anchoredPosition.x, 0.0f);
+                }
 
-                rectMax.anchorMax = new Vector2(1.0f,0.5f);
-                rectMax.anchorMin = new Vector2(1.0f,0.5f);
-                rectMax.pivot = new Vector2(1.0f, 0.5f);
-                rectMax.anchoredPosition = new Vector2(rectValue.anchoredPosition.x, 0.0f);
+                if (rectMax != null)
+                {
+                    rectMax.anchorMax = new Vector2(1.0f,0.5f);
+                    rectMax.anchorMin = new Vector2(1.0f,0.5f);
+                    rectMax.pivot = new Vector2(1.0f, 0.5f);
+                    rectMax.anchoredPosition = new Vector2(rectValue.anchoredPosition.x, 0.0f);
+                }
             }
             else
             {
@@ -195,15 +201,21 @@ public class UIProgressBar : MonoBehaviour
                 rectValue.pivot = new Vector2(0.5f, 0.0f);
                 rectValue.anchoredPosition = new Vector2(0.0f, rectValue.anchoredPosition.y);
 
-                rectMin.anchorMax = new Vector2(0.5f, 0.0f);
-                rectMin.anchorMin = new Vector2(0.5f, 0.0f);
-                rectMin.pivot = new Vector2(0.5f, 0.0f);
-                rectMin.anchoredPosition = new Vector2(0.0f, rectValue.anchoredPosition.y);
+                if (rectMin != null)
+                {
+                    rectMin.anchorMax = new Vector2(0.5f, 0.0f);
+                    rectMin.anchorMin = new Vector2(0.5f, 0.0f);
+                    rectMin.pivot = new Vector2(0.5f, 0.0f);
+                    rectMin.anchoredPosition = new Vector2(0.0f, rectValue.anchoredPosition.y);
+                }
 
-                rectMax.anchorMax = new Vector2(0.5f, 1.0f);
-                rectMax.anchorMin = new Vector2(0.5f, 1.0f);
-                rectMax.pivot = new Vector2(0.5f, 1.0f);
-                rectMax.anchoredPosition = new Vector2(0.0f, rectValue.anchoredPosition.y);
+                if (rectMax != null)
+                {
+                    rectMax.anchorMax = new Vector2(0.5f, 1.0f);
+                    rectMax.anchorMin = new Vector2(0.5f, 1.0f);
+                    rectMax.pivot = new Vector2(0.5f, 1.0f);
+                    rectMax.anchoredPosition = new Vector2(0.0f, rectValue.anchoredPosition.y);
+                }
             }
         }
     }
@@ -242,8 +254,8 @@ public class UIProgressBar : MonoBehaviour
     private void OnEnable()
     {
         rectTransform = GetComponent<RectTransform>();
-        minCapTargetRect = minCapTarget.GetComponent<RectTransform>();
-        maxCapTargetRect = maxCapTarget.GetComponent<RectTransform>();
+        minCapTargetRect = minCapTarget != null ? minCapTarget.GetComponent<RectTransform>() : null;
+        maxCapTargetRect = maxCapTarget != null ? maxCapTarget.GetComponent<RectTransform>() : null;
         valueCapTargetRect = valueTarget.GetComponent<RectTransform>();
     }
 
