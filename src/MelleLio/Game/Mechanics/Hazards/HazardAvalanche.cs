@@ -27,6 +27,7 @@ namespace MelleLio.Game.Mechanics.Hazards
         internal override void HandleHazardMinutes()
         {
             base.HandleHazardMinutes();
+            if (ActualDaysLogged == null) return;
 
             //Check conditions for current day
             if (EnviWeatherControllerInstance.CurrentWeatherCondition == this.targetCondition)

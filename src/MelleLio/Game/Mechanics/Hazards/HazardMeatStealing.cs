@@ -36,6 +36,7 @@ namespace MelleLio.Game.Mechanics.Hazards
         internal override void HandleHazardMinutes()
         {
             base.HandleHazardMinutes();
+            if (ActualDaysLogged == null) return;
 
             if (SurvivorHealthInstance.StatGetValue(TargetStat.Id) > TargetStatTreshold)
             {

@@ -27,6 +27,7 @@ namespace MelleLio.Game.Mechanics.Hazards
         internal override void HandleHazardDays()
         {
             base.HandleHazardDays();
+            if (ActualDaysLogged == null) return;
 
             // Evaluate if
             if (ActualDaysLogged.Count == DaysToLog)
