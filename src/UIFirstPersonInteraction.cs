@@ -147,7 +147,7 @@ public class UIFirstPersonInteraction : MonoBehaviour {
 
         if (uiDoozyView.Visibility != VisibilityState.Visible) return;
 
-        if (Control.GetLatestController().type != ControllerType.Joystick) return;
+        if (Control.GetLatestController()?.type != ControllerType.Joystick) return;
 
         if (!panelExpanded.activeSelf) return;
 
@@ -246,7 +246,7 @@ public class UIFirstPersonInteraction : MonoBehaviour {
 
         var controller = Control.GetLatestController();
 
-        StartCoroutine(SwitchExpandedLabelsControlContext(controller.type == ControllerType.Joystick));
+        StartCoroutine(SwitchExpandedLabelsControlContext(controller?.type == ControllerType.Joystick));
 
     }
 

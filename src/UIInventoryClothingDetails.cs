@@ -22,7 +22,7 @@ public class UIInventoryClothingDetails : MonoBehaviour {
 	public Button buttonDrop;
 
 	private void Update() {
-		if(Control.GetLatestController().type == ControllerType.Joystick && GetComponent<Doozy.Engine.UI.UIView>().Visibility == Doozy.Engine.UI.UIView.VisibilityState.Visible) {
+		if(Control.GetLatestController()?.type == ControllerType.Joystick && GetComponent<Doozy.Engine.UI.UIView>().Visibility == Doozy.Engine.UI.UIView.VisibilityState.Visible) {
 
 			if(Control.ListenActionStart("ui_context_a") && buttonDrop.gameObject.activeSelf) {
 				buttonDrop.onClick.Invoke();
@@ -57,7 +57,7 @@ public class UIInventoryClothingDetails : MonoBehaviour {
 		buttonDrop.gameObject.SetActive(itemInstance.Reference.Dropable);
 		
 		var controller = Control.GetLatestController();
-		StartCoroutine(SwitchExpandedLabelsControlContext(controller.type == ControllerType.Joystick));
+		StartCoroutine(SwitchExpandedLabelsControlContext(controller?.type == ControllerType.Joystick));
 	}
 
 	public IEnumerator SwitchExpandedLabelsControlContext(bool controller) {

@@ -22,7 +22,7 @@ public class UIInventoryContextualMenu : MonoBehaviour
 		if (GetComponent<Doozy.Engine.UI.UIView>().Visibility == Doozy.Engine.UI.VisibilityState.Visible && expandedContainer.activeSelf)
 		{
 			Controller latestController = Control.GetLatestController();
-			if (latestController.type == ControllerType.Joystick)
+			if (latestController?.type == ControllerType.Joystick)
 			{
 				if (buttonEat.gameObject.activeSelf && Control.ListenActionStart("ui_context_x"))
 				{
@@ -159,7 +159,7 @@ public class UIInventoryContextualMenu : MonoBehaviour
 		expandedCancel.onClick.AddListener(instance.CancelContextualOverlay);
 
 		var controller = Control.GetLatestController();
-		StartCoroutine(SwitchExpandedLabelsControlContext(controller.type == ControllerType.Joystick));
+		StartCoroutine(SwitchExpandedLabelsControlContext(controller?.type == ControllerType.Joystick));
 	}
 
 	public IEnumerator SwitchExpandedLabelsControlContext(bool controller)

@@ -217,7 +217,7 @@ public class UIMap : MonoBehaviour, IScrollHandler
 		{
 			MappingView = GetComponentInParent<UIView>();
 		}
-		if (Control.GetLatestController().type == ControllerType.Joystick && MappingView.Visibility == VisibilityState.Visible)
+		if (Control.GetLatestController()?.type == ControllerType.Joystick && MappingView.Visibility == VisibilityState.Visible)
 		{
 			Control.LockCursor();
 		}

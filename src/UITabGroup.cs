@@ -20,7 +20,7 @@ public class UITabGroup : MonoBehaviour {
 
     // Update is called once per frame
     private void Update() {
-        controllerHints.ForEach(x => x.SetActive(Control.GetLatestController().type == ControllerType.Joystick));
+        controllerHints.ForEach(x => x.SetActive(Control.GetLatestController()?.type == ControllerType.Joystick));
 
         if (Control.ListenActionEnd("ui_tab_prev")) {
             PrevTab();
