@@ -138,7 +138,7 @@ namespace MelleLio.Game.Mechanics.Equipables
                     if (fleshSurfaceFallback.MeleeHitParticle)
                     {
                         GameObject newBloodParticle = Instantiate(fleshSurfaceFallback.MeleeHitParticle, hit.point, Quaternion.identity);
-                        newBloodParticle.transform.LookAt(hit.normal);
+                        newBloodParticle.transform.LookAt(hit.point + hit.normal);
                     }
                     else
                     {
@@ -174,7 +174,7 @@ namespace MelleLio.Game.Mechanics.Equipables
                         if (descriptor.MeleeHitParticle)
                         {
                             GameObject newBloodParticle = Instantiate(descriptor.MeleeHitParticle,hit.point,Quaternion.identity);
-                            newBloodParticle.transform.LookAt(hit.normal);
+                            newBloodParticle.transform.LookAt(hit.point + hit.normal);
                         }
 
                         AudioSource.PlayClipAtPoint(descriptor.ProjectileHitAudioclip, hit.point, AudioManager.GetMixerVolumeFor(AudioManager.PropertyEnvironment));
@@ -184,7 +184,7 @@ namespace MelleLio.Game.Mechanics.Equipables
                         if (surfaceDescriptorFallback.MeleeHitParticle)
                         {
                             GameObject newBloodParticle = Instantiate(surfaceDescriptorFallback.MeleeHitParticle, hit.point, Quaternion.identity);
-                            newBloodParticle.transform.LookAt(hit.normal);
+                            newBloodParticle.transform.LookAt(hit.point + hit.normal);
                         }
                         else
                         {
