@@ -79,11 +79,10 @@ namespace MelleLio.Game.Survivor.Interaction
             while (SurvivorInteractionInstance != null)
             {
                 yield return new WaitForSeconds(1f);
-                int num = SurvivorInteractionInstanceSeconds;
-                SurvivorInteractionInstanceSeconds = num + 1;
+                SurvivorInteractionInstanceSeconds++;
                 if (IsActive && SurvivorInteractionInstanceSeconds % secondsInterval == 0)
                 {
-                    SurvivorInteractionInstance.SendPlayerDamage(Mathf.RoundToInt(DamagePerSecond * 100f), SurvivorInteractionDamage.DamageType.Burn, HealthActionPerSecond, (WellbeingAction)null);
+                    SurvivorInteractionInstance.SendPlayerDamage(Mathf.RoundToInt(DamagePerSecond * 100f), SurvivorInteractionDamage.DamageType.Burn, HealthActionPerSecond, null);
                 }
             }
             DamageRoutine = null;
