@@ -112,37 +112,37 @@ namespace MelleLio.UI.HUD
             TransformUtil.DestroyAllChildren(base.transform);
             for (int i = 0; i < 16; i++)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate(NotificationTemplate);
-                RectTransform component = gameObject.GetComponent<RectTransform>();
-                UIView component2 = gameObject.GetComponent<UIView>();
-                component.SetParent(base.transform.parent);
-                component.localScale = new Vector3(1f, 1f, 1f);
-                component2.ViewCategory = "Custom";
-                component2.ViewName = gameObject.GetInstanceID() + "-notification";
-                NotificationPool.Add(gameObject.GetComponent<UIHUDNotificationInstance>());
-                component2.Hide(instant: true);
+                GameObject notification = UnityEngine.Object.Instantiate(NotificationTemplate);
+                RectTransform rect = notification.GetComponent<RectTransform>();
+                UIView view = notification.GetComponent<UIView>();
+                rect.SetParent(base.transform.parent);
+                rect.localScale = new Vector3(1f, 1f, 1f);
+                view.ViewCategory = "Custom";
+                view.ViewName = notification.GetInstanceID() + "-notification";
+                NotificationPool.Add(notification.GetComponent<UIHUDNotificationInstance>());
+                view.Hide(instant: true);
             }
         }
 
         protected void Update()
         {
-            float num = (hudCanvas.enabled ? hudOffset : 0f);
+            float offset = (hudCanvas.enabled ? hudOffset : 0f);
             for (int i = 0; i < base.transform.childCount; i++)
             {
                 if (Direction == NotificationQueueDirection.BOTTOM_TO_TOP)
                 {
-                    RectTransform component = base.transform.GetChild(base.transform.childCount - i - 1).GetComponent<RectTransform>();
-                    component.anchorMax = (component.anchorMin = new Vector2(0.5f, 0f));
-                    component.pivot = new Vector2(0.5f, 0f);
-                    component.anchoredPosition = new Vector2(0f, (float)(base.transform.childCount - i - 1) * component.rect.height + num);
-                    component.sizeDelta = new Vector2(RectTransformInstance.sizeDelta.x, component.sizeDelta.y);
+                    RectTransform upwardRect = base.transform.GetChild(base.transform.childCount - i - 1).GetComponent<RectTransform>();
+                    upwardRect.anchorMax = (upwardRect.anchorMin = new Vector2(0.5f, 0f));
+                    upwardRect.pivot = new Vector2(0.5f, 0f);
+                    upwardRect.anchoredPosition = new Vector2(0f, (float)(base.transform.childCount - i - 1) * upwardRect.rect.height + offset);
+                    upwardRect.sizeDelta = new Vector2(RectTransformInstance.sizeDelta.x, upwardRect.sizeDelta.y);
                     continue;
                 }
-                RectTransform component2 = base.transform.GetChild(base.transform.childCount - i - 1).GetComponent<RectTransform>();
-                component2.anchorMax = (component2.anchorMin = new Vector2(0.5f, 1f));
-                component2.pivot = new Vector2(0.5f, 1f);
-                component2.anchoredPosition = new Vector2(0f, (float)(-(base.transform.childCount - i - 1)) * component2.rect.height + num);
-                component2.sizeDelta = new Vector2(RectTransformInstance.sizeDelta.x, component2.sizeDelta.y);
+                RectTransform downwardRect = base.transform.GetChild(base.transform.childCount - i - 1).GetComponent<RectTransform>();
+                downwardRect.anchorMax = (downwardRect.anchorMin = new Vector2(0.5f, 1f));
+                downwardRect.pivot = new Vector2(0.5f, 1f);
+                downwardRect.anchoredPosition = new Vector2(0f, (float)(-(base.transform.childCount - i - 1)) * downwardRect.rect.height + offset);
+                downwardRect.sizeDelta = new Vector2(RectTransformInstance.sizeDelta.x, downwardRect.sizeDelta.y);
             }
         }
     }

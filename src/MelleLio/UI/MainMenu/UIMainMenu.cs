@@ -35,11 +35,11 @@ namespace MelleLio.UI.MainMenu
 
         public virtual void Show()
         {
-            int num = SaveManager.Instance.SaveFileGetAll(SaveManager.Instance.SaveDataPath, "").Count;
-            this.loadButton.GetComponent<Button>().interactable = num > 0;
+            int saveCount = SaveManager.Instance.SaveFileGetAll(SaveManager.Instance.SaveDataPath, "").Count;
+            this.loadButton.GetComponent<Button>().interactable = saveCount > 0;
             if (this.continueButton != null)
             {
-                this.continueButton.GetComponent<Button>().interactable = num > 0;
+                this.continueButton.GetComponent<Button>().interactable = saveCount > 0;
             }
         }
 
@@ -91,7 +91,7 @@ namespace MelleLio.UI.MainMenu
 
         public void OnNewGameStory(int difficultyLevel, Dictionary<string, float> difficultyOverrides)
         {
-            string text = SaveManager.Instance.SaveFileCreate(SaveManager.Instance.SaveDataPath, true, true);
+            string savePath = SaveManager.Instance.SaveFileCreate(SaveManager.Instance.SaveDataPath, true, true);
             SaveContainer saveContainer = new SaveContainer("core");
             saveContainer.SetEntry<int>("core_difficulty", difficultyLevel);
             saveContainer.SetEntry<bool>("core_newgame", true);
@@ -100,9 +100,9 @@ namespace MelleLio.UI.MainMenu
                 difficultyOverrides = new Dictionary<string, float>();
             }
             saveContainer.SetEntry<Dictionary<string, float>>("core_difficulty_overrides", difficultyOverrides);
-            SaveManager.Instance.SaveFileLoad(text);
+            SaveManager.Instance.SaveFileLoad(savePath);
             SaveManager.Instance.UpdateSave(saveContainer);
-            SaveManager.Instance.SaveFileWrite(text, false);
+            SaveManager.Instance.SaveFileWrite(savePath, false);
             SceneManager.Instance.UnloadScene(this.sceneGameplayIslandHandle);
             SceneManager.Instance.UnloadScene(SceneManager.Instance.SceneMainMenuHandle);
             SceneManager.Instance.LoadScene(this.sceneGameplayIslandHandle);

@@ -207,29 +207,29 @@ namespace MelleLio.Game.Survivor.Interaction
 				return;
 			}
 
-			InteractionTrigger component = raycastHit.collider.transform.GetComponent<InteractionTrigger>();
-			if (lastInteraction != component)
+			InteractionTrigger trigger = raycastHit.collider.transform.GetComponent<InteractionTrigger>();
+			if (lastInteraction != trigger)
 			{
 				if (lastInteraction != null)
 				{
 					lastInteraction.InteractableTarget.HoverOver();
 				}
-				lastInteraction = component;
+				lastInteraction = trigger;
 			}
-			if (component == null || !component.InteractableTarget.IsInteractable)
+			if (trigger == null || !trigger.InteractableTarget.IsInteractable)
 			{
 				InteractionUI.Hide();
 				return;
 			}
 
-			if (!string.IsNullOrEmpty(component.InteractableTarget.HoverTutorialId) && TutorialRoutine == null)
+			if (!string.IsNullOrEmpty(trigger.InteractableTarget.HoverTutorialId) && TutorialRoutine == null)
 			{
-				TutorialRoutine = StartCoroutine(DelayTutorial(component.InteractableTarget.HoverTutorialId));
+				TutorialRoutine = StartCoroutine(DelayTutorial(trigger.InteractableTarget.HoverTutorialId));
 			}
 
-			var interactable = component.InteractableTarget.InteractableInstance;
+			var interactable = trigger.InteractableTarget.InteractableInstance;
 			bool allowed = interactable.IsAllowed(SurvivorCoreInstance);
-			string useText = string.Format("[{0}] {1}", Control.GetControlName(ButtonUse), LocalizationManager.GetString(component.InteractableTarget.HoverDescriptionLocaleId));
+			string useText = string.Format("[{0}] {1}", Control.GetControlName(ButtonUse), LocalizationManager.GetString(trigger.InteractableTarget.HoverDescriptionLocaleId));
 			string unallowedText = allowed ? "" : interactable.GetUnallowedMessage(SurvivorCoreInstance);
 
 			if (interactable is Pickable pickable)
@@ -249,9 +249,9 @@ namespace MelleLio.Game.Survivor.Interaction
 					bool revealed = SurvivorEquipmentInstance.RevealItemNameCheck(equipmentItem);
 					displayName = GetDisplayNameByReference(equipmentItem, revealed);
 				}
-				if (!string.IsNullOrEmpty(component.InteractableTarget.HoverTitleLocaleId))
+				if (!string.IsNullOrEmpty(trigger.InteractableTarget.HoverTitleLocaleId))
 				{
-					displayName = LocalizationManager.GetString(component.InteractableTarget.HoverTitleLocaleId);
+					displayName = LocalizationManager.GetString(trigger.InteractableTarget.HoverTitleLocaleId);
 				}
 				bool canExpand = InteractionUI.CanExpand(equipmentItem);
 				UIFirstPersonInteraction.ExpandedMode expandedMode = canExpand ? UIFirstPersonInteraction.ExpandedMode.False : UIFirstPersonInteraction.ExpandedMode.Disabled;
@@ -298,7 +298,7 @@ namespace MelleLio.Game.Survivor.Interaction
 					Expanded = true;
 					SurvivorCoreInstance.Pause(true);
 				}
-				InteractionUI.Show(UIFirstPersonInteraction.ExpandedMode.True, allowed, component.InteractableTarget.HoverIcon, LocalizationManager.GetString(component.InteractableTarget.HoverTitleLocaleId), useText, unallowedText, null, true, false, false);
+				InteractionUI.Show(UIFirstPersonInteraction.ExpandedMode.True, allowed, trigger.InteractableTarget.HoverIcon, LocalizationManager.GetString(trigger.InteractableTarget.HoverTitleLocaleId), useText, unallowedText, null, true, false, false);
 				InteractionUI.RegisterCallbacks(buildable, SurvivorCoreInstance);
 			}
 			else if (interactable is WaterSource waterSource)
@@ -308,18 +308,18 @@ namespace MelleLio.Game.Survivor.Interaction
 					Expanded = true;
 					SurvivorCoreInstance.Pause(true);
 				}
-				InteractionUI.Show(UIFirstPersonInteraction.ExpandedMode.True, allowed, component.InteractableTarget.HoverIcon, LocalizationManager.GetString(component.InteractableTarget.HoverTitleLocaleId), useText, unallowedText, null, false, true, false);
+				InteractionUI.Show(UIFirstPersonInteraction.ExpandedMode.True, allowed, trigger.InteractableTarget.HoverIcon, LocalizationManager.GetString(trigger.InteractableTarget.HoverTitleLocaleId), useText, unallowedText, null, false, true, false);
 				InteractionUI.RegisterCallbacks(waterSource, SurvivorCoreInstance);
 			}
 			else
 			{
-				InteractionUI.Show(UIFirstPersonInteraction.ExpandedMode.Disabled, allowed, component.InteractableTarget.HoverIcon, LocalizationManager.GetString(component.InteractableTarget.HoverTitleLocaleId), useText, unallowedText, null, false, false, false);
+				InteractionUI.Show(UIFirstPersonInteraction.ExpandedMode.Disabled, allowed, trigger.InteractableTarget.HoverIcon, LocalizationManager.GetString(trigger.InteractableTarget.HoverTitleLocaleId), useText, unallowedText, null, false, false, false);
 			}
 
-			component.InteractableTarget.Hover();
+			trigger.InteractableTarget.Hover();
 			if ((Control.ListenActionStart(ButtonUse) && !Expanded) & allowed)
 			{
-				component.InteractableTarget.Interact(SurvivorCoreInstance);
+				trigger.InteractableTarget.Interact(SurvivorCoreInstance);
 			}
 		}
 
@@ -334,8 +334,8 @@ namespace MelleLio.Game.Survivor.Interaction
 			{
 				entityWater.transform.position = hitInfo.point;
 				entityWater.IsInteractable = true;
-				WaterSource component = entityWater.GetComponent<WaterSource>();
-				component.safe = hitInfo.collider.gameObject.name.StartsWith("River");
+				WaterSource waterSource = entityWater.GetComponent<WaterSource>();
+				waterSource.safe = hitInfo.collider.gameObject.name.StartsWith("River");
 			}
 		}
 
@@ -380,18 +380,18 @@ namespace MelleLio.Game.Survivor.Interaction
 			{
 				return;
 			}
-			int num = SurvivorEquipmentInstance.EquipmentHandheldIdx;
+			int handheldIdx = SurvivorEquipmentInstance.EquipmentHandheldIdx;
 			if (Control.ListenActionEnd(buttonItemSlotNext))
 			{
-				num = Mathf.Clamp(num + 1, 0, 3);
+				handheldIdx = Mathf.Clamp(handheldIdx + 1, 0, 3);
 			}
 			if (Control.ListenActionEnd(buttonItemSlotPrev))
 			{
-				num = Mathf.Clamp(num - 1, 0, 3);
+				handheldIdx = Mathf.Clamp(handheldIdx - 1, 0, 3);
 			}
-			if (SurvivorEquipmentInstance.EquipmentHandheldIdx != num)
+			if (SurvivorEquipmentInstance.EquipmentHandheldIdx != handheldIdx)
 			{
-				SurvivorEquipmentInstance.ChangeHandheld(num, false);
+				SurvivorEquipmentInstance.ChangeHandheld(handheldIdx, false);
 				HandheldSlot1ActionTimoutRoutine = StartCoroutine(HandheldSlot1ActionTimeoutTask());
 			}
 		}

@@ -288,16 +288,16 @@ namespace MelleLio.Game.Survivor.Mapping
                     {
                         continue;
                     }
-                    float num = Vector3.Distance(transform.position, location.transform.position);
-                    if (num < location.LocationDiscoverRadius + 25f && location.ActualLocationStatus == SurvivorMappingLocation.LocationState.Undiscovered)
+                    float distance = Vector3.Distance(transform.position, location.transform.position);
+                    if (distance < location.LocationDiscoverRadius + 25f && location.ActualLocationStatus == SurvivorMappingLocation.LocationState.Undiscovered)
                     {
                         TutorialWindow.RequestTutorial("tut_survey", false);
                     }
-                    if (num < location.LocationDiscoverRadius)
+                    if (distance < location.LocationDiscoverRadius)
                     {
                         LocationDiscover(location, false);
                     }
-                    if (num < location.LocationRevealRadius)
+                    if (distance < location.LocationRevealRadius)
                     {
                         LocationReveal(location, false);
                     }

@@ -18,11 +18,11 @@ namespace MelleLio.UI.Core.Canvas
 
         private void OnEnable()
         {
-            UIView component = GetComponent<UIView>();
-            if (component != null)
+            UIView view = GetComponent<UIView>();
+            if (view != null)
             {
-                component.ShowBehavior.OnStart.Event.RemoveListener(OnCanvasShow);
-                component.ShowBehavior.OnStart.Event.AddListener(OnCanvasShow);
+                view.ShowBehavior.OnStart.Event.RemoveListener(OnCanvasShow);
+                view.ShowBehavior.OnStart.Event.AddListener(OnCanvasShow);
             }
             else
             {

@@ -75,26 +75,26 @@ namespace MelleLio.UI.MainMenu.Settings
         public void OnNextValueResolution()
         {
             int currentResolutionValue = CurrentResolutionValue;
-            int num = ((currentResolutionValue < AvailableResolutions.Count - 1) ? (currentResolutionValue + 1) : currentResolutionValue);
-            CurrentResolutionValue = num;
-            LabelValueResolution.text = GetFormattedResolutionString(AvailableResolutions[num]);
+            int nextValue = ((currentResolutionValue < AvailableResolutions.Count - 1) ? (currentResolutionValue + 1) : currentResolutionValue);
+            CurrentResolutionValue = nextValue;
+            LabelValueResolution.text = GetFormattedResolutionString(AvailableResolutions[nextValue]);
             ParentSettingContainer.OnValueChanged();
         }
 
         public void OnPreviousValueResolution()
         {
             int currentResolutionValue = CurrentResolutionValue;
-            int num = ((currentResolutionValue > 0) ? (currentResolutionValue - 1) : currentResolutionValue);
-            CurrentResolutionValue = num;
-            LabelValueResolution.text = GetFormattedResolutionString(AvailableResolutions[num]);
+            int previousValue = ((currentResolutionValue > 0) ? (currentResolutionValue - 1) : currentResolutionValue);
+            CurrentResolutionValue = previousValue;
+            LabelValueResolution.text = GetFormattedResolutionString(AvailableResolutions[previousValue]);
             ParentSettingContainer.OnValueChanged();
         }
 
         public void OnNextValueFullscreen()
         {
             int currentFullscreenValue = CurrentFullscreenValue;
-            int num = ((currentFullscreenValue < fullscreenModes.Count - 1) ? (currentFullscreenValue + 1) : currentFullscreenValue);
-            CurrentFullscreenValue = num;
+            int nextValue = ((currentFullscreenValue < fullscreenModes.Count - 1) ? (currentFullscreenValue + 1) : currentFullscreenValue);
+            CurrentFullscreenValue = nextValue;
             LabelValueFullscreen.text = MelleLio.Engine.Localization.LocalizationManager.GetString(fullscreenModes[CurrentFullscreenValue].nameLocaleId);
             ParentSettingContainer.OnValueChanged();
         }
@@ -102,8 +102,8 @@ namespace MelleLio.UI.MainMenu.Settings
         public void OnPreviousValueFullscreen()
         {
             int currentFullscreenValue = CurrentFullscreenValue;
-            int num = ((currentFullscreenValue > 0) ? (currentFullscreenValue - 1) : currentFullscreenValue);
-            CurrentFullscreenValue = num;
+            int previousValue = ((currentFullscreenValue > 0) ? (currentFullscreenValue - 1) : currentFullscreenValue);
+            CurrentFullscreenValue = previousValue;
             LabelValueFullscreen.text = MelleLio.Engine.Localization.LocalizationManager.GetString(fullscreenModes[CurrentFullscreenValue].nameLocaleId);
             ParentSettingContainer.OnValueChanged();
         }
