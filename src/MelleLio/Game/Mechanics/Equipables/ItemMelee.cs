@@ -167,10 +167,9 @@ namespace MelleLio.Game.Mechanics.Equipables
                     if (hallucinationsActor)
                         hallucinationsActor.OnHit();
 
-                    if (hardSurface != null && hardSurface.GetDescriptorAt(hit.point) != null)
+                    HardSurfaceDescriptor descriptor = hardSurface != null ? hardSurface.GetDescriptorAt(hit.point) : null;
+                    if (descriptor != null)
                     {
-                        HardSurfaceDescriptor descriptor = hardSurface.GetDescriptorAt(hit.point);
-
                         if (descriptor.MeleeHitParticle)
                         {
                             GameObject newBloodParticle = Instantiate(descriptor.MeleeHitParticle,hit.point,Quaternion.identity);

@@ -182,10 +182,10 @@ namespace MelleLio.Game.Survivor.Projectiles
                 if (_hActor)
                     _hActor.OnHit();
 
-                if (target.transform.GetComponent<HardSurfaceInstance>() != null && target.transform.GetComponent<HardSurfaceInstance>().GetDescriptorAt(target.point) != null)
+                HardSurfaceInstance hardSurface = target.transform.GetComponent<HardSurfaceInstance>();
+                HardSurfaceDescriptor _descriptor = hardSurface != null ? hardSurface.GetDescriptorAt(target.point) : null;
+                if (_descriptor != null)
                 {
-                    HardSurfaceDescriptor _descriptor = target.transform.GetComponent<HardSurfaceInstance>().GetDescriptorAt(target.point);
-
                     if (_descriptor.ProjectileHitParticle)
                         Instantiate(_descriptor.ProjectileHitParticle, target.point, Quaternion.identity).transform.LookAt(target.point + target.normal);
 
