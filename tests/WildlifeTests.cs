@@ -241,6 +241,12 @@ public class WildlifeTests : GameTest
         Do("click DebugTools/Panel/PassTime");
         Assert.Equal(Trap.TrapState.Armed, snare.CurrentTrapState);
 
+        // Saved armed (the cot's sleep skipped at once, the clock stopped), the load brings the lure back for the catch.
+        Do("click DebugTools/Panel/TimeOff", "look Island/Camp/Cot", "press interaction_use", "press ui_skip", "wait 2",
+            "press ui_escape", "wait 1", "click Pause/Buttons/LoadLatest", "wait 1");
+        Assert.NotSame(snare, snare = PlayerConsole.Find("Wildlife/Snare").GetComponent<Trap>());
+        Assert.Equal(Trap.TrapState.Armed, snare.CurrentTrapState);
+
         Do("look Island/SpawnPoints/Beach", "click DebugTools/Panel/PassTime");
         Assert.Equal(Trap.TrapState.Triggered, snare.CurrentTrapState);
         Assert.Equal(0.8f, snare.TrapCondition, 3);

@@ -339,6 +339,7 @@ namespace MelleLio.Game.Mechanics.Interactables
         public override void OnGameLoaded()
         {
             base.OnGameLoaded();
+            CachedSurvivor = SurvivorCore.Instance;
             
             SaveContainer saveContainer = SaveManager.Instance.ReadContainer("trap_" + TransformSaveUtils.GetIdOfTransform(this.transform));
 
@@ -347,6 +348,18 @@ namespace MelleLio.Game.Mechanics.Interactables
                 TrapCondition = saveContainer.GetEntry<float>("tcon");
                 CurrentTrapState = (TrapState)saveContainer.GetEntry<int>("ts");
                 CurrentTrapCarcassIndex = saveContainer.GetEntry<int>("tc");
+
+                EquipmentItemRuntime.Saveable lureSave = saveContainer.GetEntry<EquipmentItemRuntime.Saveable>("lure");
+                if (lureSave != null)
+                {
+                    EquipmentItem lureReference = SurvivorEquipment.Instance.ItemDatabase.Items.Find(x => x.Id == lureSave.referenceId);
+
+                    if (lureReference != null)
+                    {
+                        LureSlot = new EquipmentItemRuntime(lureReference);
+                        LureSlot.SetupFromSave(lureSave, SurvivorEquipment.Instance.ItemDatabase);
+                    }
+                }
                 
                 if (CurrentTrapState == TrapState.Triggered)
                 {
@@ -368,6 +381,7 @@ namespace MelleLio.Game.Mechanics.Interactables
             saveContainer.SetEntry("tcon", TrapCondition);
             saveContainer.SetEntry("ts", (int)CurrentTrapState);
             saveContainer.SetEntry("tc", CurrentTrapCarcassIndex);
+            saveContainer.SetEntry("lure", LureSlot != null ? new EquipmentItemRuntime.Saveable(LureSlot) : null);
             SaveManager.Instance.UpdateSave(saveContainer);
         }
         #endregion
