@@ -311,7 +311,9 @@ public class WorldTests : GameTest
         Assert.True(CabinShelf.ItemAvailable);
         Assert.Equal("food_beans", CabinShelf.ItemRuntimeOverride.ReferenceId);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<SaveSceneHandler>());
-        // Taken after the load, and saved so, the can is not there again at the next load.
+        // Taken after the load, and saved so, the can is not there again at the next load. Load latest orders the saves by their
+        // timestamps, whole seconds of the wall clock, which the test's time outruns: a second passes first, as a sleep takes a player.
+        System.Threading.Thread.Sleep(1000);
         Do("look Cabin/Shelf", "press interaction_use", "wait 1", "look Island/Shelter/Bedroll", "press interaction_use", "wait 6",
             "press ui_escape", "wait 1", "click Pause/Buttons/LoadLatest", "wait 1");
         Assert.False(CabinShelf.ItemAvailable);
